@@ -3,7 +3,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
   /// <summary>
   /// Encapsulates a face in a combinatorial embedding.
   /// </summary>
-  public sealed class GmpFace : i2.Notebook.NuGraphJ.Collections.INgSequenced
+  public sealed class GmpFace : i2.Notebook.NuGraphJ.INgSequenced
   {
 
     private GmpGraph mobjGraph;

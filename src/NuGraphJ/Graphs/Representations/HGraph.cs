@@ -12,10 +12,9 @@ using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraphJ.Collections;
 using i2.Notebook.NuGraphJ.Graphs.Predicates;
-using i2.Notebook.NuGraphJ.Comparers;
 using i2.Notebook.NuGraphJ.Graphs.Exceptions;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Utilities;
+using Traversals = i2.Notebook.NuGraphJ.Graphs.Concepts.Traversals;
 
 namespace i2.Notebook.NuGraphJ.Graphs.Representations
 {

@@ -12,10 +12,7 @@ using System.Collections.Generic;
 using System.Collections;
 
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Graphs.Iterators;
-using i2.Notebook.NuGraphJ.Graphs.Visitors;
 using i2.Notebook.NuGraphJ.Collections;
-using i2.Notebook.NuGraphJ.Graphs.Utility;
 using i2.Notebook.NuGraphJ.Graphs.Concepts.Traversals;
 
 namespace i2.Notebook.NuGraphJ.Graphs.Representations

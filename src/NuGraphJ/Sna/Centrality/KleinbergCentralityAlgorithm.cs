@@ -4,21 +4,11 @@ using System.Collections.Generic;
 using i2.Notebook.NuGraphJ;
 using i2.Notebook.NuGraphJ.Collections;
 using i2.Notebook.NuGraphJ.Computations;
-using i2.Notebook.NuGraphJ.Numerics.Netlib.CSharp;
-using i2.Notebook.NuGraphJ.Numerics.Netlib.Eispack;
 using i2.Notebook.NuGraphJ.Numerics.Netlib.Arpack;
 using i2.Notebook.NuGraphJ.Graphs;
-using i2.Notebook.NuGraphJ.Graphs.Generators;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Graphs.Layout;
-using i2.Notebook.NuGraphJ.Graphs.Loader;
-using i2.Notebook.NuGraphJ.Graphs.Writer;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms.Search;
-using i2.Notebook.NuGraphJ.Graphs.Algorithms.Traverse;
-using i2.Notebook.NuGraphJ.Graphs.Complements;
-using i2.Notebook.NuGraphJ.Graphs.Indices;
-using i2.Notebook.NuGraphJ.Graphs.Visitors;
 
 namespace i2.Notebook.NuGraphJ.Sna.Centrality
 {

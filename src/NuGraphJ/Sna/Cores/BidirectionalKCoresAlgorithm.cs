@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using i2.Notebook.NuGraphJ.Computations;
-using i2.Notebook.NuGraphJ.Diagnostics;
 using i2.Notebook.NuGraphJ.Graphs;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;

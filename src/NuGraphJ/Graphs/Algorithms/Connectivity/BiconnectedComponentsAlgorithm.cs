@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using i2.Notebook.NuGraphJ.Collections;
 using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Graphs.Events;
 using i2.Notebook.NuGraphJ.Graphs.Exceptions;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms.Search;
 

@@ -697,10 +697,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.MinimumCostFlow
             {
                 mSumSupply += mNodeArray[k].Supply;
             }
-            // Supplies are accepted only when the type is EQQ and their sum is at most zero, or
+            // Supplies are accepted only when the type is GEQ and their sum is at most zero, or
             // the type is LEQ and their sum is at least zero. Any other combination, including any
             // other supply type, is reported as infeasible before any arcs are touched.
-            if ((mSupplyType != SupplyTypeEnum.EQQ || mSumSupply > 0) &&
+            if ((mSupplyType != SupplyTypeEnum.GEQ || mSumSupply > 0) &&
                 (mSupplyType != SupplyTypeEnum.LEQ || mSumSupply < 0))
             {
                 return false;
@@ -1162,7 +1162,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.MinimumCostFlow
             // optimality conditions
             if (mSumSupply == 0)
             {
-                if (mSupplyType == SupplyTypeEnum.EQQ)
+                if (mSupplyType == SupplyTypeEnum.GEQ)
                 {
                     Int32 maxPot = Int32.MinValue;
                     for (Int32 i = 0; i < mNodeCount; i++)

@@ -16,7 +16,6 @@ using i2.Notebook.NuGraphJ.Collections;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
 using i2.Notebook.NuGraphJ.Graphs.Concepts.Traversals;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms;
-using i2.Notebook.NuGraphJ.Graphs.Algorithms.Traversals;
 
 #endregion Using Directives
 

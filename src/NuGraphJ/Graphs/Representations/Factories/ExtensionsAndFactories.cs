@@ -6,14 +6,10 @@
  * constructor and read them back through its properties. CreateGraph reads each setting at the
  * moment it runs, so a setting changed between two calls affects only the later graph.
  */
-using i2.Notebook.NuGraphJ.Graphs.Elements;
 using i2.Notebook.NuGraphJ.Graphs.Representations;
 using i2.Notebook.NuGraphJ.Collections;
 using i2.Notebook.NuGraphJ.Graphs.Predicates;
-using i2.Notebook.NuGraphJ.Utilities;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Comparers;
-using i2.Notebook.NuGraphJ.Graphs.Representations.InternalLists;
 
 namespace i2.Notebook.NuGraphJ.Graphs.Representations.Factories
 {

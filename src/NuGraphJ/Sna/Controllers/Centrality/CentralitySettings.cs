@@ -4,7 +4,6 @@ using System;
 using System.Text;
 using i2.Notebook.NuGraphJ.Graphs.Serialization;
 using i2.Notebook.NuGraphJ.Sna.Centrality;
-using i2.Notebook.NuGraphJ.Tools;
 
 #endregion
 

@@ -5,7 +5,6 @@
  */
 using System.Collections.Generic;
 
-using Point = i2.Notebook.NuGraph.Primitives.Point;
 
 namespace i2.Notebook.NuGraph.Layout.Algorithms.Component.Mapper {
     public class ComponentMapping : IComponentMapping {

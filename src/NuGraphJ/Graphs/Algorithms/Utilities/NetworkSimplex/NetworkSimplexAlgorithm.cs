@@ -1,5 +1,4 @@
 using System;
-using Attributes=i2.Notebook.NuGraphJ.Graphs.Attributes;
 
 namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Utilities.NetworkSimplex
 {
@@ -432,7 +431,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Utilities.NetworkSimplex
 			Dedge f;
 			Dnode n;
 
-			DedgeType et = ((dfsInflag)?DedgeType.TREE_IN:DedgeType.TREE_OUT);
+			DedgeType et = ((dfsInflag)?DedgeType.Target_Edges:DedgeType.Source_Edges);
 			
 			NsNodeData vData = (NsNodeData)v.attrs.value;
 			if( (f=Dedge.first_edge_of_type(v,et)) != null )

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using i2.Notebook.NuGraph.Algorithms.Utilities.Arpack;
+using i2.Notebook.NuGraph.Algorithms.Utilities.Maths;
+using i2.Notebook.NuGraph.Algorithms.Utilities.Maths.UnivariateMinimizer;
+using i2.Notebook.NuGraph.Layout.Algorithms.Component.Mapper;
+using Xunit;
+
+namespace NuGraph.Tests
+{
+  public class NumericsTests
+  {
+    [Fact]
+    public void MinimizersFindTheMinimumOfAParabola()
+    {
+      UnivariateMinimizer[] minimizers =
+      {
+        new BrentMinimizer(x => (x - 2) * (x - 2) + 1, 1, 0, 5, 1e-6, 1e-6, 200),
+        new GoldenSectionMinimizer(x => (x - 2) * (x - 2) + 1, 1, 0, 5, 1e-6, 1e-6, 200),
+      };
+      foreach (var m in minimizers)
+      {
+        Assert.True(m.FindMinimum(), m.GetType().Name);
+        Assert.Equal(2.0, m.x_minimum, 4);
+        Assert.Equal(1.0, m.f_minimum, 6);
+      }
+    }
+
+    [Fact]
+    public void LatticeSearchFindsTheMaximumOfAUnimodalFunction()
+    {
+      foreach (bool linear in new[] { false, true })
+      {
+        var search = new LatticeSearch(i => -(i - 37) * (i - 37), 0, 100, linear);
+        double value;
+        Assert.Equal(37, search.FindMaximum(out value));
+        Assert.Equal(0.0, value);
+      }
+    }
+
+    [Fact]
+    public void PowerMethodFindsTheDominantEigenpair()
+    {
+      // [[2,1],[1,2]] has eigenvalues 3 and 1; the dominant eigenvector is (1,1)/sqrt(2).
+      var power = new PowerMethod(2, (n, x, y) => { y[0] = 2 * x[0] + x[1]; y[1] = x[0] + 2 * x[1]; });
+      Assert.True(power.Compute());
+      Assert.Equal(3.0, power.Lambda, 6);
+      Assert.Equal(Math.Abs(power.GetEigenvector(0)), Math.Abs(power.GetEigenvector(1)), 5);
+    }
+
+    private sealed class Box : IComponentInfo
+    {
+      public Box(double w, double h) { Width = w; Height = h; }
+      public double Width { get; }
+      public double Height { get; }
+    }
+
+    [Fact]
+    public void MappersPackRectanglesWithoutOverlap()
+    {
+      var boxes = new List<IComponentInfo> { new Box(4, 3), new Box(2, 2), new Box(5, 1), new Box(1, 6), new Box(3, 3) };
+      var mappers = new IComponentMapper<ComponentMapping>[]
+      {
+        new MapperTileToRows<ComponentMapping>(1.0), new MapperHorizontalOnly<ComponentMapping>(),
+        new MapperVerticalOnly<ComponentMapping>(),
+      };
+      foreach (var mapper in mappers)
+      {
+        ComponentMapping mapping = mapper.Mapping(boxes);
+        var placed = mapping.MappedComponents;
+        Assert.Equal(boxes.Count, placed.Count);
+        for (int i = 0; i < placed.Count; i++)
+        {
+          var a = placed[i];
+          Assert.True(a.X >= -1e-9 && a.X + a.ComponentInfo.Width <= mapping.Width + 1e-9);
+          Assert.True(a.Y >= -1e-9 && a.Y + a.ComponentInfo.Height <= mapping.Height + 1e-9);
+          for (int j = i + 1; j < placed.Count; j++)
+          {
+            var b = placed[j];
+            Assert.True(a.X + a.ComponentInfo.Width <= b.X + 1e-9 || b.X + b.ComponentInfo.Width <= a.X + 1e-9 ||
+                        a.Y + a.ComponentInfo.Height <= b.Y + 1e-9 || b.Y + b.ComponentInfo.Height <= a.Y + 1e-9);
+          }
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,55 @@
+using System;
+using i2.Notebook.NuGraphJ.Numerics.Maths;
+using i2.Notebook.NuGraphJ.Numerics.Maths.UnivariateMinimizer;
+using Xunit;
+
+namespace NuGraphJ.Tests
+{
+  public class NumericsTests
+  {
+    [Fact]
+    public void MinimizersFindTheMinimumOfAParabola()
+    {
+      Func<double, double> f = x => (x - 2) * (x - 2) + 1;
+      UnivariateMinimizer[] minimizers =
+      {
+        new BrentMinimizer(f, 1, 0, 5, 1e-6, 1e-6, 200),
+        new GoldenSectionMinimizer(f, 1, 0, 5, 1e-6, 1e-6, 200),
+      };
+      foreach (var m in minimizers)
+      {
+        Assert.True(m.FindMinimum(), m.GetType().Name);
+        Assert.Equal(2.0, m.x_minimum, 4);
+        Assert.Equal(1.0, m.f_minimum, 6);
+      }
+    }
+
+    [Fact]
+    public void LatticeSearchFindsTheMaximumOfAUnimodalFunction()
+    {
+      foreach (bool linear in new[] { false, true })
+      {
+        var search = new LatticeSearch(i => -(i - 37) * (i - 37), 0, 100, linear);
+        double value;
+        Assert.Equal(37, search.FindMaximum(out value));
+        Assert.Equal(0.0, value);
+      }
+    }
+
+    [Fact]
+    public void SchrageRandomIsRepeatableAndInRange()
+    {
+      var a = new SchrageRandom(42);
+      var b = new SchrageRandom(42);
+      for (int i = 0; i < 100; i++)
+      {
+        int k = a.RandomInt(10);
+        Assert.Equal(k, b.RandomInt(10));
+        Assert.InRange(k, 1, 10);
+        float f = a.RandomFloat();
+        Assert.Equal(f, b.RandomFloat());
+        Assert.InRange(f, 0f, 1f);
+      }
+    }
+  }
+}
