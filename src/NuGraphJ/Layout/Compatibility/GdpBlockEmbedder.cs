@@ -286,12 +286,12 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
             if (objPrevArtic == null)
             {
                 // find corresponding block graph edge
-                foreach (GmpEdge objBlockEdge in objBlockGraph.AllEdges)
+                foreach (GmpEdge objBlockGraphEdge in objBlockGraph.AllEdges)
                 {
-                    GmpEdge objGraEdge = (GmpEdge)objBlockGraph[objBlockEdge];
+                    GmpEdge objGraEdge = (GmpEdge)objBlockGraph[objBlockGraphEdge];
                     if (objGraEdge == mobjBaseEdge)
                     {
-                        objMaxFaceOnBlock = objBlockEdge;
+                        objMaxFaceOnBlock = objBlockGraphEdge;
                         break;
                     }
                 }

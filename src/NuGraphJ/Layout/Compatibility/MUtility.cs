@@ -1,5 +1,4 @@
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Graphs.Types;
 using i2.Notebook.NuGraphJ.Graphs.Compatibility;
 
 namespace i2.Notebook.NuGraphJ.Layout.Compatibility

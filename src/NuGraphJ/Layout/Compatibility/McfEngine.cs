@@ -5,12 +5,8 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
     using System.IO;
 
     using i2.Notebook.NuGraphJ.Computations;
-    using i2.Notebook.NuGraphJ.Graphs.Abstractions;
     using i2.Notebook.NuGraphJ.Graphs.Concepts;
     using i2.Notebook.NuGraphJ.Graphs.Representations;
-    using i2.Notebook.NuGraphJ.Graphs.Components;
-    using i2.Notebook.NuGraphJ.Graphs.Algorithms.Measures;
-    using i2.Notebook.NuGraphJ.Graphs.Algorithms.Search;
     using i2.Notebook.NuGraphJ.Graphs.Algorithms.ShortestPath;
     using i2.Notebook.NuGraphJ.Graphs.Algorithms.MinimumCostFlow;
 

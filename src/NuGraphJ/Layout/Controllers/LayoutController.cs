@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.NuGraphJ.Layout.Algorithms;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Graphs.Types;
 
 namespace i2.Notebook.NuGraphJ.Layout.Controllers
 {

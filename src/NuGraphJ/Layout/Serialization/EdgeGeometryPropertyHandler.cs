@@ -19,7 +19,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Serialization
 
     public EdgeGeometryPropertyHandler(string name,
         Layout<TVertex, TEdge> visitedLayout,
-        EdgeGeometry defaultGeometry) : base(name, null, null, defaultGeometry.ToString())
+        EdgeGeometry defaultGeometry) : base(name, (NgTryFunc<TEdge, string>)null, null, defaultGeometry.ToString())
     {
       mVisitedLayout = visitedLayout;
 

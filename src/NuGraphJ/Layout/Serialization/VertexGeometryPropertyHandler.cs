@@ -19,7 +19,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Serialization
 
     public VertexGeometryPropertyHandler(string name,
         Layout<TVertex, TEdge> visitedLayout,
-        VertexGeometry defaultGeometry) : base(name, null, null, defaultGeometry.ToString())
+        VertexGeometry defaultGeometry) : base(name, (NgTryFunc<TVertex, string>)null, null, defaultGeometry.ToString())
     {
       mVisitedLayout = visitedLayout;
 

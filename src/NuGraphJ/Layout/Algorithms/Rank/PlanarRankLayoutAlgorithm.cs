@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraphJ.Computations;
-using i2.Notebook.NuGraphJ.Geometries;
 using i2.Notebook.NuGraphJ.Graphs;
 using i2.Notebook.NuGraphJ.Graphs.Compatibility;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
