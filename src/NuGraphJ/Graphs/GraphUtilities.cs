@@ -17,6 +17,14 @@ namespace i2.Notebook.NuGraphJ.Graphs
             return e.Vertex1.Equals(e.Vertex2);
         }
 
+        /// <summary>
+        /// The end of e that is not v: Vertex2 when v equals Vertex1, otherwise Vertex1.
+        /// </summary>
+        public static TVertex Opposite<TVertex, TEdge>(this TEdge e, TVertex v) where TEdge : IEdge<TVertex>
+        {
+            return e.Vertex1.Equals(v) ? e.Vertex2 : e.Vertex1;
+        }
+
         public static bool IsSelfLoop<TVertex, TEdge>(TEdge e) where TEdge : IEdge<TVertex>
         {
             return e.Vertex1.Equals(e.Vertex2);
@@ -27,7 +35,7 @@ namespace i2.Notebook.NuGraphJ.Graphs
         /// there are no vertices. For reference types that is null, which can also be a real
         /// vertex.
         /// </summary>
-        public static TVertex FirstVertex<TVertex, TEdge>(IVertexListGraph<TVertex, TEdge> g) where TEdge : IEdge<TVertex>
+        public static TVertex FirstVertex<TVertex, TEdge>(this IVertexListGraph<TVertex, TEdge> g) where TEdge : IEdge<TVertex>
         {
             foreach (var vertex in g.Vertices)
             {
@@ -273,7 +281,7 @@ namespace i2.Notebook.NuGraphJ.Graphs
             }
         }
 
-        public static IEnumerable<TEdge> GetNonLoops<TVertex, TEdge>(IEnumerable<TEdge> edges) where TEdge : IEdge<TVertex>
+        public static IEnumerable<TEdge> GetNonLoops<TVertex, TEdge>(this IEnumerable<TEdge> edges) where TEdge : IEdge<TVertex>
         {
             foreach (var edge in edges)
             {

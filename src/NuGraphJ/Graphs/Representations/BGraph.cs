@@ -772,7 +772,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
 						mReversedEdges.Remove(e);
 						// Mirrors the increment in AddEdge, so each vertex's self-loop count stays
 						// equal to the number of self-loops in its out-list.
-						if(GraphUtilities.IsSelfLoop(e))
+						if(GraphUtilities.IsSelfLoop<TVertex, TEdge>(e))
 							--(vr.SelfLoopCount);
 						--this.mEdgeCount;
 						// Raised only after both lists, the flag and the counters are updated.

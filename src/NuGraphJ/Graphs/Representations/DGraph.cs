@@ -479,7 +479,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
                     if (rtn)
                     {
                         // Matches the increment AddEdge makes when source and target are equal.
-                        if (GraphUtilities.IsSelfLoop(e))
+                        if (GraphUtilities.IsSelfLoop<TVertex, TEdge>(e))
                         {
                             vrs.SelfLoopCount--;
                         }

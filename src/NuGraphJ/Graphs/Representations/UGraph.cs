@@ -23,7 +23,13 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
     /// </summary>
     /// <typeparam name="TVertex">Vertex Type</typeparam>
     /// <typeparam name="TEdge">Edge Type</typeparam>
-    public class UGraph<TVertex, TEdge> : IMutableGraph<TVertex, TEdge>
+    public class UGraph<TVertex, TEdge> : IMutableGraph<TVertex, TEdge>,
+        IMutableVertexListGraph<TVertex, TEdge>,
+        IMutableEdgeListGraph<TVertex, TEdge>,
+        IMutableUndirectedAdjacencyListGraph<TVertex, TEdge>,
+        ISortableVertexListGraph<TVertex, TEdge>,
+        ISortableUndirectedAdjacencyListGraph<TVertex, TEdge>,
+        Concepts.Traversals.IUndirectedVertexAndEdgeListGraph<TVertex, TEdge>
         where TEdge : IEdge<TVertex>
     {
         /// <summary>

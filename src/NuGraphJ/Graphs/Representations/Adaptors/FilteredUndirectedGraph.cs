@@ -32,7 +32,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdgeCount(this, false);
+                return GraphUtilities.GetEdgeCount<FilteredUndirectedGraph<TGraph, TVertex, TEdge>, TVertex, TEdge>(this, false);
             }
         }
 
@@ -40,7 +40,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetIsEdgesEmpty(this, false);
+                return GraphUtilities.GetIsEdgesEmpty<FilteredUndirectedGraph<TGraph, TVertex, TEdge>, TVertex, TEdge>(this, false);
             }
         }
 
@@ -48,13 +48,13 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdges(this, false);
+                return GraphUtilities.GetEdges<FilteredUndirectedGraph<TGraph, TVertex, TEdge>, TVertex, TEdge>(this, false);
             }
         }
 
         public bool ContainsEdge(TEdge e)
         {
-            return GraphUtilities.GetContainsEdge(this, e, false);
+            return GraphUtilities.GetContainsEdge<FilteredUndirectedGraph<TGraph, TVertex, TEdge>, TVertex, TEdge>(this, e, false);
         }
 
         #endregion
@@ -100,7 +100,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
             foreach (TEdge e in UEdges(v))
             {
                 ++count;
-                if (GraphUtilities.IsSelfLoop(e))
+                if (GraphUtilities.IsSelfLoop<TVertex, TEdge>(e))
                 {
                     ++count;
                 }

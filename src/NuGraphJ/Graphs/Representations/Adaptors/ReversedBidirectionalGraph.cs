@@ -136,7 +136,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdgeCount(mVisitedGraph, true);
+                return GraphUtilities.GetEdgeCount<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -144,7 +144,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetIsEdgesEmpty(mVisitedGraph, true);
+                return GraphUtilities.GetIsEdgesEmpty<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -152,13 +152,13 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdges(mVisitedGraph, true);
+                return GraphUtilities.GetEdges<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
         public bool ContainsEdge(TEdge e)
         {
-            return GraphUtilities.GetContainsEdge(mVisitedGraph, e, true);
+            return GraphUtilities.GetContainsEdge<TGraph, TVertex, TEdge>(mVisitedGraph, e, true);
         }
 
         #endregion

@@ -143,7 +143,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdgeCount(mVisitedGraph, true);
+                return GraphUtilities.GetEdgeCount<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -151,7 +151,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetIsEdgesEmpty(mVisitedGraph, true);
+                return GraphUtilities.GetIsEdgesEmpty<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -159,13 +159,13 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdges(mVisitedGraph, true);
+                return GraphUtilities.GetEdges<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
         public bool ContainsEdge(TEdge e)
         {
-            return GraphUtilities.GetContainsEdge(mVisitedGraph, e, true);
+            return GraphUtilities.GetContainsEdge<TGraph, TVertex, TEdge>(mVisitedGraph, e, true);
         }
 
         #endregion

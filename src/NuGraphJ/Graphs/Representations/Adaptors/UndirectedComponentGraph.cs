@@ -37,7 +37,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         /// </summary>
         protected override int BuildComponentMap(IDictionary<TVertex, int> vertexComponent)
         {
-            return AlgorithmUtilities.ConnectedComponents(VisitedGraph, vertexComponent);
+            return AlgorithmUtilities.ConnectedComponents<TGraph, TVertex, TEdge>(VisitedGraph, vertexComponent);
         }
 
         #region undirected access
