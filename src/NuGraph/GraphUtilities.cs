@@ -12,6 +12,14 @@ namespace i2.Notebook.NuGraph {
     {
 
         /// <summary>
+        /// Returns the endpoint of <paramref name="e"/> that is not <paramref name="v"/>. For a
+        /// self-loop this is v itself. Also callable as an extension method on the edge.
+        /// </summary>
+        public static TVertex Opposite<TVertex, TEdge>(this TEdge e, TVertex v) where TEdge : IEdge<TVertex> {
+            return e.Vertex1.Equals(v) ? e.Vertex2 : e.Vertex1;
+        }
+
+        /// <summary>
         /// This tests the same condition as IsSelfLoop. Vertex1 must not be null, because Equals is
         /// called on it.
         /// </summary>

@@ -162,4 +162,100 @@ namespace i2.Notebook.NuGraph.Exceptions
 		{
 		}
 	}
+
+	[Serializable]
+	public class NotImplementedException : NuGraphException
+	{
+		public NotImplementedException()
+			: base()
+		{
+		}
+
+		public NotImplementedException(string message)
+			: base(message)
+		{
+		}
+
+		public NotImplementedException(string message, Exception inner)
+			: base(message, inner)
+		{
+		}
+
+		protected NotImplementedException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+	}
+
+	[Serializable]
+	public class ParallelEdgeNotAllowedException : NuGraphException
+	{
+		public ParallelEdgeNotAllowedException()
+			: base()
+		{
+		}
+
+		public ParallelEdgeNotAllowedException(string message)
+			: base(message)
+		{
+		}
+
+		public ParallelEdgeNotAllowedException(string message, Exception inner)
+			: base(message, inner)
+		{
+		}
+
+		protected ParallelEdgeNotAllowedException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+	}
+
+	[Serializable]
+	public class SelfLoopsNotAllowedException : NuGraphException
+	{
+		public SelfLoopsNotAllowedException()
+			: base()
+		{
+		}
+
+		public SelfLoopsNotAllowedException(string message)
+			: base(message)
+		{
+		}
+
+		public SelfLoopsNotAllowedException(string message, Exception inner)
+			: base(message, inner)
+		{
+		}
+
+		protected SelfLoopsNotAllowedException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+	}
+
+	[Serializable]
+	public class VertexNotFoundException : NuGraphException
+	{
+		public VertexNotFoundException()
+			: base()
+		{
+		}
+
+		public VertexNotFoundException(string message)
+			: base(message)
+		{
+		}
+
+		public VertexNotFoundException(string message, Exception inner)
+			: base(message, inner)
+		{
+		}
+
+		protected VertexNotFoundException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+	}
 }
