@@ -286,7 +286,7 @@ namespace i2.Notebook.NuGraphJ.Collections {
 			return TryFindLastWhere<T>(collection, new Predicate<T>(predicate.Test), out foundItem);
 		}
 		
-		public static IEnumerable<T> FindWhere<T>(IEnumerable<T> collection, INgPredicate<T> predicate) {
+		public static IEnumerable<T> FindWhere<T>(this IEnumerable<T> collection, INgPredicate<T> predicate) {
 			return FindWhere<T>(collection, new Predicate<T>(predicate.Test));
 		}
 		
@@ -297,7 +297,7 @@ namespace i2.Notebook.NuGraphJ.Collections {
 			return true;
 		}
 		
-		public static bool Exists<T>(IEnumerable<T> collection) {
+		public static bool Exists<T>(this IEnumerable<T> collection) {
 			Predicate<T> predicate = new Predicate<T>(KeepAll);
 			return Exists<T>(collection, predicate);
 		}
@@ -328,7 +328,7 @@ namespace i2.Notebook.NuGraphJ.Collections {
 			return FindFirstWhere<T>(collection, predicate);
 		}
 		
-		public static bool TryFindFirst<T>(IEnumerable<T> collection, out T foundItem) {
+		public static bool TryFindFirst<T>(this IEnumerable<T> collection, out T foundItem) {
 			Predicate<T> predicate = new Predicate<T>(KeepAll);
 			return TryFindFirstWhere<T>(collection, predicate, out foundItem);
 		}
@@ -342,7 +342,7 @@ namespace i2.Notebook.NuGraphJ.Collections {
 			return FindLastWhere<T>(collection, predicate);
 		}
 		
-		public static bool TryFindLast<T>(IEnumerable<T> collection, out T foundItem) {
+		public static bool TryFindLast<T>(this IEnumerable<T> collection, out T foundItem) {
 			Predicate<T> predicate = new Predicate<T>(KeepAll);
 			return TryFindLastWhere<T>(collection, predicate, out foundItem);
 		}
