@@ -369,10 +369,6 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy.Tree {
         /// </summary>
         double NodeSeparation(TNode node1, TNode node2);
     }
-    public interface INodeExtent<TNode> {
-        NgSize GetSize(TNode node);
-        NgVector GetOrigin(TNode node);
-    }
     public interface IRootedTree<TNode> {
         TNode Root { get; }
         TNode GetParent(TNode node);

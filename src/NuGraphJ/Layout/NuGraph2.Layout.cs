@@ -1,5 +1,5 @@
-// Declarations moved out of src/NuGraphJ/Graphs/NuGraph2.cs because they name Layout<TVertex, TEdge>,
-// GdpHierarchy and GdpLayer; the rest of NuGraph2.cs compiles without the layout model.
+// Layout declarations split out of Graphs/NuGraph2.cs: they need the layout classes, which
+// compile later, while the rest of NuGraph2.cs is needed by every graph class.
 namespace i2.Notebook.NuGraphJ.Layout.Algorithms {
     /// <summary>
     /// Lets callers observe the layout after each iteration, for example to redraw an animation
@@ -21,5 +21,11 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility {
         /// Reorders FreeLayer against the neighbouring layer that lies in the FixedDir direction.
         /// </summary>
         void DoCommand(GdpLayer FreeLayer, GdpHierarchyDirection FixedDir);
+    }
+}
+namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy.Tree {
+    public interface INodeExtent<TNode> {
+        NgSize GetSize(TNode node);
+        NgVector GetOrigin(TNode node);
     }
 }
