@@ -63,8 +63,9 @@ namespace i2.Notebook.NuGraph.Representations
     /// <returns>Always true.</returns>
     public override bool RemoveVertex(TVertex v)
     {
-      mInEdges.Remove(v);
+      // The base removes the vertex's edges through RemoveEdge, which needs the in-edge list.
       base.RemoveVertex(v);
+      mInEdges.Remove(v);
       return true;
     }
 
@@ -134,7 +135,8 @@ namespace i2.Notebook.NuGraph.Representations
     {
       // The base call runs first so an edge it throws on is never put in the in-edge lists;
       // mInEdges[mate] throws if the target vertex was never added.
-      base.AddEdge(e, reversed);
+      if (!base.AddEdge(e, reversed))
+        return false;
       // Vertex1 counts as the source unless reversed is set, so a reversed edge runs from Vertex2
       // to Vertex1; the in-edge goes on the list of the vertex opposite that source.
       TVertex t = reversed ? e.Vertex2 : e.Vertex1;
