@@ -123,7 +123,7 @@ namespace i2.Notebook.NuGraph.Representations
         private readonly Dictionary<TEdge, bool> mReversedEdges;
         
         /// <summary>
-        /// The only constructor is private, so instances are created within the class with all five
+        /// The only constructor is private, so instances are created by FromGraph with all five
         /// structures already consistent; the arrays and dictionaries are kept as passed, not
         /// copied.
         /// </summary>
@@ -139,6 +139,74 @@ namespace i2.Notebook.NuGraph.Representations
             mInEdges = inEdges;
             mVertexRecords = vertexRecords;
             mReversedEdges = reversedEdges;
+        }
+
+        /// <summary>
+        /// Builds a copy of a directed graph. Each edge keeps the direction visitedGraph gives it
+        /// through Source and Target; an edge whose source is its Vertex2 is recorded as reversed.
+        /// Out- and in-slices follow the order of visitedGraph.Vertices and visitedGraph.Edges.
+        /// </summary>
+        public static BidirectionalSparseMatrixGraph<TVertex, TEdge> FromGraph<TGraph>(TGraph visitedGraph)
+            where TGraph : IVertexListGraph<TVertex, TEdge>, IEdgeListGraph<TVertex, TEdge>
+        {
+            int vertexCount = visitedGraph.VertexCount;
+            var vertices = new TVertex[vertexCount];
+            var vertexIndexes = new Dictionary<TVertex, int>(vertexCount);
+            int index = 0;
+            foreach (TVertex v in visitedGraph.Vertices)
+            {
+                vertices[index] = v;
+                vertexIndexes.Add(v, index++);
+            }
+
+            // First pass counts out- and in-degrees; an endpoint missing from the vertices makes
+            // the indexer throw KeyNotFoundException.
+            var outDegree = new int[vertexCount];
+            var inDegree = new int[vertexCount];
+            var loopCounts = new int[vertexCount];
+            var reversedEdges = new Dictionary<TEdge, bool>();
+            int edgeCount = 0;
+            foreach (TEdge e in visitedGraph.Edges)
+            {
+                TVertex s = visitedGraph.Source(e);
+                TVertex t = visitedGraph.Target(e);
+                int i = vertexIndexes[s];
+                int j = vertexIndexes[t];
+                outDegree[i]++;
+                inDegree[j]++;
+                if (i == j)
+                    loopCounts[i]++;
+                if (!e.Vertex1.Equals(s))
+                    reversedEdges[e] = true;
+                edgeCount++;
+            }
+
+            // Second pass turns the counts into slices by running sums; the degree arrays then
+            // serve as each vertex's insertion cursor.
+            var vertexRecords = new Dictionary<TVertex, VertexRecord>(vertexCount);
+            int outIndex = 0, inIndex = 0;
+            for (int i = 0; i < vertexCount; i++)
+            {
+                vertexRecords.Add(vertices[i], new VertexRecord(outIndex, outIndex + outDegree[i],
+                    inIndex, inIndex + inDegree[i], loopCounts[i]));
+                int nextOut = outIndex + outDegree[i];
+                int nextIn = inIndex + inDegree[i];
+                outDegree[i] = outIndex;
+                inDegree[i] = inIndex;
+                outIndex = nextOut;
+                inIndex = nextIn;
+            }
+
+            var outEdges = new TEdge[edgeCount];
+            var inEdges = new TEdge[edgeCount];
+            foreach (TEdge e in visitedGraph.Edges)
+            {
+                outEdges[outDegree[vertexIndexes[visitedGraph.Source(e)]]++] = e;
+                inEdges[inDegree[vertexIndexes[visitedGraph.Target(e)]]++] = e;
+            }
+
+            return new BidirectionalSparseMatrixGraph<TVertex, TEdge>(vertices, outEdges, inEdges,
+                vertexRecords, reversedEdges);
         }
 
         #endregion

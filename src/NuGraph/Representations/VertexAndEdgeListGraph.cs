@@ -197,6 +197,8 @@ namespace i2.Notebook.NuGraph.Representations {
         /// </summary>
         public virtual bool RemoveEdge(TEdge e) {
             bool test = mAllEdges.Remove(e);
+            if (test)
+                OnEdgeRemoved(e);
             return test;
         }
         public int RemoveEdges(IEnumerable<TEdge> edges) {

@@ -137,7 +137,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdgeCount(mVisitedGraph, true);
+                return GraphUtilities.GetEdgeCount<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -145,7 +145,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetIsEdgesEmpty(mVisitedGraph, true);
+                return GraphUtilities.GetIsEdgesEmpty<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -153,13 +153,13 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdges(mVisitedGraph, true);
+                return GraphUtilities.GetEdges<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
         public bool ContainsEdge(TEdge e)
         {
-            return GraphUtilities.GetContainsEdge(mVisitedGraph, e, true);
+            return GraphUtilities.GetContainsEdge<TGraph, TVertex, TEdge>(mVisitedGraph, e, true);
         }
 
 

@@ -116,7 +116,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdgeCount(mVisitedGraph, true);
+                return GraphUtilities.GetEdgeCount<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -124,7 +124,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetIsEdgesEmpty(mVisitedGraph, true);
+                return GraphUtilities.GetIsEdgesEmpty<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -132,7 +132,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         {
             get
             {
-                return GraphUtilities.GetEdges(mVisitedGraph, true);
+                return GraphUtilities.GetEdges<TGraph, TVertex, TEdge>(mVisitedGraph, true);
             }
         }
 
@@ -142,7 +142,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         /// </summary>
         public bool ContainsEdge(TEdge e)
         {
-            return GraphUtilities.GetContainsEdge(mVisitedGraph, e, true);
+            return GraphUtilities.GetContainsEdge<TGraph, TVertex, TEdge>(mVisitedGraph, e, true);
         }
 
 

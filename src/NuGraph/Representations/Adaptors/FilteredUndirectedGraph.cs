@@ -149,7 +149,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
                 ++count;
                 // A self-loop touches v at both ends, so it adds two: one ordinary edge plus one
                 // self-loop gives a degree of 3.
-                if (GraphUtilities.IsSelfLoop(e))
+                if (GraphUtilities.IsSelfLoop<TVertex, TEdge>(e))
                     ++count;
             }
             return count;

@@ -191,7 +191,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
             {
                 // A self-loop at v also turns up among its in-edges, so it is skipped here and
                 // yielded only once.
-                if (!GraphUtilities.IsSelfLoop(e))
+                if (!GraphUtilities.IsSelfLoop<TVertex, TEdge>(e))
                     yield return e;
             }
         }
