@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
 using i2.Notebook.NuGraphJ.Sna.Controllers.Calculators;
 using i2.Notebook.NuGraphJ.Computations;
-using Computation = i2.Notebook.NuGraphJ.Computations.CPComputation;
+using Computation = i2.Notebook.NuGraphJ.Computations.INgComputation;
 
 #endregion
 
