@@ -17,7 +17,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization
         #endregion
 
         public SelectionListPropertyHandler(string name, List<TItem> selectionList)
-            : base(name, null, null, false)
+            : base(name, (NgTryFunc<TItem, bool>)null, null, false)
         {
             this.mSelectionList = selectionList;
 

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using i2.Notebook.NuGraphJ.Graphs.Concepts;
+
+namespace i2.Notebook.NuGraphJ.Graphs.Representations
+{
+    public partial class VertexAndEdgeListGraph<TVertex, TEdge>
+    {
+        /// <summary>
+        /// Removes the first stored entry of v and every edge with v at either end, raising
+        /// EdgeRemoved for each of those edges and then VertexRemoved. Returns false, with no
+        /// event, when v is absent.
+        /// </summary>
+        public virtual bool RemoveVertex(TVertex v)
+        {
+            if (!this.mAllVertices.Remove(v))
+                return false;
+
+            EqualityComparer<TVertex> comparer = EqualityComparer<TVertex>.Default;
+            List<TEdge> removedEdges = this.mAllEdges.FindAll(e => comparer.Equals(e.Vertex1, v) || comparer.Equals(e.Vertex2, v));
+            this.mAllEdges.RemoveAll(e => comparer.Equals(e.Vertex1, v) || comparer.Equals(e.Vertex2, v));
+            foreach (TEdge e in removedEdges)
+                this.OnEdgeRemoved(e);
+
+            this.OnVertexRemoved(v);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using i2.Notebook.NuGraphJ.Graphs.Concepts;
+using i2.Notebook.NuGraphJ.Graphs.Exceptions;
+using i2.Notebook.NuGraphJ.Graphs.Predicates;
+using i2.Notebook.NuGraphJ.Graphs.Representations;
+using i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors;
+using i2.Notebook.NuGraphJ.Graphs.Representations.Factories;
+using Xunit;
+
+namespace NuGraphJ.Tests
+{
+  public class GraphTests
+  {
+    static Edge<string> E(string a, string b) { return new Edge<string>(a, b); }
+
+    static void AddVertices(IVertexMutableGraph<string, Edge<string>> g, string vertices)
+    {
+      foreach (char c in vertices) g.AddVertex(c.ToString());
+    }
+
+    [Fact]
+    public void DGraphAddsReversesAndRemoves()
+    {
+      var g = new DGraph<string, Edge<string>>();
+      AddVertices(g, "abc");
+      Edge<string> ab = E("a", "b"), bc = E("b", "c"), cc = E("c", "c");
+      Assert.Equal(3, g.AddEdges(new[] { ab, bc, cc }));
+      Assert.False(g.AddEdge(ab));
+
+      g.ReverseEdge(ab);
+      Assert.Equal("b", g.Source(ab));
+      Assert.Equal(new[] { bc, ab }, g.OutEdges("b"));
+      Assert.Empty(g.OutEdges("a"));
+      g.ReverseEdge(cc);
+      Assert.Equal("c", g.Source(cc));
+
+      var removed = new List<Edge<string>>();
+      g.EdgeRemoved += removed.Add;
+      Assert.True(g.RemoveVertex("b"));
+      Assert.Equal(new[] { bc, ab }, removed);
+      Assert.Equal(1, g.EdgeCount);
+      Assert.Equal(new[] { "a", "c" }, g.Vertices);
+    }
+
+    [Fact]
+    public void DGraphRulesOnSelfLoopsAndParallelEdges()
+    {
+      var g = new DGraphFactory<string, Edge<string>>(false).CreateGraph();
+      AddVertices(g, "ab");
+      Assert.Throws<SelfLoopsNotAllowedException>(() => g.AddEdge(E("a", "a")));
+      g.AddEdge(E("a", "b"));
+      Assert.Throws<ParallelEdgeNotAllowedException>(() => g.AddEdge(E("a", "b")));
+      Edge<string> ba = E("b", "a");
+      g.AddEdge(ba);
+      Assert.Throws<ParallelEdgeNotAllowedException>(() => g.ReverseEdge(ba));
+      Assert.Throws<VertexNotFoundException>(() => g.AddEdge(E("a", "x")));
+      Assert.Throws<VertexNotFoundException>(() => g.OutDegree("x"));
+      Assert.Equal(2, g.EdgeCount);
+    }
+
+    [Fact]
+    public void BGraphKeepsInAndOutEdgesThroughReversal()
+    {
+      var g = new BGraphFactory<string, Edge<string>>(false).CreateGraph();
+      AddVertices(g, "abc");
+      Edge<string> ab = E("a", "b"), cb = E("c", "b");
+      g.AddEdges(new[] { ab, cb });
+      Assert.Equal(2, g.InDegree("b"));
+
+      g.ReverseEdge(ab);
+      Assert.Equal(new[] { ab }, g.OutEdges("b"));
+      Assert.Equal(new[] { ab }, g.InEdges("a"));
+      Assert.Equal(new[] { cb }, g.InEdges("b"));
+      Assert.Throws<ParallelEdgeNotAllowedException>(() => g.AddEdge(E("b", "a")));
+      Assert.Throws<SelfLoopsNotAllowedException>(() => g.AddEdge(E("c", "c")));
+
+      Assert.True(g.RemoveVertex("b"));
+      Assert.Equal(0, g.EdgeCount);
+      Assert.Equal(0, g.OutDegree("c"));
+      Assert.Equal(0, g.InDegree("a"));
+      Assert.Throws<VertexNotFoundException>(() => g.InEdges("b").ToList());
+    }
+
+    [Fact]
+    public void UGraphCountsSelfLoopsTwiceAndRemovesIncidentEdges()
+    {
+      var g = new UGraphFactory<string, Edge<string>>(true, false).CreateGraph();
+      AddVertices(g, "abc");
+      g.AddEdges(new[] { E("a", "b"), E("b", "c"), E("b", "b") });
+      Assert.Equal(4, g.UDegree("b"));
+      Assert.Equal(3, g.EdgeCount);
+      Assert.Equal(3, g.Edges.Count());
+      Assert.Throws<ParallelEdgeNotAllowedException>(() => g.AddEdge(E("b", "a")));
+
+      Assert.True(g.RemoveVertex("b"));
+      Assert.Equal(0, g.EdgeCount);
+      Assert.Equal(0, g.UDegree("a"));
+      Assert.False(g.RemoveVertex("b"));
+      Assert.Throws<VertexNotFoundException>(() => g.AddEdge(E("a", "b")));
+    }
+
+    [Fact]
+    public void HGraphServesTheMembersOfItsKindOnly()
+    {
+      var directed = new HGraphFactory<string, Edge<string>>(true).CreateGraph();
+      AddVertices(directed, "ab");
+      Edge<string> ab = E("a", "b");
+      directed.AddEdge(ab);
+      Assert.Equal(1, directed.InDegree("b"));
+      directed.ReverseEdge(ab);
+      Assert.Equal("b", directed.Source(ab));
+      Assert.Throws<HybridGraphException>(() => directed.UDegree("a"));
+
+      var undirected = new HGraphFactory<string, Edge<string>>(false).CreateGraph();
+      AddVertices(undirected, "ab");
+      undirected.AddEdge(E("a", "b"));
+      Assert.Equal(1, undirected.UDegree("b"));
+      Assert.Throws<HybridGraphException>(() => undirected.OutDegree("a"));
+      Assert.True(undirected.RemoveVertex("a"));
+      Assert.Equal(0, undirected.EdgeCount);
+    }
+
+    [Fact]
+    public void VertexAndEdgeListGraphRemoveVertexRemovesItsEdgesWithEvents()
+    {
+      var g = new VertexAndEdgeListGraphFactory<string, Edge<string>>(true).CreateGraph();
+      AddVertices(g, "abc");
+      Edge<string> ab = E("a", "b"), bc = E("b", "c"), ca = E("c", "a");
+      g.AddEdges(new[] { ab, bc, ca });
+      var events = new List<string>();
+      g.EdgeRemoved += e => events.Add(e.ToString());
+      g.VertexRemoved += v => events.Add(v);
+
+      Assert.True(g.RemoveVertex("b"));
+      Assert.Equal(new[] { "a->b", "b->c", "b" }, events);
+      Assert.Equal(new[] { ca }, g.Edges);
+      Assert.False(g.RemoveVertex("b"));
+      Assert.Equal(3, events.Count);
+    }
+
+    [Fact]
+    public void PredicatesSelectVerticesAndEdges()
+    {
+      var g = new BGraph<string, Edge<string>>();
+      AddVertices(g, "abcd");
+      g.AddEdges(new[] { E("a", "b"), E("b", "c"), E("c", "c"), E("a", "c") });
+      Assert.True(new SinkVertexPredicate<string, Edge<string>>(g).Test("d"));
+      Assert.False(new SinkVertexPredicate<string, Edge<string>>(g).Test("c"));
+      Assert.Equal(1, g.RemoveVertexIf(new IsolatedVertexPredicate<string, Edge<string>>(g)));
+      Assert.Equal(1, g.RemoveEdgeIf(new SelfEdgePredicate<string, Edge<string>>()));
+      Assert.Equal(2, g.RemoveEdgeIf(new IncidentEdgePredicate<string, Edge<string>>("a")));
+      Assert.Equal(1, g.EdgeCount);
+      var inMap = new InDictionaryVertexPredicate<string, int>(new Dictionary<string, int> { { "b", 0 } });
+      Assert.Equal(1, g.RemoveVertexIf(inMap));
+      Assert.Equal(new[] { "a", "c" }, g.Vertices);
+    }
+
+    [Fact]
+    public void AdaptorsFilterReverseAndUndirectABidirectionalGraph()
+    {
+      var g = new BGraph<string, Edge<string>>();
+      AddVertices(g, "abc");
+      Edge<string> ab = E("a", "b"), bc = E("b", "c"), ca = E("c", "a");
+      g.AddEdges(new[] { ab, bc, ca });
+
+      var filtered = new FilteredBidirectionalGraph<BGraph<string, Edge<string>>, string, Edge<string>>(g, v => v != "c", e => true);
+      Assert.Equal(new[] { "a", "b" }, filtered.Vertices);
+      Assert.Equal(new[] { ab }, filtered.OutEdges("a"));
+      Assert.Equal(0, filtered.InDegree("a"));
+
+      var reversed = new ReversedBidirectionalGraph<BGraph<string, Edge<string>>, string, Edge<string>>(g);
+      Assert.Equal("b", reversed.Source(ab));
+      Assert.Equal(new[] { ab }, reversed.InEdges("a"));
+      Assert.Equal(3, reversed.EdgeCount);
+
+      var undirected = new UndirectedBidirectionalGraph<BGraph<string, Edge<string>>, string, Edge<string>>(g);
+      Assert.False(undirected.IsDirected);
+      Assert.Equal(2, undirected.UDegree("a"));
+      Assert.Equal(new[] { ab, ca }, undirected.UEdges("a"));
+
+      var edgeList = new BidirectionalEdgeListGraph<BGraph<string, Edge<string>>, string, Edge<string>>(g);
+      Assert.True(edgeList.ContainsEdge(bc));
+      Assert.Equal(3, edgeList.EdgeCount);
+    }
+  }
+}
