@@ -398,8 +398,9 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         public int AdjDegree(TVertex v)
         {
             // A visited vertex can have edges on both sides. For example, c with two visited edges
-            // and the added edge (c, d) has degree 2 + 1 = 3.
-            return mVisitedGraph.AdjDegree(v) + mAugmentationGraph.AdjDegree(v);
+            // and the added edge (c, d) has degree 2 + 1 = 3. A side that lacks v adds nothing.
+            return (mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.AdjDegree(v) : 0)
+                + (mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.AdjDegree(v) : 0);
         }
 
         /// <summary>
@@ -410,7 +411,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         public bool IsAdjEdgesEmpty(TVertex v)
         {
             // Reports empty only when neither side has an edge adjacent to v.
-            return mVisitedGraph.IsAdjEdgesEmpty(v) && mAugmentationGraph.IsAdjEdgesEmpty(v);
+            return AdjDegree(v) == 0;
         }
 
         /// <summary>
@@ -423,7 +424,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         /// </remarks>
         public IEnumerable<TEdge> AdjEdges(TVertex v)
         {
-            return mVisitedGraph.AdjEdges(v).Concatenate(mAugmentationGraph.AdjEdges(v));
+            return UEdges(v);
         }
 
         /// <summary>
@@ -439,7 +440,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         {
             // Edges between u and v may come from both sides, for example a visited edge and an
             // added parallel one.
-            return mVisitedGraph.AdjEdges(u, v).Concatenate(mAugmentationGraph.AdjEdges(u, v));
+            return UEdges(u, v);
         }
 
         #endregion
@@ -454,7 +455,8 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         public int UDegree(TVertex v)
         {
             // Sums both sides in the same way as AdjDegree, for the undirected incidence view.
-            return mVisitedGraph.UDegree(v) + mAugmentationGraph.UDegree(v);
+            return (mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.UDegree(v) : 0)
+                + (mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.UDegree(v) : 0);
         }
 
         /// <summary>
@@ -464,7 +466,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         /// <param name="v">A vertex.</param>
         public bool IsUEdgesEmpty(TVertex v)
         {
-            return mVisitedGraph.IsUEdgesEmpty(v) && mAugmentationGraph.IsUEdgesEmpty(v);
+            return UDegree(v) == 0;
         }
 
         /// <summary>
@@ -477,7 +479,8 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         /// </remarks>
         public IEnumerable<TEdge> UEdges(TVertex v)
         {
-            return mVisitedGraph.UEdges(v).Concatenate(mAugmentationGraph.UEdges(v));
+            return (mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.UEdges(v) : new TEdge[0])
+                .Concatenate(mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.UEdges(v) : new TEdge[0]);
         }
 
         /// <summary>
@@ -491,7 +494,8 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         /// </remarks>
         public IEnumerable<TEdge> UEdges(TVertex u, TVertex v)
         {
-            return mVisitedGraph.UEdges(u, v).Concatenate(mAugmentationGraph.UEdges(u, v));
+            return (mVisitedGraph.ContainsVertex(u) ? mVisitedGraph.UEdges(u, v) : new TEdge[0])
+                .Concatenate(mAugmentationGraph.ContainsVertex(u) ? mAugmentationGraph.UEdges(u, v) : new TEdge[0]);
         }
 
         #endregion

@@ -255,12 +255,12 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
         }
 
         /// <summary>
-        /// Starts from the edges ending at u and keeps those for which the ConnectsEdgePredicate
-        /// built from u, v and this graph holds.
+        /// Starts from the edges ending at u and keeps those coming from v, as the
+        /// ConnectsEdgePredicate built from v, u and this graph decides.
         /// </summary>
         public IEnumerable<TEdge> InEdges(TVertex u, TVertex v)
         {
-            return CollectionUtilities.FindWhere(InEdges(u), new ConnectsEdgePredicate<TVertex, TEdge>(u, v, this));
+            return CollectionUtilities.FindWhere(InEdges(u), new ConnectsEdgePredicate<TVertex, TEdge>(v, u, this));
         }
         #endregion
     }
