@@ -87,6 +87,12 @@ namespace NuGraph.Tests
       Assert.Throws<VertexNotFoundException>(() => d.AddEdge(E("a", "z")));
       Assert.Throws<ParallelEdgeNotAllowedException>(() => d.ReverseEdge(ab));
 
+      var b = new BidirectionalGraph<string, Edge<string>>(false, false);
+      b.AddVertex("a"); b.AddVertex("b");
+      b.AddEdges(new[] { ab, E("b", "a") });
+      Assert.Throws<ParallelEdgeNotAllowedException>(() => b.ReverseEdge(ab));
+      Assert.Equal(new[] { ab }, b.InEdges("b"));
+
       var u = new UGraph<string, Edge<string>>(false);
       u.AddVertex("a"); u.AddVertex("b");
       u.AddEdge(ab);

@@ -120,9 +120,10 @@ namespace i2.Notebook.NuGraph.Representations
       // afterwards v becomes the target, so the edge moves from u's in-edges to v's.
       TVertex v = Source(e);
       TVertex u = Opposite(e, v);
+      // The base runs first, so a reversal it refuses leaves the in-edge lists unchanged.
+      base.ReverseEdge(e);
       ((SLinkedList<TEdge>)mInEdges[u]).Remove(e);
       mInEdges[v].AddLast(e);
-      base.ReverseEdge(e);
     }
 
     /// <summary>
