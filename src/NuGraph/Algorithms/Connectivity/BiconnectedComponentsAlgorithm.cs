@@ -241,7 +241,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Connectivity
                 int c = this.mVertexComponents[v];
                 if (c == -1)
                 {
-                    IEnumerable<TEdge> edges = GraphUtilities.GetNonLoops(this.VisitedGraph.UEdges(v));
+                    IEnumerable<TEdge> edges = GraphUtilities.GetNonLoops<TVertex, TEdge>(this.VisitedGraph.UEdges(v));
                     foreach (TEdge edge in edges)
                     {
                         c = this.mEdgeComponents[edge];
