@@ -15,6 +15,10 @@ namespace NuGraphJ.Tests
       {
         new BrentMinimizer(f, 1, 0, 5, 1e-6, 1e-6, 200),
         new GoldenSectionMinimizer(f, 1, 0, 5, 1e-6, 1e-6, 200),
+        // QuadGolden never samples closer than 1e-6*|x| + 1e-10 to its best point, so its bracket
+        // stops at about 4e-6 here and needs a looser tolerance; on a parabola its quadratic step
+        // lands on the minimum, well inside 20 counted iterations.
+        new QuadGoldenMinimizer(f, 1, 0, 5, 1e-5, 1e-5, 20),
       };
       foreach (var m in minimizers)
       {

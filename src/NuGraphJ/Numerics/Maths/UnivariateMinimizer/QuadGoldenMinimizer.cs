@@ -201,7 +201,7 @@ namespace i2.Notebook.NuGraphJ.Numerics.Maths.UnivariateMinimizer {
                     step = (5.0 / 11.0) * (0.1 - v/u);
                 }
                 
-                m_stored_step = s;
+                stored_step = s;
                 
                 step = step * s;
             } else {
@@ -214,7 +214,7 @@ namespace i2.Notebook.NuGraphJ.Numerics.Maths.UnivariateMinimizer {
                     e = x_lower - x_curr_min;
                 }
                 
-                m_stored_step = e;
+                stored_step = e;
                 step = GOLDEN_MEAN * e;
             }
             

@@ -905,7 +905,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Utilities.Maths.UnivariateMinimizer
 					scale = 0.454545454545454545454545454545 * (0.10 - (far_side / closest_side));
 				}
 
-				m_stored_step = set_step;
+				stored_step = set_step;
 				step_size = scale * set_step;
 			}
 			else
@@ -923,7 +923,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Utilities.Maths.UnivariateMinimizer
 					set_step = curr_left - curr_min;
 				}
 
-				m_stored_step = set_step;
+				stored_step = set_step;
 				step_size = GOLDEN_MEAN * set_step;
 			}
 
