@@ -235,7 +235,8 @@ namespace NuGraph.Tests
       Assert.Equal(1, g.EdgeCount);
       Assert.Throws<InvalidEdgeException>(() => aug.RemoveEdge(ab));
     }
-      [Fact]
+
+    [Fact]
     public void BidirectionalMatrixGraphHoldsOneEdgePerDirection()
     {
       var g = new BidirectionalMatrixGraph<Edge<int>>(3, false);
@@ -319,6 +320,38 @@ namespace NuGraph.Tests
       Assert.Equal(new[] { ce }, new[] { ab, ce }.Where(new ResidualEdgePredicate<string, Edge<string>>(residual).Test).ToArray());
       Assert.True(new ReversedResidualEdgePredicate<string, Edge<string>>(residual, reverse).Test(ab));
       Assert.True(new KeepAllPredicate<string>().Test(null));
+    }
+
+    [Fact]
+    public void ComponentViewsShowOneComponentAtATimeLargestFirst()
+    {
+      var g = new BidirectionalGraph<string, Edge<string>>();
+      foreach (var v in new[] { "f", "d", "e", "a", "b", "c" }) g.AddVertex(v);
+      g.AddEdges(new[] { E("d", "e"), E("a", "b"), E("c", "b") });
+      var directed = new DirectedComponentGraph<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g);
+      var bidirectional = new BidirectionalComponentGraph<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g);
+      foreach (var view in new ComponentAdaptorGraphBase<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>[] { directed, bidirectional })
+      {
+        Assert.Equal(3, view.ComponentCount);
+        Assert.Equal(new[] { "a", "b", "c" }, view.Vertices);
+        Assert.Equal("ab cb", Names(view.Edges));
+        view.CurrentComponent = 1;
+        Assert.Equal(new[] { "d", "e" }, view.Vertices);
+        Assert.False(view.ContainsVertex("a"));
+        Assert.Equal(2, view.VertexComponent("f"));
+      }
+      Assert.Equal("cb", Names(bidirectional.InEdges("b", "c")));
+
+      var u = new UGraph<string, Edge<string>>();
+      foreach (var v in new[] { "x", "a", "b", "c" }) u.AddVertex(v);
+      u.AddEdges(new[] { E("a", "b"), E("b", "c") });
+      var uc = new UndirectedComponentGraph<UGraph<string, Edge<string>>, string, Edge<string>>(u);
+      Assert.Equal(2, uc.ComponentCount);
+      Assert.Equal(2, uc.EdgeCount);
+      Assert.Equal(new[] { "a", "b", "c" }, uc.Vertices);
+      uc.CurrentComponent = 1;
+      Assert.Equal(new[] { "x" }, uc.Vertices);
+      Assert.Equal(0, uc.EdgeCount);
     }
   }
 }

@@ -40,7 +40,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
             UndirectedBidirectionalGraph<TGraph, TVertex, TEdge> undirectedVisitedGraph
                 = new UndirectedBidirectionalGraph<TGraph, TVertex, TEdge>(VisitedGraph);
 
-            int componentCount = AlgorithmUtilities.ConnectedComponents
+            int componentCount = AlgorithmUtilities.ConnectedComponents<UndirectedBidirectionalGraph<TGraph, TVertex, TEdge>, TVertex, TEdge>
                 (undirectedVisitedGraph, vertexComponent);
 
             return componentCount;

@@ -46,7 +46,7 @@ namespace i2.Notebook.NuGraph.Representations.Adaptors
             IDictionary<TVertex, int> vertexComponent)
         {
             var componentCount =
-                AlgorithmUtilities.ConnectedComponents(VisitedGraph, vertexComponent);
+                AlgorithmUtilities.ConnectedComponents<TGraph, TVertex, TEdge>(VisitedGraph, vertexComponent);
             return componentCount;
         }
 
