@@ -5,8 +5,9 @@
  * ido, ipntr into workd, iparam, info, and which = LA, SA, LM, SM or BE. It does not run the
  * implicitly restarted Lanczos method: Dsaupd asks the caller for A times each unit vector, builds
  * the dense n x n matrix and hands its eigen-decomposition to MathNet.Numerics. That needs
- * n * n doubles and O(n^3) time, so it suits small and medium problems only. resid is left holding
- * the starting vector.
+ * n * n doubles and O(n^3) time, so it suits small and medium problems only. Within a repeated
+ * eigenvalue the vector handed back follows the starting vector, as a Krylov method's does. resid
+ * is left holding the starting vector.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -144,17 +145,18 @@ namespace Arpack96
 			double[] values = new double[n];
 			for (int i = 0; i < n; i++)
 				values[i] = evd.EigenValues[i].Real;
+			double[] vectors = evd.EigenVectors.ToColumnMajorArray();
 
 			// The first ncv eigenpairs in the order that which prefers fill V; the nev wanted ones
 			// come first, in ascending order, as Dseupd hands them back.
 			int[] order = WantedOrder(values, which);
+			FollowStartVector(values, vectors, order, resid.Slice(0, n));
 			Array.Sort(order, 0, nev, new ValueComparer(values));
 			int ritz = 2 * ncv;
 			for (int k = 0; k < ncv; k++)
 			{
 				workl[ritz + k] = values[order[k]];
-				for (int i = 0; i < n; i++)
-					v[k * ldv + i] = evd.EigenVectors[i, order[k]];
+				new Span<double>(vectors, order[k] * n, n).CopyTo(v.Slice(k * ldv, n));
 			}
 
 			ipntr[3] = 3 * ncv;
@@ -210,6 +212,72 @@ namespace Arpack96
 			if (lworkl < ncv * ncv + 8 * ncv)
 				return -7;
 			return 0;
+		}
+
+		// Within a repeated eigenvalue a Krylov method started from resid finds the part of resid
+		// in that eigenspace, so the answer depends on the start; the dense decomposition does not.
+		// So each such eigenspace is given a basis whose most wanted vector is that part: a
+		// Householder reflection of the eigenspace's columns maps the first of them onto it.
+		private static void FollowStartVector(double[] values, double[] vectors, int[] order, Span<double> start)
+		{
+			int n = values.Length;
+			double scale = 0.0;
+			for (int i = 0; i < n; i++)
+				scale = Math.Max(scale, Math.Abs(values[i]));
+			double tolerance = 1e-10 * scale;
+
+			bool[] done = new bool[n];
+			var group = new System.Collections.Generic.List<int>();
+			for (int a = 0; a < n; a++)
+			{
+				if (done[order[a]])
+					continue;
+				group.Clear();
+				for (int b = a; b < n; b++)
+				{
+					if (!done[order[b]] && Math.Abs(values[order[b]] - values[order[a]]) <= tolerance)
+					{
+						group.Add(order[b]);
+						done[order[b]] = true;
+					}
+				}
+				if (group.Count < 2)
+					continue;
+
+				int k = group.Count;
+				double[] w = new double[k];
+				double norm = 0.0;
+				for (int c = 0; c < k; c++)
+				{
+					for (int i = 0; i < n; i++)
+						w[c] += vectors[group[c] * n + i] * start[i];
+					norm += w[c] * w[c];
+				}
+				norm = Math.Sqrt(norm);
+				if (norm == 0.0)
+					continue;
+
+				// w = e1 - (the start's coordinates in the eigenspace, normalised).
+				double ww = 0.0;
+				for (int c = 0; c < k; c++)
+				{
+					w[c] = ((c == 0) ? 1.0 : 0.0) - w[c] / norm;
+					ww += w[c] * w[c];
+				}
+				if (ww == 0.0)
+					continue;
+
+				double[] qw = new double[n];
+				for (int c = 0; c < k; c++)
+					for (int i = 0; i < n; i++)
+						qw[i] += vectors[group[c] * n + i] * w[c];
+				for (int c = 0; c < k; c++)
+				{
+					double f = 2.0 * w[c] / ww;
+					for (int i = 0; i < n; i++)
+						vectors[group[c] * n + i] -= f * qw[i];
+				}
+			}
 		}
 
 		// Indices of the eigenvalues, most wanted first. BE alternates the two ends, starting at

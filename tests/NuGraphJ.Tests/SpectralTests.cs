@@ -48,6 +48,23 @@ namespace NuGraphJ.Tests
     }
 
     [Fact]
+    public void SymmetricSolverTakesTheStartVectorsPartInARepeatedEigenvalue()
+    {
+      // diag(2, 2, 1): any unit vector of the first two coordinates belongs to 2.
+      var solver = new ARSymStdSolver(3, 1, (n, x, y) => { y[0] = 2 * x[0]; y[1] = 2 * x[1]; y[2] = x[2]; });
+      double[] z = new double[3];
+      foreach (var start in new[] { new[] { 0.6, 0.8, 1 }, new[] { 0.8, -0.6, 1 } })
+      {
+        solver.Reset();
+        solver.SetResid(start);
+        solver.Compute();
+        solver.GetZ(0, z);
+        Assert.Equal(2.0, solver.GetD(0), 9);
+        Assert.Equal(new[] { start[0], start[1], 0 }, z, new ToleranceComparer());
+      }
+    }
+
+    [Fact]
     public void PowerMethodFindsTheDominantEigenpair()
     {
       var power = new ARPowerMethod(4, MultiplySmallMatrix);
