@@ -396,7 +396,7 @@ public sealed partial class BiconnectedComponentsAlgorithm<TGraph, TVertex, TEdg
             {
               // The block of the first non-loop incident edge is used; if u has no such edge,
               // component stays -1.
-              foreach (TEdge adjEdge in VisitedGraph.UEdges(u).GetNonLoops())
+              foreach (TEdge adjEdge in VisitedGraph.UEdges(u).GetNonLoops<TVertex, TEdge>())
               {
                   component = mEdgeComponents[adjEdge];
                   break;

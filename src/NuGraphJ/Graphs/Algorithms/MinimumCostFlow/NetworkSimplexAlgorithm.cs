@@ -482,16 +482,69 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.MinimumCostFlow
             public AlteringListPivotFinder(NetworkSimplexAlgorithm<TGraph, TVertex, TEdge> nsa)
                 : base(nsa)
             {
+                mNextIndex = 0;
+                // The block is √(arc count), at least 10; a tenth of it, at least 3, of the best
+                // candidates is kept from one pivot to the next.
+                mBlockSize = Math.Max((Int32)(mBlockSizeFactor * Math.Sqrt(mSearchArcCount)), mMinimumBlockSize);
+                mHeadLength = Math.Max((Int32)(mHeadLengthFactor * mBlockSize), mMinimumHeadLength);
+                mCandidates = new List<Arc>(mHeadLength + mBlockSize);
             }
             #endregion
 
             #region public Boolean FindEnteringArc(out Arc inArc)
 
+            /// <summary>
+            /// The kept candidates that are still eligible are joined by the eligible arcs of the
+            /// next block, scanning on from where the last search stopped and wrapping around;
+            /// further blocks are scanned while the list is empty. The best candidate enters, and
+            /// only the few best of the rest are kept for the next call.
+            /// </summary>
             public override Boolean FindEnteringArc(out Arc inArc)
             {
                 inArc = null;
-                return false;
+                mCandidates.RemoveAll(arc => arc.ReducedCost >= 0);
+
+                Int32 cnt = mBlockSize;
+                Int32 limit = mHeadLength + mBlockSize;
+                for (Int32 scanned = 0; scanned < mSearchArcCount; ++scanned)
+                {
+                    Arc arc = mArcArray[mNextIndex];
+                    if (arc.ReducedCost < 0 && !mCandidates.Contains(arc))
+                        mCandidates.Add(arc);
+                    if (++mNextIndex == mSearchArcCount)
+                        mNextIndex = 0;
+                    if (--cnt == 0)
+                    {
+                        if (mCandidates.Count > 0)
+                            break;
+                        cnt = mBlockSize;
+                    }
+                    if (mCandidates.Count == limit)
+                        break;
+                }
+                if (mCandidates.Count == 0)
+                    return false;
+
+                // Most negative reduced cost first; the head of the list is kept.
+                mCandidates.Sort((a1, a2) => a1.ReducedCost.CompareTo(a2.ReducedCost));
+                inArc = mCandidates[0];
+                mCandidates.RemoveAt(0);
+                if (mCandidates.Count > mHeadLength)
+                    mCandidates.RemoveRange(mHeadLength, mCandidates.Count - mHeadLength);
+                return true;
             }
+            #endregion
+
+            #region Member variables
+
+            private readonly Double mBlockSizeFactor = 1.0;
+            private readonly Int32 mMinimumBlockSize = 10;
+            private readonly Double mHeadLengthFactor = 0.1;
+            private readonly Int32 mMinimumHeadLength = 3;
+            private Int32 mBlockSize;
+            private Int32 mHeadLength;
+            private Int32 mNextIndex;
+            private List<Arc> mCandidates;
             #endregion
         }
         #endregion
