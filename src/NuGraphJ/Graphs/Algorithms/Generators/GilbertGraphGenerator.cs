@@ -98,7 +98,9 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
       nextEdge = -1;
       int edgesAdded = 0;
 
-      while (this.GetNextEdge(ref nextVertex, ref nextEdge, n))
+      // With p = 0 the waiting time would be infinite (the formula gives a negative gap), so no
+      // edge is drawn at all.
+      while (this.EdgeConnectionProbability > 0 && this.GetNextEdge(ref nextVertex, ref nextEdge, n))
       {
         TEdge e = this.CreateEdge(vertices[nextVertex], vertices[nextEdge]);
         this.VisitedGraph.AddEdge(e);
@@ -115,14 +117,11 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
       // In the lower triangle, row v has v+1 positions (columns 0..v); otherwise every row has n.
       bool useLowerTriangle = !this.DirectedGraph || this.DirectedAcyclicGraph;
 
-      int _v = v;
-      int _w = w;
-      // When a self-loop is rejected, the position resets to the caller's start and a fresh gap is
-      // drawn from there.
+      // When a self-loop is rejected, the walk goes on from the rejected position, so every other
+      // position keeps probability p.
       do
       {
-        v = _v;
-        w = _w + this.WaitingTime();
+        w = w + this.WaitingTime();
 
         if (useLowerTriangle)
         {
