@@ -40,26 +40,6 @@ namespace i2.Notebook.NuGraphJ
             get { return _m12; }
         }
 
-        public double M21
-        {
-            get { return _m21; }
-        }
-
-        public double M22
-        {
-            get { return _m22; }
-        }
-
-        public double OffsetX
-        {
-            get { return _offsetX; }
-        }
-
-        public double OffsetY
-        {
-            get { return _offsetY; }
-        }
-
         /// <summary>
         /// Appends a rotation by angle (radians; positive turns the X axis towards the Y axis)
         /// about the point (centerX, centerY).

@@ -50,26 +50,6 @@ namespace i2.Notebook.NuGraphJ
             return Subtract(point1, point2);
         }
 
-        public static NgPoint operator +(NgPoint point, NgVector vector)
-        {
-            return new NgPoint(point._x + vector.X, point._y + vector.Y);
-        }
-
-        public static NgPoint operator -(NgPoint point, NgVector vector)
-        {
-            return new NgPoint(point._x - vector.X, point._y - vector.Y);
-        }
-
-        public static bool operator ==(NgPoint point1, NgPoint point2)
-        {
-            return point1._x == point2._x && point1._y == point2._y;
-        }
-
-        public static bool operator !=(NgPoint point1, NgPoint point2)
-        {
-            return !(point1 == point2);
-        }
-
         public bool Equals(NgPoint other)
         {
             return _x.Equals(other._x) && _y.Equals(other._y);

@@ -34,7 +34,7 @@ namespace i2.Notebook.NuGraphJ
             get { return s_empty; }
         }
 
-        public bool IsEmpty
+        private bool IsEmpty
         {
             get { return _width < 0; }
         }

@@ -58,15 +58,5 @@ namespace i2.Notebook.NuGraphJ
         {
             return vector1._x * vector2._x + vector1._y * vector2._y;
         }
-
-        public static NgVector operator +(NgVector vector1, NgVector vector2)
-        {
-            return new NgVector(vector1._x + vector2._x, vector1._y + vector2._y);
-        }
-
-        public static NgVector operator -(NgVector vector1, NgVector vector2)
-        {
-            return new NgVector(vector1._x - vector2._x, vector1._y - vector2._y);
-        }
     }
 }
