@@ -130,11 +130,15 @@ namespace NuGraph.Tests
     {
       var g = ShuffledPath(out var edges);
       var insertionCost = ArrangementCost(edges, new List<string>(g.Vertices));
-      var ordering = new MinimumLinearOrderingAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, null, null);
-      ordering.Compute();
-
       Assert.Equal(15, insertionCost);
-      Assert.Equal(5, ArrangementCost(edges, ordering.OrderedVertices));
+      // Seed 0 turns the random pivots off.
+      foreach (int seed in new[] { 42, 0 })
+      {
+        var ordering = new MinimumLinearOrderingAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, null, null);
+        ordering.RandomSeed = seed;
+        ordering.Compute();
+        Assert.Equal(5, ArrangementCost(edges, ordering.OrderedVertices));
+      }
     }
 
     private sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<double>

@@ -220,7 +220,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 		/// </summary>
 		private void InitialiseRandomGenerator()
 		{
-			// Zero leaves no generator at all. A negative seed gives a time-seeded generator whose
+			// Zero leaves no generator at all, so the first entry is the pivot. A negative seed gives a time-seeded generator whose
 			// pivots differ on each run, and a positive seed repeats the same pivot sequence on
 			// each compute.
 			if (mRandomSeed == 0)
@@ -396,8 +396,8 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 		static class MedianIteration
 		{
 			/// <summary>
-			/// Must be non-null before SplitByPlace or SplitByPlaceWeighted runs, because both call
-			/// Next on it.
+			/// Draws the pivots of SplitByPlace and SplitByPlaceWeighted; when null (seed 0) the
+			/// first entry of the range is the pivot.
 			/// </summary>
 			public static Random RandomGenerator;
 
@@ -538,7 +538,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 				/* This is a similar algorithm to QuickSort. Pick a random value in between on the span of our Quick Sort
 				 * and move it to first.  Proceed sorting array around this node, until the index falls in the middle. */
 
-				var randInd = RandomGenerator.Next(first, last + 1);
+				var randInd = (RandomGenerator == null) ? first : RandomGenerator.Next(first, last + 1);
 
 
 				int i = first + 1, j = last;
@@ -595,7 +595,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 				 * 
 				 * This variant also takes weights into account. */
 
-				var randInd = RandomGenerator.Next(first, last + 1);
+				var randInd = (RandomGenerator == null) ? first : RandomGenerator.Next(first, last + 1);
 
 				int i = first + 1, j = last;
 
