@@ -184,5 +184,49 @@ namespace NuGraphJ.Tests
       Assert.True(edgeList.ContainsEdge(bc));
       Assert.Equal(3, edgeList.EdgeCount);
     }
+
+    [Fact]
+    public void AugmentedGraphAddsToAFixedGraphAndRefusesToRemoveItsParts()
+    {
+      var g = new UGraph<string, Edge<string>>();
+      AddVertices(g, "ab");
+      Edge<string> ab = E("a", "b"), bx = E("b", "x");
+      g.AddEdge(ab);
+      var aug = new AugmentedUndirectedGraph<UGraph<string, Edge<string>>, string, Edge<string>>(g);
+      Assert.True(aug.AddEdge(bx));
+      Assert.False(aug.AddEdge(ab));
+
+      Assert.Equal(new[] { "a", "b", "x" }, aug.Vertices);
+      Assert.Equal(new[] { ab, bx }, aug.Edges);
+      Assert.Equal(new[] { 1, 2, 1 }, aug.Vertices.Select(v => aug.UDegree(v)));
+      Assert.Equal(new[] { bx }, aug.UEdges("x"));
+      Assert.Throws<InvalidVertexException>(() => aug.RemoveVertex("a"));
+      Assert.Throws<InvalidEdgeException>(() => aug.RemoveEdge(ab));
+      Assert.True(aug.RemoveVertex("x"));
+      Assert.Equal(1, aug.EdgeCount);
+      Assert.Equal(1, g.UDegree("b"));
+    }
+
+    [Fact]
+    public void FilteredViewsHideVerticesWithTheirEdges()
+    {
+      var u = new UGraph<string, Edge<string>>(true, true);
+      AddVertices(u, "abc");
+      Edge<string> ab = E("a", "b"), bc = E("b", "c"), cc = E("c", "c");
+      u.AddEdges(new[] { ab, bc, cc, E("a", "c") });
+      var fu = new FilteredUndirectedGraph<UGraph<string, Edge<string>>, string, Edge<string>>(u, v => v != "a", e => true);
+      Assert.Equal(new[] { bc, cc }, fu.Edges);
+      Assert.Equal(3, fu.UDegree("c"));
+      Assert.False(fu.ContainsEdge(ab));
+
+      var d = new DGraph<string, Edge<string>>();
+      AddVertices(d, "abc");
+      d.AddEdges(new[] { E("a", "b"), E("a", "c"), E("b", "c") });
+      var fd = new FilteredDirectedGraph<DGraph<string, Edge<string>>, string, Edge<string>>(d, v => true, e => e.Vertex2 == "c");
+      Assert.Equal(1, fd.OutDegree("a"));
+      Assert.Equal(2, fd.EdgeCount);
+      var ud = new UndirectedEdgeListGraph<UGraph<string, Edge<string>>, string, Edge<string>>(u);
+      Assert.Equal(4, ud.UDegree("c"));
+    }
   }
 }

@@ -1,7 +1,8 @@
 /*
  * Presents a read-only undirected graph plus a separate, mutable UGraph of additions as one
- * undirected graph. Every query asks both the visited graph and the augmentation graph, then adds
- * counts or concatenates sequences; Source and Target go to whichever graph holds the edge.
+ * undirected graph. Every query asks each of the visited graph and the augmentation graph that holds
+ * the vertex, then adds counts or concatenates sequences; Source and Target go to whichever graph
+ * holds the edge.
  * Mutations only ever touch the augmentation graph: adding a visited vertex mirrors it there
  * without counting it, adding an edge first adds both endpoints, and removing a visited vertex or
  * edge throws. mAugmentationVertexCount tracks only new vertices, so totals never count a mirrored
@@ -331,9 +332,11 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         /// <returns>The out degree of v.</returns>
         public int AdjDegree(TVertex v)
         {
-            // For a visited vertex mirrored into the augmentation graph, the second term adds the
-            // degree from its added edges; for example, 2 original edges and 1 added edge give 3.
-            return mVisitedGraph.AdjDegree(v) + mAugmentationGraph.AdjDegree(v);
+            // Each graph is asked only when it holds v, since a visited vertex need not be mirrored
+            // and a new vertex is not in the visited graph. For a mirrored visited vertex, the
+            // second term adds the degree from its added edges; for example, 2 original edges and
+            // 1 added edge give 3.
+            return (mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.AdjDegree(v) : 0) + (mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.AdjDegree(v) : 0);
         }
 
         /// <summary>
@@ -344,7 +347,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         public bool IsAdjEdgesEmpty(TVertex v)
         {
             // Empty only when both graphs report no adjacent edges for v.
-            return mVisitedGraph.IsAdjEdgesEmpty(v) && mAugmentationGraph.IsAdjEdgesEmpty(v);
+            return (!mVisitedGraph.ContainsVertex(v) || mVisitedGraph.IsAdjEdgesEmpty(v)) && (!mAugmentationGraph.ContainsVertex(v) || mAugmentationGraph.IsAdjEdgesEmpty(v));
         }
 
         /// <summary>
@@ -354,7 +357,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         /// <returns>A collection of edges connected to v.</returns>
         public IEnumerable<TEdge> AdjEdges(TVertex v)
         {
-            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.AdjEdges(v), mAugmentationGraph.AdjEdges(v));
+            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.AdjEdges(v) : new TEdge[0], mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.AdjEdges(v) : new TEdge[0]);
         }
 
         /// <summary>
@@ -367,7 +370,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         {
             // Edges added between two visited vertices come from the augmentation graph, original
             // ones from the visited graph.
-            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.AdjEdges(u, v), mAugmentationGraph.AdjEdges(u, v));
+            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.ContainsVertex(u) && mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.AdjEdges(u, v) : new TEdge[0], mAugmentationGraph.ContainsVertex(u) && mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.AdjEdges(u, v) : new TEdge[0]);
         }
 
         #endregion
@@ -382,7 +385,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         public int UDegree(TVertex v)
         {
             // Combines both graphs the same way as AdjDegree.
-            return mVisitedGraph.UDegree(v) + mAugmentationGraph.UDegree(v);
+            return (mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.UDegree(v) : 0) + (mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.UDegree(v) : 0);
         }
 
         /// <summary>
@@ -392,7 +395,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         /// <returns>True if the degree of v is zero, false otherwise.</returns>
         public bool IsUEdgesEmpty(TVertex v)
         {
-            return mVisitedGraph.IsUEdgesEmpty(v) && mAugmentationGraph.IsUEdgesEmpty(v);
+            return (!mVisitedGraph.ContainsVertex(v) || mVisitedGraph.IsUEdgesEmpty(v)) && (!mAugmentationGraph.ContainsVertex(v) || mAugmentationGraph.IsUEdgesEmpty(v));
         }
 
         /// <summary>
@@ -402,7 +405,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         /// <returns>A collection of edges connected to v.</returns>
         public IEnumerable<TEdge> UEdges(TVertex v)
         {
-            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.UEdges(v), mAugmentationGraph.UEdges(v));
+            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.UEdges(v) : new TEdge[0], mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.UEdges(v) : new TEdge[0]);
         }
 
         /// <summary>
@@ -413,7 +416,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
         /// <returns>A collection of edges incident to u and v.</returns>
         public IEnumerable<TEdge> UEdges(TVertex u, TVertex v)
         {
-            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.UEdges(u, v), mAugmentationGraph.UEdges(u, v));
+            return NgCollectionUtilities.Concatenate<TEdge>(mVisitedGraph.ContainsVertex(u) && mVisitedGraph.ContainsVertex(v) ? mVisitedGraph.UEdges(u, v) : new TEdge[0], mAugmentationGraph.ContainsVertex(u) && mAugmentationGraph.ContainsVertex(v) ? mAugmentationGraph.UEdges(u, v) : new TEdge[0]);
         }
         #endregion
 
