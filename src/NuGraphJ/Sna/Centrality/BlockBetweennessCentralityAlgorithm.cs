@@ -193,6 +193,25 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
             p.BeyondCount = beyondCount2;
             r.BeyondCount = beyondCount3;
         }
+        /// <summary>
+        /// Every pair of an undirected graph is counted from both of its ends, so the sums of this
+        /// graph's vertices and edges are halved.
+        /// </summary>
+        private void AdjustUndirectedCentralities()
+        {
+            if (this.VisitedGraph.IsDirected) {
+                return;
+            }
+            TGraph visitedGraph = this.VisitedGraph;
+            foreach (TVertex current in visitedGraph.Vertices) {
+                this.mCentrality[current] /= 2.0;
+            }
+            if (this.mEdgeCentrality != null) {
+                foreach (TEdge current2 in visitedGraph.Edges) {
+                    this.mEdgeCentrality[current2] /= 2.0;
+                }
+            }
+        }
         private int GetEdgeCount()
         {
             int num = 0;
