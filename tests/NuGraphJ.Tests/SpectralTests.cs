@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering;
+using i2.Notebook.NuGraphJ.Graphs.Representations;
 using i2.Notebook.NuGraphJ.Numerics.Netlib.Arpack;
 using i2.Notebook.NuGraphJ.Numerics.Netlib.Blas;
 using Xunit;
@@ -95,6 +98,85 @@ namespace NuGraphJ.Tests
       Assert.Equal(new double[] { 10, -1, 0, -16 }, y);
       BlasLib.Dswap(2, y, 0, 1, y, 2, 1);
       Assert.Equal(new double[] { 0, -16, 10, -1 }, y);
+    }
+
+    // The path a-b-c-d-e-f, its vertices inserted out of order.
+    private static UGraph<string, Edge<string>> ShuffledPath(out List<Edge<string>> edges)
+    {
+      var g = new UGraph<string, Edge<string>>();
+      foreach (var v in new[] { "d", "a", "f", "c", "e", "b" })
+        g.AddVertex(v);
+      edges = new List<Edge<string>>();
+      foreach (var (u, v) in new[] { ("a", "b"), ("b", "c"), ("c", "d"), ("d", "e"), ("e", "f") })
+      {
+        var e = new Edge<string>(u, v);
+        g.AddEdge(e);
+        edges.Add(e);
+      }
+      return g;
+    }
+
+    private static int ArrangementCost(List<Edge<string>> edges, List<string> order)
+    {
+      int cost = 0;
+      foreach (var e in edges)
+        cost += Math.Abs(order.IndexOf(e.Vertex1) - order.IndexOf(e.Vertex2));
+      return cost;
+    }
+
+    [Fact]
+    public void LaplacianEigenpairsOfAPathMatchTheClosedForm()
+    {
+      // The path on n vertices has eigenvalues 2 - 2 cos(k pi / n), with eigenvector
+      // cos(k pi (j + 1/2) / n) at the j-th vertex along the path.
+      var g = ShuffledPath(out _);
+      var laplacian = new LaplacianEigenvectorAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, null, null, false, 3);
+      laplacian.Compute();
+
+      Assert.True(laplacian.CompletedSuccessfully);
+      Assert.Equal(3, laplacian.EigenValueCount);
+      string path = "abcdef";
+      for (int k = 0; k < 3; k++)
+      {
+        Assert.Equal(2 - 2 * Math.Cos(k * Math.PI / 6), laplacian.GetEigenValue(k), 9);
+        double[] vector = laplacian.GetEigenVector(k);
+        double dot = 0, norm = 0;
+        for (int j = 0; j < 6; j++)
+        {
+          double expected = Math.Cos(k * Math.PI * (j + 0.5) / 6);
+          dot += expected * vector[laplacian.VertexIndex(path[j].ToString())];
+          norm += expected * expected;
+        }
+        Assert.Equal(1.0, Math.Abs(dot) / Math.Sqrt(norm), 9);
+      }
+    }
+
+    [Fact]
+    public void FiedlerOrderingPutsAShuffledPathBackInPathOrder()
+    {
+      var g = ShuffledPath(out _);
+      var fiedler = new FiedlerOrderingAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, null, false);
+      fiedler.Compute();
+
+      string order = string.Concat(fiedler.OrderedVertices);
+      Assert.Contains(order, new[] { "abcdef", "fedcba" });
+      Assert.Equal(order.IndexOf('c'), fiedler.VertexRank["c"]);
+    }
+
+    [Fact]
+    public void MinimumLinearOrderingCostsLessThanTheInsertionOrder()
+    {
+      var g = ShuffledPath(out var edges);
+      var insertionCost = ArrangementCost(edges, new List<string>(g.Vertices));
+      Assert.Equal(15, insertionCost);
+      // Seed 0 turns the random pivots off.
+      foreach (int seed in new[] { 42, 0 })
+      {
+        var ordering = new MinimumLinearOrderingAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, null, null);
+        ordering.RandomSeed = seed;
+        ordering.Compute();
+        Assert.Equal(5, ArrangementCost(edges, ordering.OrderedVertices));
+      }
     }
 
     private sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<double>

@@ -171,7 +171,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
 
 
         /// <summary>
-        /// Seed 0 leaves the generator null, a negative seed gives a time-seeded generator, and a
+        /// Seed 0 leaves the generator null (the first entry is then the pivot), a negative seed gives a time-seeded generator, and a
         /// positive seed gives a reproducible one.
         /// </summary>
         private void InitialiseRandomGenerator()
@@ -317,8 +317,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
         static class MedianIteration
         {
             /// <summary>
-            /// Must be non-null before SplitByPlace or SplitByPlaceWeighted runs, since both draw
-            /// their pivot from it.
+            /// Draws the pivots of SplitByPlace and SplitByPlaceWeighted; when null (seed 0) the
+            /// first entry of the range is the pivot.
             /// </summary>
             public static System.Random RandomGenerator;
             // computes the cost of the arrangement
@@ -467,7 +467,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
             {
                 // Random.Next excludes its upper bound, so last + 1 makes last eligible as the
                 // pivot.
-                int rand_index = RandomGenerator.Next(first, last + 1);
+                int rand_index = (RandomGenerator == null) ? first : RandomGenerator.Next(first, last + 1);
 
                 int tmp = nodes[rand_index];
                 nodes[rand_index] = nodes[first];
@@ -528,7 +528,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
             /// </summary>
             public static void SplitByPlaceWeighted(double[] place, int[] nodes, double[] weights, int first, int last, out int middle)
             {
-                int rand_index = RandomGenerator.Next(first, last + 1);
+                int rand_index = (RandomGenerator == null) ? first : RandomGenerator.Next(first, last + 1);
 
                 int nstmp = nodes[rand_index];
                 double wtmp = weights[rand_index];
