@@ -36,10 +36,13 @@ namespace NuGraphJ.Tests
       g.ReverseEdge(cc);
       Assert.Equal("c", g.Source(cc));
 
+      Edge<string> cb = E("c", "b");
+      g.AddEdge(cb);
       var removed = new List<Edge<string>>();
       g.EdgeRemoved += removed.Add;
       Assert.True(g.RemoveVertex("b"));
-      Assert.Equal(new[] { bc, ab }, removed);
+      Assert.Equal(new[] { bc, ab, cb }, removed);
+      Assert.Equal(new[] { cc }, g.Edges);
       Assert.Equal(1, g.EdgeCount);
       Assert.Equal(new[] { "a", "c" }, g.Vertices);
     }
@@ -137,7 +140,9 @@ namespace NuGraphJ.Tests
       Assert.Equal(new[] { "a->b", "b->c", "b" }, events);
       Assert.Equal(new[] { ca }, g.Edges);
       Assert.False(g.RemoveVertex("b"));
-      Assert.Equal(3, events.Count);
+      Assert.True(g.RemoveEdge(ca));
+      Assert.False(g.RemoveEdge(ca));
+      Assert.Equal(new[] { "a->b", "b->c", "b", "c->a" }, events);
     }
 
     [Fact]

@@ -398,9 +398,9 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
         }
 
         /// <summary>
-        /// Removes v's outgoing edges, raising EdgeRemoved for each, then unlinks the record from
-        /// the chain and drops it from the dictionary; VertexRemoved fires last. Returns false for
-        /// an absent vertex.
+        /// Removes v's outgoing edges and then the edges into v, raising EdgeRemoved for each, then
+        /// unlinks the record from the chain and drops it from the dictionary; VertexRemoved fires
+        /// last. Returns false for an absent vertex.
         /// </summary>
         public virtual bool RemoveVertex(TVertex v)
         {
@@ -411,6 +411,16 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
                 // Must run before the dictionary removal below, because RemoveOutEdgeIf looks v up
                 // and would throw VertexNotFoundException once the record is gone.
                 this.ClearOutEdges(v);
+                // Edges into v sit in other vertices' lists, found only by walking all edges.
+                List<TEdge> inEdges = new List<TEdge>();
+                foreach (TEdge e in this.Edges)
+                {
+                    if (this.Target(e).Equals(v))
+                    {
+                        inEdges.Add(e);
+                    }
+                }
+                this.RemoveEdges(inEdges);
                 vr.Prev.Next = vr.Next;
                 vr.Next.Prev = vr.Prev;
                 this.mVertexRecords.Remove(v);

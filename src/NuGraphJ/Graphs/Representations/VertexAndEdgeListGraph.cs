@@ -256,6 +256,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
             // List.Remove drops only the first equal entry, so when two parallel copies of an edge
             // are stored, one of them stays.
             bool removedEdge = mAllEdges.Remove(e);
+            if (removedEdge)
+                this.OnEdgeRemoved(e);
             return removedEdge;
         }
 
