@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraph.Algorithms;
 using i2.Notebook.NuGraph.Algorithms.Connectivity;
+using i2.Notebook.NuGraph.Algorithms.Observers;
 using i2.Notebook.NuGraph.Algorithms.Search;
+using i2.Notebook.NuGraph.Algorithms.ShortestPath;
+using i2.Notebook.NuGraph.Collections;
+using i2.Notebook.NuGraph.Exceptions;
 using i2.Notebook.NuGraph.Representations;
 using Xunit;
 
@@ -25,7 +29,28 @@ namespace NuGraph.Tests
       return g;
     }
 
-    private static Edge<string> Find(UGraph<string, Edge<string>> g, string a, string b)
+    // Builds a directed graph from edges written "a-b" (a to b); a lone name adds a vertex.
+    private static BidirectionalGraph<string, Edge<string>> Directed(params string[] edges)
+    {
+      var g = new BidirectionalGraph<string, Edge<string>>(true, true);
+      foreach (string s in edges)
+      {
+        string[] ends = s.Split('-');
+        foreach (string v in ends)
+          g.AddVertex(v);
+        if (ends.Length == 2)
+          g.AddEdge(new Edge<string>(ends[0], ends[1]));
+      }
+      return g;
+    }
+
+    // Edge weights written into the edge names: the weight of a-b is weights["a-b"].
+    private static i2.Notebook.NuGraph.Func<Edge<string>, double> Weights(Dictionary<string, double> weights)
+    {
+      return e => weights[e.Vertex1 + "-" + e.Vertex2];
+    }
+
+    private static Edge<string> Find(i2.Notebook.NuGraph.Concepts.IEdgeListGraph<string, Edge<string>> g, string a, string b)
     {
       foreach (Edge<string> e in g.Edges)
         if (e.Vertex1 == a && e.Vertex2 == b)
@@ -143,6 +168,127 @@ namespace NuGraph.Tests
       dfs.Compute("a");
       Assert.Equal("da ta db", string.Join(" ", log));
       Assert.Equal(ComputationState.Aborted, dfs.State);
+    }
+  
+    [Fact]
+    public void StronglyAndWeaklyConnectedComponentsOfADirectedGraph()
+    {
+      // Cycle a->b->c->a feeds d, d<->e is a second cycle, f is alone.
+      var g = Directed("a-b", "b-c", "c-a", "c-d", "d-e", "e-d", "f");
+      var strong = new Dictionary<string, int>();
+      Assert.Equal(3, AlgorithmUtilities.StronglyConnectedComponents<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, strong));
+      // Components close in reverse topological order: {d,e} before {a,b,c}.
+      Assert.Equal(new[] { 1, 1, 1, 0, 0, 2 }, new[] { strong["a"], strong["b"], strong["c"], strong["d"], strong["e"], strong["f"] });
+
+      var weak = new Dictionary<string, int>();
+      Assert.Equal(2, AlgorithmUtilities.WeaklyConnectedComponents<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, weak));
+      Assert.Equal(new[] { 0, 0, 1 }, new[] { weak["a"], weak["e"], weak["f"] });
+    }
+
+    [Fact]
+    public void TopologicalSortsOrderADagAndRejectACycle()
+    {
+      var dag = Directed("a-c", "b-c", "c-d", "a-d");
+      Assert.True(AlgorithmUtilities.IsDirectedAcyclicGraph<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(dag));
+      Assert.Equal(new[] { "b", "a", "c", "d" }, AlgorithmUtilities.TopologicalSort<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(dag));
+      Assert.Equal(new[] { "a", "b", "c", "d" }, AlgorithmUtilities.SourceFirstTopologicalSort<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(dag));
+
+      var cyclic = Directed("a-b", "b-c", "c-b");
+      Assert.False(AlgorithmUtilities.IsDirectedAcyclicGraph<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(cyclic));
+      Assert.Throws<InvalidGraphTypeException>(() => AlgorithmUtilities.TopologicalSort<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(cyclic));
+      Assert.Throws<InvalidGraphTypeException>(() => AlgorithmUtilities.SourceFirstTopologicalSort<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(cyclic));
+      Assert.False(AlgorithmUtilities.IsDirectedAcyclicGraph<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(Directed("a-a")));
+    }
+
+    [Fact]
+    public void DijkstraFindsShortestDistancesAndPredecessors()
+    {
+      // a-b 4, a-c 1, c-b 2, b-d 1, c-d 5; e is unreachable.
+      var g = Undirected("a-b", "a-c", "c-b", "b-d", "c-d", "e");
+      var w = Weights(new Dictionary<string, double> { { "a-b", 4 }, { "a-c", 1 }, { "c-b", 2 }, { "b-d", 1 }, { "c-d", 5 } });
+      var predecessors = new Dictionary<string, Edge<string>>();
+      var distances = new Dictionary<string, double>();
+      AlgorithmUtilities.DijkstraShortestPath<UGraph<string, Edge<string>>, string, Edge<string>>(g, "a", w, predecessors, distances);
+      Assert.Equal(new[] { 0, 3, 1, 4, double.PositiveInfinity }, new[] { distances["a"], distances["b"], distances["c"], distances["d"], distances["e"] });
+      Assert.Same(Find(g, "c", "b"), predecessors["b"]);
+      Assert.Same(Find(g, "b", "d"), predecessors["d"]);
+      Assert.False(predecessors.ContainsKey("a"));
+
+      var costs = new Dictionary<Edge<string>, double>();
+      foreach (Edge<string> e in g.Edges)
+        costs[e] = w(e);
+      Assert.Equal(4, AlgorithmUtilities.ComputePredecessorCost<string, Edge<string>>(predecessors, costs, "d"));
+
+      var dijkstra = new DijkstraShortestPathAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, w);
+      Assert.Throws<InvalidOperationException>(() => dijkstra.Compute());
+    }
+
+    [Fact]
+    public void ObserversRecordTheTreeDistancesAndDiscoveryOrder()
+    {
+      var g = Undirected("a-b", "a-c", "c-b", "b-d", "c-d");
+      var w = Weights(new Dictionary<string, double> { { "a-b", 4 }, { "a-c", 1 }, { "c-b", 2 }, { "b-d", 1 }, { "c-d", 5 } });
+      var dijkstra = new DijkstraShortestPathAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, w);
+      var edges = new EdgeRecorderObserver<string, Edge<string>>();
+      var distances = new VertexDistanceRecorderObserver<string, Edge<string>>(w);
+      using (edges.Attach(dijkstra))
+      using (distances.Attach(dijkstra))
+        dijkstra.Compute("a");
+      Assert.Equal(new[] { Find(g, "a", "c"), Find(g, "c", "b"), Find(g, "b", "d") }, edges.Edges);
+      Assert.Equal(4, distances.Distances["d"]);
+
+      // Detached observers no longer record.
+      dijkstra.Compute("d");
+      Assert.Equal(3, edges.Edges.Count);
+
+      var dfs = new DepthFirstSearchAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g);
+      var vertices = new VertexRecorderObserver<string, Edge<string>>();
+      using (vertices.Attach(dfs))
+        dfs.Compute("d");
+      Assert.Equal(new[] { "d", "b", "a", "c" }, vertices.Vertices);
+    }
+
+    [Fact]
+    public void PrimSpansTheRootComponentWithTheLightestTree()
+    {
+      // Square a-b-c-d with diagonal a-c; f-g is another component.
+      var g = Undirected("a-b", "b-c", "c-d", "d-a", "a-c", "f-g");
+      var w = Weights(new Dictionary<string, double> { { "a-b", 1 }, { "b-c", 3 }, { "c-d", 1 }, { "d-a", 4 }, { "a-c", 2 }, { "f-g", 1 } });
+      IList<Edge<string>> tree = AlgorithmUtilities.PrimMinimumSpanningTree<UGraph<string, Edge<string>>, string, Edge<string>>(g, w);
+      double total = 0;
+      foreach (Edge<string> e in tree)
+        total += w(e);
+      Assert.Equal(3, tree.Count);
+      Assert.Equal(4, total);
+      Assert.Contains(Find(g, "a", "c"), tree);
+    }
+
+    [Fact]
+    public void FibonacciQueueDequeuesInPriorityOrderAfterUpdates()
+    {
+      var priorities = new Dictionary<string, double>();
+      var queue = new FibonacciQueue<string, double>(v => priorities[v]);
+      string[] names = { "a", "b", "c", "d", "e", "f", "g", "h" };
+      for (int i = 0; i < names.Length; ++i)
+      {
+        priorities[names[i]] = 10 + i;
+        queue.Enqueue(names[i]);
+      }
+      // The first dequeue links the trees, so the later updates work on cells with parents.
+      Assert.Equal("a", queue.Dequeue());
+      priorities["h"] = 1;
+      queue.Update("h");
+      priorities["b"] = 30;
+      queue.Update("b");
+      priorities["g"] = 11.5;
+      queue.Update("g");
+      Assert.True(queue.Contains("c"));
+      Assert.False(queue.Contains("a"));
+      Assert.Equal(7, queue.ToArray().Length);
+      var order = new List<string>();
+      while (queue.Count > 0)
+        order.Add(queue.Dequeue());
+      Assert.Equal(new[] { "h", "g", "c", "d", "e", "f", "b" }, order);
     }
   }
 }
