@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraph.Algorithms;
+using i2.Notebook.NuGraph.Algorithms.ConnectingNetwork;
 using i2.Notebook.NuGraph.Algorithms.Connectivity;
 using i2.Notebook.NuGraph.Algorithms.Observers;
+using i2.Notebook.NuGraph.Algorithms.RankedShortestPath;
 using i2.Notebook.NuGraph.Algorithms.Search;
 using i2.Notebook.NuGraph.Algorithms.ShortestPath;
 using i2.Notebook.NuGraph.Collections;
 using i2.Notebook.NuGraph.Exceptions;
+using i2.Notebook.NuGraph.Paths;
 using i2.Notebook.NuGraph.Representations;
 using Xunit;
 
@@ -29,7 +32,8 @@ namespace NuGraph.Tests
       return g;
     }
 
-    // Builds a directed graph from edges written "a-b" (a to b); a lone name adds a vertex.
+    // Builds a directed graph from edges written "a-b" (a to b); a lone name adds a vertex. A
+    // vertex is added once only: adding it again would drop its in-edges.
     private static BidirectionalGraph<string, Edge<string>> Directed(params string[] edges)
     {
       var g = new BidirectionalGraph<string, Edge<string>>(true, true);
@@ -37,7 +41,8 @@ namespace NuGraph.Tests
       {
         string[] ends = s.Split('-');
         foreach (string v in ends)
-          g.AddVertex(v);
+          if (!g.ContainsVertex(v))
+            g.AddVertex(v);
         if (ends.Length == 2)
           g.AddEdge(new Edge<string>(ends[0], ends[1]));
       }
@@ -289,6 +294,91 @@ namespace NuGraph.Tests
       while (queue.Count > 0)
         order.Add(queue.Dequeue());
       Assert.Equal(new[] { "h", "g", "c", "d", "e", "f", "b" }, order);
+    }
+  
+    private static string Show(IEnumerable<Path<string, Edge<string>>> paths)
+    {
+      var parts = new List<string>();
+      foreach (Path<string, Edge<string>> p in paths)
+        parts.Add(string.Join("", p.Vertices) + ":" + p.Weight);
+      return string.Join(" ", parts);
+    }
+
+    // Paths a to d: a-b-d weighs 2, a-c-d and a-b-c-d weigh 3, a-d weighs 5.
+    private static readonly Dictionary<string, double> RankedWeights = new Dictionary<string, double>
+    {
+      { "a-b", 1 }, { "b-d", 1 }, { "a-c", 2 }, { "c-d", 1 }, { "b-c", 1 }, { "a-d", 5 },
+    };
+
+    [Fact]
+    public void YenListsTheShortestLooplessPathsInOrderOfWeight()
+    {
+      var g = Directed("a-b", "b-d", "a-c", "c-d", "b-c", "a-d");
+      var yen = new YenRankedShortestPathAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, Weights(RankedWeights));
+      yen.ShortestPathCount = 4;
+      yen.Compute("a", "d");
+      Assert.Equal("abd:2 acd:3 abcd:3 ad:5", Show(yen.ComputedShortestPaths));
+
+      yen.ShortestPathsOnly = true;
+      yen.Compute();
+      Assert.Equal("abd:2", Show(yen.ComputedShortestPaths));
+    }
+
+    [Fact]
+    public void HoffmanPavleyRanksPathsByDeviationAndKeepsTies()
+    {
+      var g = Directed("a-b", "b-d", "a-c", "c-d", "b-c", "a-d");
+      var hp = new HoffmanPavleyRankedShortestPathAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, Weights(RankedWeights));
+      hp.ShortestPathCount = int.MaxValue;
+      hp.Compute("a", "d");
+      Assert.Equal("abd:2 acd:3 abcd:3 ad:5", Show(hp.ComputedShortestPaths));
+
+      // With a-b raised to 2, a-b-d and a-c-d tie at 3 and are the only shortest paths.
+      var tied = new Dictionary<string, double>(RankedWeights);
+      tied["a-b"] = 2;
+      hp = new HoffmanPavleyRankedShortestPathAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, Weights(tied));
+      hp.ShortestPathsOnly = true;
+      hp.ShortestPathCount = int.MaxValue;
+      hp.Compute("a", "d");
+      Assert.Equal("abd:3 acd:3", Show(hp.ComputedShortestPaths));
+
+      // The goal cannot be reached backwards from the root: no path.
+      hp.Compute("d", "a");
+      Assert.Equal(0, hp.ComputedShortestPathCount);
+    }
+
+    [Fact]
+    public void AHostsCancelManagerStopsTheAlgorithmsItRuns()
+    {
+      var g = Directed("a-b", "b-d", "a-c", "c-d", "b-c", "a-d");
+      var host = new ConnectingNetworkAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, null, null, new[] { "a", "d" });
+      var hp = new HoffmanPavleyRankedShortestPathAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(
+        host, g, Weights(RankedWeights), DistanceRelaxers.ShortestDistance);
+      host.Abort();
+      hp.Compute("a", "d");
+      Assert.Equal(ComputationState.Aborted, hp.State);
+      Assert.Equal(0, hp.ComputedShortestPathCount);
+      // The cancel request belongs to the host, so the hosted run leaves it set.
+      Assert.True(host.Services.CancelManager.IsCanceling);
+    }
+
+    [Fact]
+    public void ConnectingNetworkJoinsTwoTerminalsByTheirShortestPath()
+    {
+      // Edges both ways; s-a-t is the shortest way between the terminals, s-b-y-t a longer one.
+      var g = Directed("s-a", "a-s", "a-t", "t-a", "s-b", "b-s", "b-y", "y-b", "y-t", "t-y");
+      var cn = new ConnectingNetworkAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, null, null, new[] { "s", "t" });
+      cn.Compute();
+      Assert.Equal(new[] { "a" }, cn.ConnectingNetworkVertices);
+      var edges = new List<string>();
+      foreach (Edge<string> e in cn.ConnectingNetworkEdges)
+        edges.Add(e.Vertex1 + e.Vertex2);
+      Assert.Equal(new[] { "sa", "at" }, edges);
+      // t-a-s ties with s-a-t, so it is taken too, but adds no new edge.
+      Assert.Equal(2, cn.PathsRequired);
+      // The two shortest paths (s to t and t to s) both pass a.
+      Assert.Equal(100, cn.TerminalBetweenVertex["a"]);
+      Assert.Equal(0, cn.TerminalBetweenVertex["b"]);
     }
   }
 }

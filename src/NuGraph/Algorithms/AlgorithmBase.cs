@@ -2,8 +2,8 @@
  * Base of every graph algorithm. It stores the visited graph and builds the services in the
  * constructor, so a derived constructor can already subscribe to the cancel manager. An algorithm
  * run by a host shares the host's cancel manager, so cancelling the host cancels it too. Compute
- * runs InternalCompute between the Started and the Finished or Aborted events; derived classes
- * poll Services.CancelManager.IsCanceling and return early when it is set.
+ * runs Initialize and InternalCompute between the Started and the Finished or Aborted events;
+ * derived classes poll Services.CancelManager.IsCanceling and return early when it is set.
  */
 using System;
 using i2.Notebook.NuGraph.Algorithms.Services;
@@ -95,6 +95,7 @@ namespace i2.Notebook.NuGraph.Algorithms
         {
             this.ChangeState(ComputationState.Running);
             this.Raise(this.Started);
+            this.Initialize();
             this.InternalCompute();
             if (this.mServices.CancelManager.IsCanceling)
             {
@@ -108,6 +109,13 @@ namespace i2.Notebook.NuGraph.Algorithms
                 this.ChangeState(ComputationState.Finished);
                 this.Raise(this.Finished);
             }
+        }
+
+        /// <summary>
+        /// Runs before InternalCompute on every Compute, to reset what a run builds.
+        /// </summary>
+        protected virtual void Initialize()
+        {
         }
 
         protected abstract void InternalCompute();

@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using i2.Notebook.NuGraph.Algorithms.RankedShortestPath;
 using i2.Notebook.NuGraph.Algorithms.Services;
 using i2.Notebook.NuGraph.Algorithms.ShortestPath;
