@@ -626,7 +626,7 @@ namespace i2.Notebook.NuGraph.Layout
 			components = new Dictionary<TVertex, int>();
 			// Fills components with a component number per vertex; the lists below are indexed by
 			// it, so the numbers must run from 0 to n-1.
-			int n = Algorithms.AlgorithmUtilities.ConnectedComponents<TGraph, TVertex, TEdge>(g, components);
+			int n = NuGraph.Algorithms.AlgorithmUtilities.ConnectedComponents<TGraph, TVertex, TEdge>(g, components);
 			
 			graphs = new List<Representations.UGraph<TVertex, TEdge>>(n);
 			layouts = new List<Layout<TVertex, TEdge>>(n);
