@@ -382,6 +382,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy.Tree {
         TNode GetFirstChild(TNode parentNode);
         TNode GetLastChild(TNode parentNode);
     }
+    public interface INodeExtent<TNode> {
+        NgSize GetSize(TNode node);
+        NgVector GetOrigin(TNode node);
+    }
     public enum RootLocationEnum { Top, Left, Bottom, Right }
 }
 namespace i2.Notebook.NuGraphJ.Layout.Compatibility {

@@ -23,9 +23,3 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility {
         void DoCommand(GdpLayer FreeLayer, GdpHierarchyDirection FixedDir);
     }
 }
-namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy.Tree {
-    public interface INodeExtent<TNode> {
-        NgSize GetSize(TNode node);
-        NgVector GetOrigin(TNode node);
-    }
-}
