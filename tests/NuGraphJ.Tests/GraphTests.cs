@@ -233,5 +233,38 @@ namespace NuGraphJ.Tests
       var ud = new UndirectedEdgeListGraph<UGraph<string, Edge<string>>, string, Edge<string>>(u);
       Assert.Equal(4, ud.UDegree("c"));
     }
+
+    [Fact]
+    public void ComponentViewsShowOneComponentAtATimeLargestFirst()
+    {
+      var u = new UGraph<string, Edge<string>>();
+      AddVertices(u, "fdeabc");
+      u.AddEdges(new[] { E("d", "e"), E("a", "b"), E("b", "c") });
+      var uc = new UndirectedComponentGraph<UGraph<string, Edge<string>>, string, Edge<string>>(u);
+      Assert.Equal(3, uc.ComponentCount);
+      Assert.Equal(new[] { "a", "b", "c" }, uc.Vertices);
+      Assert.Equal(2, uc.EdgeCount);
+      Assert.Equal(2, uc.VertexComponent("f"));
+      uc.CurrentComponent = 1;
+      Assert.Equal(new[] { "d", "e" }, uc.Vertices);
+      Assert.False(uc.ContainsVertex("a"));
+
+      var d = new DGraph<string, Edge<string>>();
+      AddVertices(d, "abcd");
+      d.AddEdges(new[] { E("a", "b"), E("c", "b") });
+      var dc = new DirectedComponentGraph<DGraph<string, Edge<string>>, string, Edge<string>>(d);
+      Assert.Equal(2, dc.ComponentCount);
+      Assert.Equal(new[] { "a", "b", "c" }, dc.Vertices);
+
+      var b = new BGraph<string, Edge<string>>();
+      AddVertices(b, "abcd");
+      b.AddEdges(new[] { E("a", "b"), E("c", "b") });
+      var bc = new BidirectionalComponentGraph<BGraph<string, Edge<string>>, string, Edge<string>>(b, new Dictionary<string, int> { { "a", 1 }, { "b", 1 }, { "c", 1 }, { "d", 0 } });
+      Assert.Equal(new[] { "d" }, bc.Vertices);
+      bc.CurrentComponent = 1;
+      Assert.Equal(2, bc.EdgeCount);
+      Assert.Equal(2, bc.InDegree("b"));
+      Assert.Equal(1, new BidirectionalComponentGraph<BGraph<string, Edge<string>>, string, Edge<string>>(b).VertexComponent("d"));
+    }
   }
 }

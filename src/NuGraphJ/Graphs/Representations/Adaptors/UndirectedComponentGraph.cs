@@ -13,7 +13,7 @@ using i2.Notebook.NuGraphJ.Graphs.Algorithms;
 namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors
 {
     public sealed class UndirectedComponentGraph<TGraph, TVertex, TEdge>
-        : ComponentAdaptorGraphBase<TGraph, TVertex, TEdge>, ISortableVertexListGraph<TVertex, TEdge>
+        : ComponentAdaptorGraphBase<TGraph, TVertex, TEdge>, ISortableVertexListGraph<TVertex, TEdge>, IUndirectedVertexAndEdgeListGraph<TVertex, TEdge>
         where TGraph : IGraph<TVertex, TEdge>, IVertexListGraph<TVertex, TEdge>, IUndirectedAdjacencyListGraph<TVertex, TEdge>
         where TEdge : IEdge<TVertex>
     {
