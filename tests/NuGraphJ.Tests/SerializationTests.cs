@@ -32,8 +32,8 @@ namespace NuGraphJ.Tests
     public void PajekRoundTripKeepsNamesArcsAndWeights()
     {
       var g = new BGraph<string, Edge<string>>();
-      foreach (var v in new[] { "a", "b", "c" }) g.AddVertex(v);
-      Edge<string> ab = new Edge<string>("a", "b"), cb = new Edge<string>("c", "b");
+      foreach (var v in new[] { "a z", "b", "c" }) g.AddVertex(v);
+      Edge<string> ab = new Edge<string>("a z", "b"), cb = new Edge<string>("c", "b");
       g.AddEdges(new[] { ab, cb });
       g.ReverseEdge(cb);
       var weights = new Dictionary<Edge<string>, double> { { ab, 2.5 } };
@@ -47,7 +47,7 @@ namespace NuGraphJ.Tests
         new DictionaryPropertyHandler<string>("label", labels, ""),
         new DictionaryPropertyHandler<Edge<string>>("weight", readWeights, 0.0)).Deserialize(Reader(text));
 
-      Assert.Equal(new[] { "a", "b", "c" }, new[] { "1", "2", "3" }.Select(id => labels[id]));
+      Assert.Equal(new[] { "a z", "b", "c" }, new[] { "1", "2", "3" }.Select(id => labels[id]));
       Assert.Equal(new[] { "1->2", "2->3" }, read.Edges.Select(e => e.ToString()));
       Assert.Equal(new[] { 2.5, 1.0 }, read.Edges.Select(e => readWeights[e]));
     }
@@ -105,6 +105,26 @@ namespace NuGraphJ.Tests
       const string head = "*sgf\n*graph-attributes\n*vertex-attributes\n*edge-attributes\n";
       Assert.Throws<SgfFileFormatException>(() => sgf.Deserialize(Reader(head + "*vertex-records\n\"a\",1\n")));
       Assert.Throws<SgfFileFormatException>(() => sgf.Deserialize(Reader(head + "*vertex-records\n\"p\"\n*edges\n")));
+    }
+
+    [Fact]
+    public void PajekReportFileRoundTripsAVertexAttribute()
+    {
+      var g = new UGraph<string, Edge<string>>();
+      foreach (var v in new[] { "a b", "c" }) g.AddVertex(v);
+      string path = Path.GetTempFileName();
+      try
+      {
+        var values = new Dictionary<string, double> { { "a b", 0.5 }, { "c", 2 } };
+        PajekUtilities.DumpToReportFile<UGraph<string, Edge<string>>, string, Edge<string>>(path, g, v => v, v => values[v]);
+        var read = new Dictionary<string, double>();
+        PajekUtilities.LoadFromReportFile<UGraph<string, Edge<string>>, string, Edge<string>>(path, g, v => v, (v, x) => read[v] = x);
+        Assert.Equal(values, read);
+      }
+      finally
+      {
+        File.Delete(path);
+      }
     }
   }
 }
