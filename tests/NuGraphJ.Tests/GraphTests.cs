@@ -36,10 +36,13 @@ namespace NuGraphJ.Tests
       g.ReverseEdge(cc);
       Assert.Equal("c", g.Source(cc));
 
+      Edge<string> cb = E("c", "b");
+      g.AddEdge(cb);
       var removed = new List<Edge<string>>();
       g.EdgeRemoved += removed.Add;
       Assert.True(g.RemoveVertex("b"));
-      Assert.Equal(new[] { bc, ab }, removed);
+      Assert.Equal(new[] { bc, ab, cb }, removed);
+      Assert.Equal(new[] { cc }, g.Edges);
       Assert.Equal(1, g.EdgeCount);
       Assert.Equal(new[] { "a", "c" }, g.Vertices);
     }
@@ -137,7 +140,9 @@ namespace NuGraphJ.Tests
       Assert.Equal(new[] { "a->b", "b->c", "b" }, events);
       Assert.Equal(new[] { ca }, g.Edges);
       Assert.False(g.RemoveVertex("b"));
-      Assert.Equal(3, events.Count);
+      Assert.True(g.RemoveEdge(ca));
+      Assert.False(g.RemoveEdge(ca));
+      Assert.Equal(new[] { "a->b", "b->c", "b", "c->a" }, events);
     }
 
     [Fact]
@@ -227,6 +232,39 @@ namespace NuGraphJ.Tests
       Assert.Equal(2, fd.EdgeCount);
       var ud = new UndirectedEdgeListGraph<UGraph<string, Edge<string>>, string, Edge<string>>(u);
       Assert.Equal(4, ud.UDegree("c"));
+    }
+
+    [Fact]
+    public void ComponentViewsShowOneComponentAtATimeLargestFirst()
+    {
+      var u = new UGraph<string, Edge<string>>();
+      AddVertices(u, "fdeabc");
+      u.AddEdges(new[] { E("d", "e"), E("a", "b"), E("b", "c") });
+      var uc = new UndirectedComponentGraph<UGraph<string, Edge<string>>, string, Edge<string>>(u);
+      Assert.Equal(3, uc.ComponentCount);
+      Assert.Equal(new[] { "a", "b", "c" }, uc.Vertices);
+      Assert.Equal(2, uc.EdgeCount);
+      Assert.Equal(2, uc.VertexComponent("f"));
+      uc.CurrentComponent = 1;
+      Assert.Equal(new[] { "d", "e" }, uc.Vertices);
+      Assert.False(uc.ContainsVertex("a"));
+
+      var d = new DGraph<string, Edge<string>>();
+      AddVertices(d, "abcd");
+      d.AddEdges(new[] { E("a", "b"), E("c", "b") });
+      var dc = new DirectedComponentGraph<DGraph<string, Edge<string>>, string, Edge<string>>(d);
+      Assert.Equal(2, dc.ComponentCount);
+      Assert.Equal(new[] { "a", "b", "c" }, dc.Vertices);
+
+      var b = new BGraph<string, Edge<string>>();
+      AddVertices(b, "abcd");
+      b.AddEdges(new[] { E("a", "b"), E("c", "b") });
+      var bc = new BidirectionalComponentGraph<BGraph<string, Edge<string>>, string, Edge<string>>(b, new Dictionary<string, int> { { "a", 1 }, { "b", 1 }, { "c", 1 }, { "d", 0 } });
+      Assert.Equal(new[] { "d" }, bc.Vertices);
+      bc.CurrentComponent = 1;
+      Assert.Equal(2, bc.EdgeCount);
+      Assert.Equal(2, bc.InDegree("b"));
+      Assert.Equal(1, new BidirectionalComponentGraph<BGraph<string, Edge<string>>, string, Edge<string>>(b).VertexComponent("d"));
     }
   }
 }
