@@ -149,7 +149,7 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
             double lambda = 0;
             double[] scores = new double[n];
             var arpackOpShiftA = new ARMatrixOP(helper.OpShiftA);
-            // The operator used is the shifted matrix, so the returned lambda includes ShiftA.
+            // The operator used is the shifted matrix, so ShiftA is taken off lambda when it is saved.
             bool isUnique = SolveArpack(n, arpackOpShiftA, scores, out lambda);
             ThrowIfCancellationRequested();
             if (!isUnique)
@@ -160,7 +160,7 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
                 SolvePowerMethod(n, out lambda, scores, arpackOpShiftA);
                 ThrowIfCancellationRequested();
             }
-            NormalizeAndSave(n, lambda, scores, helper);
+            NormalizeAndSave(n, lambda - helper.ShiftA, scores, helper);
         }
 
         private bool CheckNoEdgesCase()

@@ -220,7 +220,7 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
       // Hubs are derived as A*authority; NormalizeAndSave rescales both to unit length afterwards.
       helper.OpA(n, authScores, hubScores);
       ThrowIfCancellationRequested();
-      NormalizeAndSave(n, lambda, hubScores, authScores, helper);
+      NormalizeAndSave(n, Math.Sqrt(lambda), hubScores, authScores, helper);
     }
 
     private void SolveOperatorAAT(KleinbergCentralityHelper<TGraph, TVertex, TEdge> helper)
@@ -246,7 +246,7 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
 
       helper.OpAT(n, hubScores, authScores);
       ThrowIfCancellationRequested();
-      NormalizeAndSave(n, lambda, hubScores, authScores, helper);
+      NormalizeAndSave(n, Math.Sqrt(lambda), hubScores, authScores, helper);
     }
 
     /// <summary>
@@ -499,7 +499,7 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
 
     /// <summary>
     /// Both vectors are scaled to unit Euclidean length and written by helper index. Lambda is
-    /// stored as given, an eigenvalue of A*A^T, with no square root taken.
+    /// stored as given; the A^T*A and A*A^T routes pass the square root of their eigenvalue.
     /// </summary>
     private void NormalizeAndSave(int n, double lambda,
       double[] hubs, double[] auths, KleinbergCentralityHelper<TGraph, TVertex, TEdge> helper)

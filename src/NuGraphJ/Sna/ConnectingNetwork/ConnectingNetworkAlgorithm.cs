@@ -1,6 +1,5 @@
 using i2.Notebook.NuGraphJ.Graphs.Algorithms;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath;
-using i2.Notebook.NuGraphJ.Graphs.Algorithms.ShortestPath.DistanceRelaxers;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
 using i2.Notebook.NuGraphJ.Graphs.Paths;
 using i2.Notebook.NuGraphJ.Graphs.Representations;
@@ -720,7 +719,7 @@ var nextPath
 			// Paths are taken in descending score order until the terminals are connected, but all
 			// paths tied with the last taken score are still included, so ties are never split.
 			bool isG1Connected
- = AlgorithmUtilities.IsConnected(tempUndirGraph
+ = AlgorithmUtilities.IsConnected<UGraph<TVertex, TEdge>, TVertex, TEdge>(tempUndirGraph
 );
 			bool isEqual
  = Math.Abs(orgTerminaBetween
