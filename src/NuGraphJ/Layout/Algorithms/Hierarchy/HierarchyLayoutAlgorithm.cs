@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraphJ;
-using i2.Notebook.NuGraphJ.Aux;
 using i2.Notebook.NuGraphJ.Collections;
 using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.NuGraphJ.Geometry;
