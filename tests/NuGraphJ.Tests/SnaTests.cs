@@ -2,10 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using i2.Notebook.NuGraphJ;
+using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.NuGraphJ.Graphs.Representations;
 using i2.Notebook.NuGraphJ.Sna.Centrality;
 using i2.Notebook.NuGraphJ.Sna.Clusters;
 using i2.Notebook.NuGraphJ.Sna.ConnectingNetwork;
+using i2.Notebook.NuGraphJ.Sna.Controllers;
+using i2.Notebook.NuGraphJ.Sna.Controllers.Centrality;
+using i2.Notebook.NuGraphJ.Sna.Controllers.Clusters;
+using i2.Notebook.NuGraphJ.Sna.Controllers.Omnibus;
 using i2.Notebook.NuGraphJ.Sna.Cores;
 using Xunit;
 
@@ -277,6 +282,210 @@ namespace NuGraphJ.Tests
       Assert.Equal(100.0, alg.TerminalBetweenVertex["b"]);
       Assert.Equal(0.0, alg.TerminalBetweenVertex["c"]);
       Assert.Equal(2, alg.PathsRequired);
+    }
+  
+
+    sealed class Actor : INgIdentifiable
+    {
+      public Actor(string id) { ID = id; }
+      public string ID { get; }
+    }
+
+    // Two components: a triangle a, b, c (a 3-cycle when directed) and a star from d to e, f, g, h.
+    static HGraph<Actor, Edge<Actor>> TwoComponents(bool directed, out Dictionary<string, Actor> actors)
+    {
+      var g = new HGraph<Actor, Edge<Actor>>(directed);
+      var byName = "abcdefgh".ToDictionary(c => c.ToString(), c => new Actor(c.ToString()));
+      foreach (var a in byName.Values) g.AddVertex(a);
+      foreach (var e in new[] { "ab", "bc", "ca", "de", "df", "dg", "dh" })
+        g.AddEdge(new Edge<Actor>(byName[e.Substring(0, 1)], byName[e.Substring(1, 1)]));
+      actors = byName;
+      return g;
+    }
+
+    static CentralityResults<Actor, Edge<Actor>> RunCentrality(HGraph<Actor, Edge<Actor>> g, CentralitySettings settings, bool parallel)
+    {
+      var results = new CentralityResults<Actor, Edge<Actor>>(settings, g.VertexCount, g.EdgeCount);
+      var controller = new CentralityController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(g, settings, null, null, results, NgCancellationToken.None);
+      controller.ParallelInvoke = parallel;
+      controller.Compute();
+      return results;
+    }
+
+    static void AssertSame<T>(Dictionary<T, double> expected, Dictionary<T, double> actual)
+    {
+      if (expected == null) { Assert.Null(actual); return; }
+      Assert.Equal(expected.Count, actual.Count);
+      foreach (var kv in expected) Assert.Equal(kv.Value, actual[kv.Key], 12);
+    }
+
+    [Fact]
+    public void CentralityControllerOnTwoComponents()
+    {
+      foreach (bool directed in new[] { false, true })
+      {
+        var g = TwoComponents(directed, out var v);
+        var settings = new CentralitySettings
+        {
+          DoDegreeCentrality = true, DoClosenessCentrality = true, DoBetweennessCentrality = true,
+          DoEigenvectorCentrality = true, EdgeCentralities = true, DirectedEdges = directed
+        };
+        var parallel = RunCentrality(g, settings, true);
+        var sequential = RunCentrality(g, settings, false);
+        AssertSame(parallel.DegreeCentrality, sequential.DegreeCentrality);
+        AssertSame(parallel.InDegreeCentrality, sequential.InDegreeCentrality);
+        AssertSame(parallel.ClosenessCentrality, sequential.ClosenessCentrality);
+        AssertSame(parallel.InClosenessCentrality, sequential.InClosenessCentrality);
+        AssertSame(parallel.BetweennessCentrality, sequential.BetweennessCentrality);
+        AssertSame(parallel.EdgeBetweennessCentrality, sequential.EdgeBetweennessCentrality);
+        AssertSame(parallel.EigenvectorCentrality, sequential.EigenvectorCentrality);
+        AssertSame(parallel.HubCentrality, sequential.HubCentrality);
+        AssertSame(parallel.AuthorityCentrality, sequential.AuthorityCentrality);
+
+        // Standard normalisation over the 8 vertices of the whole graph: degree / 7, closeness
+        // times 7, where each vertex out of reach adds 8 to the distances, betweenness / 21.
+        var r = parallel;
+        Assert.Equal(4.0 / 7, r.DegreeCentrality[v["d"]], 12);
+        Assert.Equal(7.0 / (4 + 3 * 8), r.ClosenessCentrality[v["d"]], 12);
+        if (!directed)
+        {
+          Assert.Equal(2.0 / 7, r.DegreeCentrality[v["a"]], 12);
+          Assert.Equal(7.0 / (2 + 5 * 8), r.ClosenessCentrality[v["a"]], 12);
+          Assert.Equal(6.0 / 21, r.BetweennessCentrality[v["d"]], 12);
+          Assert.Equal(0.0, r.BetweennessCentrality[v["a"]]);
+          // d-e carries e's paths to d, f, g and h: 4 of the 28 pairs.
+          Assert.Equal(4.0 / 28, r.EdgeBetweennessCentrality.Single(kv => kv.Key.Vertex2 == v["e"]).Value, 12);
+          // Both components have the leading eigenvalue 2, so both keep their scores.
+          Assert.Equal(1 / Math.Sqrt(3), r.EigenvectorCentrality[v["a"]], 6);
+          Assert.Equal(1 / Math.Sqrt(2), r.EigenvectorCentrality[v["d"]], 6);
+          Assert.Equal(1 / Math.Sqrt(8), r.EigenvectorCentrality[v["e"]], 6);
+          Assert.Null(r.HubCentrality);
+        }
+        else
+        {
+          Assert.Equal(1.0 / 7, r.DegreeCentrality[v["a"]], 12);
+          Assert.Equal(0.0, r.InDegreeCentrality[v["d"]]);
+          Assert.Equal(1.0 / 7, r.InDegreeCentrality[v["e"]], 12);
+          Assert.Equal(7.0 / (1 + 2 + 5 * 8), r.ClosenessCentrality[v["a"]], 12);
+          Assert.Equal(7.0 / (7 * 8), r.ClosenessCentrality[v["e"]], 12);
+          Assert.Equal(7.0 / (1 + 6 * 8), r.InClosenessCentrality[v["e"]], 12);
+          // In the 3-cycle each vertex is on the one path between the other two.
+          Assert.Equal(1.0 / 21, r.BetweennessCentrality[v["a"]], 12);
+          Assert.Equal(0.0, r.BetweennessCentrality[v["d"]]);
+          // The star's A A^T eigenvalue 4 beats the cycle's 1, whose scores are cleared.
+          Assert.Equal(1.0, r.HubCentrality[v["d"]], 6);
+          Assert.Equal(0.5, r.AuthorityCentrality[v["e"]], 6);
+          Assert.Equal(0.0, r.HubCentrality[v["a"]]);
+          Assert.Empty(r.HitsErrorA);
+          Assert.Empty(r.HitsErrorB);
+          Assert.Null(r.EigenvectorCentrality);
+        }
+      }
+    }
+  
+
+    [Fact]
+    public void ClustersAndOmnibusControllersOnTwoComponents()
+    {
+      foreach (bool directed in new[] { false, true })
+        foreach (bool parallel in new[] { true, false })
+        {
+          var g = TwoComponents(directed, out var v);
+          var clustersSettings = new ClustersSettings { DoKCores = true, DoCohesion = true, DirectedEdges = directed };
+          var clusters = new ClustersResults<Actor, Edge<Actor>>(clustersSettings, g.VertexCount, g.EdgeCount);
+          new ClustersController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(g, clustersSettings, null, clusters, NgCancellationToken.None)
+            { ParallelInvoke = parallel }.Compute();
+          if (!directed)
+          {
+            Assert.Equal(new[] { 2.0, 2, 2, 1, 1, 1, 1, 1 }, "abcdefgh".Select(c => clusters.Coreness[v[c.ToString()]]));
+            Assert.Equal(new[] { 2.0, 2, 2, 1, 1, 1, 1, 1 }, "abcdefgh".Select(c => clusters.VertexCohesion[v[c.ToString()]]));
+            // The triangle and the star are each one tight cluster.
+            Assert.Equal(2, "abcdefgh".Select(c => clusters.CohesionCluster[v[c.ToString()]]).Distinct().Count());
+            Assert.Equal(clusters.CohesionCluster[v["a"]], clusters.CohesionCluster[v["c"]]);
+            Assert.Equal(clusters.CohesionCluster[v["d"]], clusters.CohesionCluster[v["h"]]);
+          }
+          else
+          {
+            // Out-cores: the star's leaves have no out-edges, which leaves d with none either;
+            // in-cores: d has no in-edges, which strips its leaves. The 3-cycle is a 1-core both ways.
+            Assert.Equal(new[] { 1.0, 1, 1, 0, 0, 0, 0, 0 }, "abcdefgh".Select(c => clusters.Coreness[v[c.ToString()]]));
+            Assert.Equal(new[] { 1.0, 1, 1, 0, 0, 0, 0, 0 }, "abcdefgh".Select(c => clusters.InCoreness[v[c.ToString()]]));
+            Assert.Null(clusters.VertexCohesion);
+          }
+
+          // The omnibus controller gives the same answers as the centrality and clusters controllers.
+          var omnibusSettings = new OmnibusSettings
+          {
+            DoKCores = true, DoDegreeCentrality = true, DoClosenessCentrality = true, DoEigenvectorCentrality = true,
+            EdgeCentralities = true, DirectedEdges = directed
+          };
+          var omnibus = new OmnibusResults<Actor, Edge<Actor>>(omnibusSettings, g.VertexCount, g.EdgeCount);
+          new OmnibusController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(g, omnibusSettings, null, null, omnibus, NgCancellationToken.None)
+            { ParallelInvoke = parallel }.Compute();
+          var centrality = RunCentrality(g, new CentralitySettings
+          {
+            DoDegreeCentrality = true, DoClosenessCentrality = true, DoBetweennessCentrality = true,
+            DoEigenvectorCentrality = true, EdgeCentralities = true, DirectedEdges = directed
+          }, parallel);
+          AssertSame(clusters.Coreness, omnibus.Coreness);
+          AssertSame(clusters.InCoreness, omnibus.InCoreness);
+          AssertSame(centrality.DegreeCentrality, omnibus.DegreeCentrality);
+          AssertSame(centrality.InDegreeCentrality, omnibus.InDegreeCentrality);
+          AssertSame(centrality.ClosenessCentrality, omnibus.ClosenessCentrality);
+          AssertSame(centrality.InClosenessCentrality, omnibus.InClosenessCentrality);
+          AssertSame(centrality.BetweennessCentrality, omnibus.BetweennessCentrality);
+          AssertSame(centrality.EdgeBetweennessCentrality, omnibus.EdgeBetweennessCentrality);
+          AssertSame(centrality.EigenvectorCentrality, omnibus.EigenvectorCentrality);
+          AssertSame(centrality.HubCentrality, omnibus.HubCentrality);
+          AssertSame(centrality.AuthorityCentrality, omnibus.AuthorityCentrality);
+        }
+    }
+
+    [Fact]
+    public void ControllersRejectSettingsOfTheOtherDirection()
+    {
+      var g = TwoComponents(false, out _);
+      var centrality = new CentralitySettings { DoDegreeCentrality = true, DirectedEdges = true };
+      Assert.Throws<SnaSettingsException>(() => new CentralityController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(
+        g, centrality, null, null, new CentralityResults<Actor, Edge<Actor>>(centrality, 8, 7), NgCancellationToken.None));
+      var clusters = new ClustersSettings { DoKCores = true, DirectedEdges = true };
+      Assert.Throws<SnaSettingsException>(() => new ClustersController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(
+        g, clusters, null, new ClustersResults<Actor, Edge<Actor>>(clusters, 8, 7), NgCancellationToken.None));
+      var directed = TwoComponents(true, out _);
+      var omnibus = new OmnibusSettings();
+      Assert.Throws<SnaSettingsException>(() => new OmnibusController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(
+        directed, omnibus, null, null, new OmnibusResults<Actor, Edge<Actor>>(omnibus, 8, 7), NgCancellationToken.None));
+    }
+
+    [Fact]
+    public void SettingsRoundTripThroughTheirText()
+    {
+      var centrality = new CentralitySettings
+      {
+        DoDegreeCentrality = true, DoEigenvectorCentrality = true, DirectedEdges = true, EdgeLengths = true,
+        Normalization = CentralityNormalization.Maximum, BlockStructure = false, BoundedDistance = true, MaxDistance = 3,
+        ClosenessUnreachability = ClosenessUnreachability.Wasserman_Faust, ReportHitsErrors = false
+      };
+      Assert.True(CentralitySettings.TryParse(centrality.ToString(), out var centralityBack));
+      Assert.Equal(centrality.ToString(), centralityBack.ToString());
+      Assert.Equal(ClosenessUnreachability.Wasserman_Faust, centralityBack.ClosenessUnreachability);
+      Assert.Equal(3.0, centralityBack.MaxDistance);
+
+      var clusters = new ClustersSettings { DoCohesion = true, EdgeWeights = true, CohesionClusters = false };
+      Assert.Equal("KCores=False;Cohesion=True;Directed=False;Weights=True;CohesionClusters=False", clusters.ToString());
+      Assert.True(ClustersSettings.TryParse(clusters.ToString(), out var clustersBack));
+      Assert.Equal(clusters.ToString(), clustersBack.ToString());
+
+      var omnibus = new OmnibusSettings { DoKCores = true, DoBetweennessCentrality = false, Normalization = CentralityNormalization.Sum };
+      Assert.True(OmnibusSettings.TryParse(omnibus.ToString(), out var omnibusBack));
+      Assert.Equal(omnibus.ToString(), omnibusBack.ToString());
+
+      // A name without a value, an unknown name or a value that is not a bool is refused, and the
+      // defaults come back.
+      Assert.False(OmnibusSettings.TryParse("KCores=True;Degree", out var refused));
+      Assert.False(refused.DoKCores);
+      Assert.False(ClustersSettings.TryParse("KCores=True;Colour=Red", out _));
+      Assert.False(CentralitySettings.TryParse("Degree=maybe", out _));
     }
   }
 }

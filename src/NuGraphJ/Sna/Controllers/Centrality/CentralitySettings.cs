@@ -158,13 +158,12 @@ namespace i2.Notebook.NuGraphJ.Sna.Controllers.Centrality {
         #region Public methods
 
         /// <summary>
-        /// Writes "Name=value" pairs, each preceded by ';'. The text starts with a ';', unlike
-        /// ClustersSettings. Every name written here must also be matched in TryParse, or the
-        /// output cannot be read back.
+        /// Writes "Name=value" pairs separated by ';', as ClustersSettings does. Every name written
+        /// here must also be matched in TryParse, or the output cannot be read back.
         /// </summary>
         public override string ToString() {
             var builder = new StringBuilder();
-            builder.Append(";Degree=");
+            builder.Append("Degree=");
             builder.Append(mDoDegreeCentrality);
             builder.Append(";Closeness=");
             builder.Append(mDoClosenessCentrality);
