@@ -188,6 +188,14 @@ namespace NuGraphJ.Tests
       var edgeList = new BidirectionalEdgeListGraph<BGraph<string, Edge<string>>, string, Edge<string>>(g);
       Assert.True(edgeList.ContainsEdge(bc));
       Assert.Equal(3, edgeList.EdgeCount);
+
+      var d = new DGraph<string, Edge<string>>();
+      AddVertices(d, "abc");
+      d.AddEdges(new[] { ab, bc, ca });
+      var bidirectional = new BidirectionalDirectedGraph<DGraph<string, Edge<string>>, string, Edge<string>>(d);
+      Assert.Equal(new[] { ca }, bidirectional.InEdges("a"));
+      Assert.Equal(new[] { ab }, bidirectional.InEdges("b", "a"));
+      Assert.Empty(bidirectional.InEdges("a", "b"));
     }
 
     [Fact]

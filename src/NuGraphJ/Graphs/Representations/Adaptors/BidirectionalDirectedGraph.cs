@@ -190,9 +190,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Adaptors {
 		}
 
 		public IEnumerable<TEdge> InEdges (TVertex u, TVertex v) {
-			// Filters the in-edges of u with a predicate built from u and v; with u equal to v
-			// this selects self-loops.
-			return NgCollectionUtilities.FindWhere<TEdge> (InEdges (u), new ConnectsEdgePredicate<TVertex, TEdge> (u, v, this));
+			// The edges from v into u, as BGraph.InEdges(u, v): the in-edges of u whose source is v.
+			return NgCollectionUtilities.FindWhere<TEdge> (InEdges (u), new ConnectsEdgePredicate<TVertex, TEdge> (v, u, this));
 		}
 	}
 }
