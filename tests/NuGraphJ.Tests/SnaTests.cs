@@ -274,14 +274,20 @@ namespace NuGraphJ.Tests
     {
       // a and d are joined by a-b-d (2 steps) and a-c-e-d (3 steps), both ways round.
       var g = Directed("abcde", "ab", "ba", "bd", "db", "ac", "ca", "ce", "ec", "ed", "de");
-      var alg = new ConnectingNetworkAlgorithm<BGraph<string, Edge<string>>, string, Edge<string>>(g, null, new[] { "a", "d" });
-      alg.Compute();
-      Assert.Equal(new[] { "b" }, alg.ConnectingNetworkVertices);
-      Assert.Equal(new[] { "ab", "bd" }, alg.ConnectingNetworkEdges.Select(e => e.Vertex1 + e.Vertex2));
-      // b lies on both shortest terminal paths (a to d and d to a).
-      Assert.Equal(100.0, alg.TerminalBetweenVertex["b"]);
-      Assert.Equal(0.0, alg.TerminalBetweenVertex["c"]);
-      Assert.Equal(2, alg.PathsRequired);
+      // Ranked by vertices or by edges, the two shortest paths (a to d, d to a) tie and are both taken.
+      foreach (bool byEdge in new[] { false, true })
+      {
+        var alg = new ConnectingNetworkAlgorithm<BGraph<string, Edge<string>>, string, Edge<string>>(g, null, new[] { "a", "d" });
+        alg.ByEdge = byEdge;
+        alg.Compute();
+        Assert.Equal(new[] { "b" }, alg.ConnectingNetworkVertices);
+        // d-b-a runs over b->a, which counts as the a->b already taken.
+        Assert.Equal(new[] { "ab", "bd" }, alg.ConnectingNetworkEdges.Select(e => e.Vertex1 + e.Vertex2));
+        Assert.Equal(100.0, alg.TerminalBetweenVertex["b"]);
+        Assert.Equal(0.0, alg.TerminalBetweenVertex["c"]);
+        Assert.Equal(100.0, alg.TerminalBetweenEdge.Single(kv => kv.Key.Vertex1 == "a" && kv.Key.Vertex2 == "b").Value);
+        Assert.Equal(2, alg.PathsRequired);
+      }
     }
   
 
@@ -486,6 +492,47 @@ namespace NuGraphJ.Tests
       Assert.False(refused.DoKCores);
       Assert.False(ClustersSettings.TryParse("KCores=True;Colour=Red", out _));
       Assert.False(CentralitySettings.TryParse("Degree=maybe", out _));
+    }
+  
+
+    [Fact]
+    public void CentralityControllerNormalisationsWeightsAndLengths()
+    {
+      var g = TwoComponents(false, out var v);
+      CentralityResults<Actor, Edge<Actor>> Run(CentralitySettings settings, Func<Edge<Actor>, double> length, Func<Edge<Actor>, double> weight)
+      {
+        var results = new CentralityResults<Actor, Edge<Actor>>(settings, g.VertexCount, g.EdgeCount);
+        new CentralityController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(g, settings, length, weight, results, NgCancellationToken.None).Compute();
+        return results;
+      }
+      // Degrees 2, 2, 2, 4, 1, 1, 1, 1 (sum 14).
+      var none = Run(new CentralitySettings { DoDegreeCentrality = true, Normalization = CentralityNormalization.None }, null, null);
+      var sum = Run(new CentralitySettings { DoDegreeCentrality = true, Normalization = CentralityNormalization.Sum }, null, null);
+      var maximum = Run(new CentralitySettings { DoDegreeCentrality = true, Normalization = CentralityNormalization.Maximum }, null, null);
+      Assert.Equal(4.0, none.DegreeCentrality[v["d"]]);
+      Assert.Equal(2.0 / 14, sum.DegreeCentrality[v["a"]], 12);
+      Assert.Equal(0.5, maximum.DegreeCentrality[v["a"]], 12);
+
+      // Star edges weigh 2 and triangle edges are 2 long. A function is used only when its setting
+      // is on; Standard degree divides by 7 times the heaviest connection, closeness multiplies
+      // by 7 times the shortest edge, and an unreachable vertex counts 8 times the longest edge.
+      Func<Edge<Actor>, double> starTwo = e => e.Vertex1 == v["d"] ? 2.0 : 1.0;
+      Func<Edge<Actor>, double> triangleTwo = e => e.Vertex1 == v["d"] ? 1.0 : 2.0;
+      var off = Run(new CentralitySettings { DoDegreeCentrality = true, DoClosenessCentrality = true }, triangleTwo, starTwo);
+      Assert.Equal(4.0 / 7, off.DegreeCentrality[v["d"]], 12);
+      Assert.Equal(7.0 / (2 + 5 * 8), off.ClosenessCentrality[v["a"]], 12);
+      var on = Run(new CentralitySettings { DoDegreeCentrality = true, DoClosenessCentrality = true, EdgeWeights = true, EdgeLengths = true },
+        triangleTwo, starTwo);
+      Assert.Equal(8.0 / 14, on.DegreeCentrality[v["d"]], 12);
+      Assert.Equal(2.0 / 14, on.DegreeCentrality[v["a"]], 12);
+      Assert.Equal(7.0 / (4 + 5 * 16), on.ClosenessCentrality[v["a"]], 12);
+
+      // Plain betweenness takes the distance rules from the settings: with paths of at most 1 step
+      // no vertex lies between two others.
+      var bounded = Run(new CentralitySettings { DoBetweennessCentrality = true, BlockStructure = false, BoundedDistance = true, MaxDistance = 1 }, null, null);
+      Assert.Equal(0.0, bounded.BetweennessCentrality[v["d"]]);
+      var scaled = Run(new CentralitySettings { DoBetweennessCentrality = true, BlockStructure = false, DistanceScaling = true }, null, null);
+      Assert.Equal(6.0 / 2 / 21, scaled.BetweennessCentrality[v["d"]], 12);
     }
   }
 }
