@@ -123,6 +123,11 @@ namespace NuGraphJ.Tests
       Assert.Throws<HybridGraphException>(() => undirected.OutDegree("a"));
       Assert.True(undirected.RemoveVertex("a"));
       Assert.Equal(0, undirected.EdgeCount);
+
+      var simple = new HGraphFactory<string, Edge<string>>(false, false, false).CreateGraph();
+      AddVertices(simple, "ab");
+      Assert.False(simple.AllowSelfLoops || simple.AllowParallelEdges);
+      Assert.Throws<SelfLoopsNotAllowedException>(() => simple.AddEdge(E("a", "a")));
     }
 
     [Fact]

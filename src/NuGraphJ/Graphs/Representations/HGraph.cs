@@ -170,7 +170,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
 		/// </summary>
 		public bool AllowSelfLoops
 		{
-			get { return true; }
+			get { return mIsDirected ? mDirectedGraph.AllowSelfLoops : mUndirectedGraph.AllowSelfLoops; }
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
 		/// </summary>
 		public bool AllowParallelEdges
 		{
-			get { return true; }
+			get { return mIsDirected ? mDirectedGraph.AllowParallelEdges : mUndirectedGraph.AllowParallelEdges; }
 		}
 
 		/// <summary>

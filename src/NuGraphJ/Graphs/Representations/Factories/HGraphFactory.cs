@@ -63,9 +63,9 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations.Factories
         /// <returns>An Hypergraph with properties defined by the user.</returns>
         public override HGraph<TVertex, TEdge> CreateGraph(int initialVertexCapacity, int initialEdgeCapacity)
         {
-            // HGraph receives the IsDirected value as it stands at this call, together with the
-            // requested vertex capacity.
-            return new HGraph<TVertex, TEdge>(this.IsDirected, initialVertexCapacity);
+            // HGraph receives the IsDirected, AllowSelfLoops and AllowParallelEdges values as they
+            // stand at this call, together with the requested vertex capacity.
+            return new HGraph<TVertex, TEdge>(this.IsDirected, this.AllowSelfLoops, this.AllowParallelEdges, initialVertexCapacity);
         }
     }
 }
