@@ -123,6 +123,11 @@ namespace NuGraphJ.Tests
       Assert.Throws<HybridGraphException>(() => undirected.OutDegree("a"));
       Assert.True(undirected.RemoveVertex("a"));
       Assert.Equal(0, undirected.EdgeCount);
+
+      var simple = new HGraphFactory<string, Edge<string>>(false, false, false).CreateGraph();
+      AddVertices(simple, "ab");
+      Assert.False(simple.AllowSelfLoops || simple.AllowParallelEdges);
+      Assert.Throws<SelfLoopsNotAllowedException>(() => simple.AddEdge(E("a", "a")));
     }
 
     [Fact]
@@ -188,6 +193,14 @@ namespace NuGraphJ.Tests
       var edgeList = new BidirectionalEdgeListGraph<BGraph<string, Edge<string>>, string, Edge<string>>(g);
       Assert.True(edgeList.ContainsEdge(bc));
       Assert.Equal(3, edgeList.EdgeCount);
+
+      var d = new DGraph<string, Edge<string>>();
+      AddVertices(d, "abc");
+      d.AddEdges(new[] { ab, bc, ca });
+      var bidirectional = new BidirectionalDirectedGraph<DGraph<string, Edge<string>>, string, Edge<string>>(d);
+      Assert.Equal(new[] { ca }, bidirectional.InEdges("a"));
+      Assert.Equal(new[] { ab }, bidirectional.InEdges("b", "a"));
+      Assert.Empty(bidirectional.InEdges("a", "b"));
     }
 
     [Fact]
