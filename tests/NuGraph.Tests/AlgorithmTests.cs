@@ -380,5 +380,20 @@ namespace NuGraph.Tests
       Assert.Equal(100, cn.TerminalBetweenVertex["a"]);
       Assert.Equal(0, cn.TerminalBetweenVertex["b"]);
     }
+  
+    [Fact]
+    public void MakeReversalMapPairsOppositeEdgesAndReturnsTheRest()
+    {
+      var g = Directed("a-b", "b-a", "c-a", "d-d");
+      Assert.Equal(2, AlgorithmUtilities.CreateVertexIndexer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g)("c"));
+      PropertyMap<Edge<string>, Edge<string>> reversals;
+      List<Edge<string>> unpaired = AlgorithmUtilities.MakeReversalMap<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, out reversals);
+      Assert.Equal(2, reversals.Count);
+      Assert.Same(Find(g, "b", "a"), reversals[Find(g, "a", "b")]);
+      Assert.Same(Find(g, "a", "b"), reversals[Find(g, "b", "a")]);
+      // c->a is taken off each sorted list unmatched, so it is listed once for each; the loop
+      // d->d matches itself and is left out.
+      Assert.Equal(new[] { Find(g, "c", "a"), Find(g, "c", "a") }, unpaired);
+    }
   }
 }
