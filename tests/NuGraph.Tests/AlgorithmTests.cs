@@ -315,12 +315,16 @@ namespace NuGraph.Tests
     {
       var g = Directed("a-b", "b-d", "a-c", "c-d", "b-c", "a-d");
       var yen = new YenRankedShortestPathAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, Weights(RankedWeights));
-      yen.ShortestPathCount = 4;
+      // More paths asked for than exist: each of the four is listed once.
+      yen.ShortestPathCount = 10;
       yen.Compute("a", "d");
       Assert.Equal("abd:2 acd:3 abcd:3 ad:5", Show(yen.ComputedShortestPaths));
 
+      yen.Compute("d", "a");
+      Assert.Equal(0, yen.ComputedShortestPathCount);
+
       yen.ShortestPathsOnly = true;
-      yen.Compute();
+      yen.Compute("a", "d");
       Assert.Equal("abd:2", Show(yen.ComputedShortestPaths));
     }
 

@@ -113,11 +113,10 @@ namespace i2.Notebook.NuGraph.Algorithms.RankedShortestPath
             // Candidates are ordered by total weight, so the cheapest route not yet reported comes
             // out next.
             var queue = new BinaryQueue<Path<TVertex, TEdge>, double>(p => p.Weight);
-            queue.Enqueue(firstPath);
+            // An empty path means the goal cannot be reached, unless it is the root itself.
+            if (firstPath.EdgeCount > 0 || rootVertex.Equals(goalVertex))
+                queue.Enqueue(firstPath);
 
-            // Gathers the edges of every reported route and is never cleared, so later spur
-            // searches also avoid edges of earlier routes.
-            var removedEdges = new SimpleSet<TEdge>();
             // Ends when no candidates remain or ShortestPathCount routes have been added.
             while (queue.Count > 0 && ComputedShortestPathCount < ShortestPathCount)
             {
@@ -137,8 +136,6 @@ namespace i2.Notebook.NuGraph.Algorithms.RankedShortestPath
                 }
 
                 AddComputedShortestPath(path);
-
-                removedEdges.AddItems(path.Edges);
 
                 // Each vertex before the goal acts once as the spur vertex; the goal itself can
                 // start no detour, hence the break.
@@ -165,15 +162,16 @@ namespace i2.Notebook.NuGraph.Algorithms.RankedShortestPath
                         removedVertices.Add(rootPathVertex);
                     }
 
-                    // Only out-edges of the spur vertex that lie on reported routes are hidden;
-                    // with spur C and reported route A-B-C-D, edge C-D is hidden, forcing the
-                    // detour to leave C another way and so differ from that route.
+                    // Hides the edge leaving the spur vertex on every reported route that starts
+                    // with this prefix; with spur C and reported route A-B-C-D, edge C-D is hidden,
+                    // forcing the detour to leave C another way and so differ from that route.
                     var removedEdges_ = new SimpleSet<TEdge>();
-                    foreach (var edge in VisitedGraph.OutEdges(spurVertex))
+                    foreach (var reported in ComputedShortestPaths)
                     {
-                        if (removedEdges.Contains(edge))
+                        if (reported.EdgeCount > rootPath.EdgeCount &&
+                            reported.Edges.Take(rootPath.EdgeCount).SequenceEqual(rootPath.Edges))
                         {
-                            removedEdges_.Add(edge);
+                            removedEdges_.Add(reported.Edges.ElementAt(rootPath.EdgeCount));
                         }
                     }
                     var spurPath = DijkstraShortestPath(
@@ -195,7 +193,11 @@ namespace i2.Notebook.NuGraph.Algorithms.RankedShortestPath
                         // Appends the detour to the prefix, and the combined weight becomes the
                         // candidate's queue priority.
                         rootPath.Add(spurPath);
-                        queue.Enqueue(rootPath);
+                        // Two reported routes can yield the same candidate; it is queued once.
+                        if (!queue.ToArray().Any(p => p.Edges.SequenceEqual(rootPath.Edges)))
+                        {
+                            queue.Enqueue(rootPath);
+                        }
                     }
                 }
             }
