@@ -253,10 +253,10 @@ namespace NuGraphJ.Tests
       Assert.Equal(new[] { new NgPoint(0.5 * (C(layout, "d").X + C(layout, "f").X), 180) }, layout.Geometry(df).GetControlPoints());
 
       // w is reached first from b, so b-z and the non-tree edge c-w cross; reducing crossings
-      // hangs w under c instead.
+      // hangs w under c instead. The parallel edge c-w changes nothing.
       foreach (bool reduce in new[] { false, true })
       {
-        g = U("ab ac bz bw cw");
+        g = U("ab ac bz bw cw cw");
         layout = L(g);
         alg = Hierarchy(g, layout);
         alg.ReduceCrossings = reduce;

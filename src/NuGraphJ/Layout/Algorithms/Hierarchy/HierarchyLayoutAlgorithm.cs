@@ -693,8 +693,13 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy
                             // Unlike the standard tree, every edge to the next level is kept,
                             // including to vertices another parent reached first, so MakeTree can
                             // choose the nearest parent later. Edges to vertices on other levels
-                            // are dropped because FindOrCreateVertexRecord returns null.
-                            ctg.AddEdge(new Edge<VertexRecord>(vr, newVR));
+                            // are dropped because FindOrCreateVertexRecord returns null. Parallel
+                            // edges of the graph give a single edge here, as the tree graph refuses
+                            // parallel edges.
+                            if (!GraphUtilities.GetNeighbours(ctg, vr).Contains(newVR))
+                            {
+                                ctg.AddEdge(new Edge<VertexRecord>(vr, newVR));
+                            }
                         }
                     }
                 }
