@@ -315,12 +315,16 @@ namespace NuGraph.Tests
     {
       var g = Directed("a-b", "b-d", "a-c", "c-d", "b-c", "a-d");
       var yen = new YenRankedShortestPathAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, Weights(RankedWeights));
-      yen.ShortestPathCount = 4;
+      // More paths asked for than exist: each of the four is listed once.
+      yen.ShortestPathCount = 10;
       yen.Compute("a", "d");
       Assert.Equal("abd:2 acd:3 abcd:3 ad:5", Show(yen.ComputedShortestPaths));
 
+      yen.Compute("d", "a");
+      Assert.Equal(0, yen.ComputedShortestPathCount);
+
       yen.ShortestPathsOnly = true;
-      yen.Compute();
+      yen.Compute("a", "d");
       Assert.Equal("abd:2", Show(yen.ComputedShortestPaths));
     }
 
@@ -379,6 +383,21 @@ namespace NuGraph.Tests
       // The two shortest paths (s to t and t to s) both pass a.
       Assert.Equal(100, cn.TerminalBetweenVertex["a"]);
       Assert.Equal(0, cn.TerminalBetweenVertex["b"]);
+    }
+  
+    [Fact]
+    public void MakeReversalMapPairsOppositeEdgesAndReturnsTheRest()
+    {
+      var g = Directed("a-b", "b-a", "c-a", "d-d");
+      Assert.Equal(2, AlgorithmUtilities.CreateVertexIndexer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g)("c"));
+      PropertyMap<Edge<string>, Edge<string>> reversals;
+      List<Edge<string>> unpaired = AlgorithmUtilities.MakeReversalMap<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, out reversals);
+      Assert.Equal(2, reversals.Count);
+      Assert.Same(Find(g, "b", "a"), reversals[Find(g, "a", "b")]);
+      Assert.Same(Find(g, "a", "b"), reversals[Find(g, "b", "a")]);
+      // c->a is taken off each sorted list unmatched, so it is listed once for each; the loop
+      // d->d matches itself and is left out.
+      Assert.Equal(new[] { Find(g, "c", "a"), Find(g, "c", "a") }, unpaired);
     }
   }
 }
