@@ -308,6 +308,20 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Sgf {
 namespace i2.Notebook.NuGraphJ.Layout {
     public enum VertexType { Icon, Box }
 }
+namespace i2.Notebook.NuGraphJ.Layout.Algorithms {
+    /// <summary>
+    /// Lets callers observe the layout after each iteration, for example to redraw an animation
+    /// while the layout runs.
+    /// </summary>
+    public interface IAnimatedLayoutAlgorithm<TGraph, TVertex, TEdge> : i2.Notebook.NuGraphJ.Layout.Algorithms.ILayoutAlgorithm<TGraph, TVertex, TEdge>, i2.Notebook.NuGraphJ.Graphs.Algorithms.IGraphAlgorithm<TGraph, TVertex, TEdge>, i2.Notebook.NuGraphJ.Computations.INgComputation where TGraph : i2.Notebook.NuGraphJ.Graphs.Concepts.IVertexListGraph<TVertex, TEdge>, i2.Notebook.NuGraphJ.Graphs.Concepts.IEdgeListGraph<TVertex, TEdge> where TEdge : i2.Notebook.NuGraphJ.Graphs.Concepts.IEdge<TVertex> {
+        void AddIterationEndedObserver(LayoutAction<TVertex, TEdge> action);
+        void RemoveIterationEndedObserver(LayoutAction<TVertex, TEdge> action);
+    }
+    public interface ILayoutAlgorithm<TGraph, TVertex, TEdge> : i2.Notebook.NuGraphJ.Graphs.Algorithms.IGraphAlgorithm<TGraph, TVertex, TEdge>, i2.Notebook.NuGraphJ.Computations.INgComputation where TGraph : i2.Notebook.NuGraphJ.Graphs.Concepts.IVertexListGraph<TVertex, TEdge>, i2.Notebook.NuGraphJ.Graphs.Concepts.IEdgeListGraph<TVertex, TEdge> where TEdge : i2.Notebook.NuGraphJ.Graphs.Concepts.IEdge<TVertex> {
+        Layout<TVertex, TEdge> VisitedLayout { get; }
+    }
+    public delegate void LayoutAction<TVertex, TEdge>(Layout<TVertex, TEdge> layout) where TEdge : i2.Notebook.NuGraphJ.Graphs.Concepts.IEdge<TVertex>;
+}
 namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Component {
     public enum SingletonLayoutEnum { Standard, Border, Baseline }
 }
@@ -369,6 +383,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy.Tree {
         /// </summary>
         double NodeSeparation(TNode node1, TNode node2);
     }
+    public interface INodeExtent<TNode> {
+        NgSize GetSize(TNode node);
+        NgVector GetOrigin(TNode node);
+    }
     public interface IRootedTree<TNode> {
         TNode Root { get; }
         TNode GetParent(TNode node);
@@ -382,10 +400,6 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy.Tree {
         TNode GetFirstChild(TNode parentNode);
         TNode GetLastChild(TNode parentNode);
     }
-    public interface INodeExtent<TNode> {
-        NgSize GetSize(TNode node);
-        NgVector GetOrigin(TNode node);
-    }
     public enum RootLocationEnum { Top, Left, Bottom, Right }
 }
 namespace i2.Notebook.NuGraphJ.Layout.Compatibility {
@@ -393,6 +407,13 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility {
     public enum GdpHierarchyDirection { Downward, Upward }
     public enum GdpHierarchyOrientation { LeftToRight, TopToBottom, RightToLeft, BottomToTop }
     public enum GdpLayerJustification { Top, Middle, Bottom }
+    internal interface IGdpTwoLayerCrossMinModule {
+        GdpHierarchy Hierarchy { get; }
+        /// <summary>
+        /// Reorders FreeLayer against the neighbouring layer that lies in the FixedDir direction.
+        /// </summary>
+        void DoCommand(GdpLayer FreeLayer, GdpHierarchyDirection FixedDir);
+    }
 }
 namespace i2.Notebook.NuGraphJ.Layout.Controllers.Peacock {
     public enum PeacockStyleEnum { Classic, NeoClassic, Compact }
