@@ -168,6 +168,15 @@ namespace NuGraphJ.Tests
 
       VertexGeometry vg;
       EdgeGeometry eg;
+      // A culture with a decimal comma must not add fields.
+      var culture = System.Globalization.CultureInfo.CurrentCulture;
+      System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+      try
+      {
+        Assert.True(VertexGeometry.TryParse(layout["a"].ToString(), out vg));
+        Assert.Equal(1.5, vg.CenterX);
+      }
+      finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
       Assert.False(VertexGeometry.TryParse("Icon,1,2,3", out vg));
       Assert.False(EdgeGeometry.TryParse("POLYLINE,0,0,1", out eg));
       Assert.False(EdgeGeometry.TryParse("LINE,0,0,1,1", out eg));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using i2.Notebook.NuGraphJ.Graphs.Serialization;
 
 namespace i2.Notebook.NuGraphJ.Layout {
@@ -327,10 +328,10 @@ namespace i2.Notebook.NuGraphJ.Layout {
         /// </returns>
         public override string ToString() {
             // Seven comma-separated fields in the order type, center X, center Y, width, height,
-            // origin X, origin Y; TryParse reads the same order. Numbers use the current culture,
-            // so a culture with a comma as the decimal separator would add extra commas and break
-            // the round trip.
-            string str = mType.ToString() + "," + mCenter.X.ToString() + "," + mCenter.Y.ToString() + "," + mSize.Width.ToString() + "," + mSize.Height.ToString() + "," + mOrigin.X.ToString() + "," + mOrigin.Y.ToString();
+            // origin X, origin Y; TryParse reads the same order. Numbers use the invariant culture,
+            // so a decimal comma never adds fields.
+            CultureInfo culture = CultureInfo.InvariantCulture;
+            string str = mType.ToString() + "," + mCenter.X.ToString(culture) + "," + mCenter.Y.ToString(culture) + "," + mSize.Width.ToString(culture) + "," + mSize.Height.ToString(culture) + "," + mOrigin.X.ToString(culture) + "," + mOrigin.Y.ToString(culture);
 
             return str;
         }
@@ -362,24 +363,26 @@ namespace i2.Notebook.NuGraphJ.Layout {
 
             double x, y, w, h, xOrigin, yOrigin;
 
-            // Each number is parsed with the current culture, matching ToString; on the first
+            // Each number is parsed with the invariant culture, matching ToString; on the first
             // failure the method returns false without building a geometry.
-            if (! double.TryParse(tokens[1], out x))
+            NumberStyles styles = NumberStyles.Float | NumberStyles.AllowThousands;
+            CultureInfo culture = CultureInfo.InvariantCulture;
+            if (! double.TryParse(tokens[1], styles, culture, out x))
                 return false;
 
-            if (! double.TryParse(tokens[2], out y))
+            if (! double.TryParse(tokens[2], styles, culture, out y))
                 return false;
 
-            if (! double.TryParse(tokens[3], out w))
+            if (! double.TryParse(tokens[3], styles, culture, out w))
                 return false;
 
-            if (! double.TryParse(tokens[4], out h))
+            if (! double.TryParse(tokens[4], styles, culture, out h))
                 return false;
             
-            if (!double.TryParse(tokens[5], out xOrigin))
+            if (!double.TryParse(tokens[5], styles, culture, out xOrigin))
                 return false;
 
-            if (!double.TryParse(tokens[6], out yOrigin))
+            if (!double.TryParse(tokens[6], styles, culture, out yOrigin))
                 return false;
 
             NgPoint center = new NgPoint(x, y);
