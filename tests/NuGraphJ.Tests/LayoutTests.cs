@@ -12,6 +12,8 @@ using i2.Notebook.NuGraphJ.Layout;
 using i2.Notebook.NuGraphJ.Layout.Algorithms.Circular;
 using i2.Notebook.NuGraphJ.Layout.Algorithms.Component;
 using i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected;
+using i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Forces;
+using i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Solvers;
 using i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy;
 using i2.Notebook.NuGraphJ.Layout.Algorithms.Miscellaneous;
 using i2.Notebook.NuGraphJ.Layout.Algorithms.Rank;
@@ -322,6 +324,23 @@ namespace NuGraphJ.Tests
         Func<Tuple<string, string>, double> d = p => Dist(layout.GetCentre(p.Item1), layout.GetCentre(p.Item2));
         bool adjacent(Tuple<string, string> p) => g.Edges.Any(e => e.Vertex1 == p.Item1 && e.Vertex2 == p.Item2);
         Assert.True(pairs.Where(adjacent).Average(d) < pairs.Where(p => !adjacent(p)).Average(d), "mode " + mode);
+      }
+    }
+
+    [Fact]
+    public void ForceSolversRelaxASpringToItsLength()
+    {
+      foreach (int solver in new[] { 0, 1 })
+      {
+        var sim = new ForceSimulator(2, 50);
+        var anchor = sim.CreateItem(new double[] { 0, 0 }, new double[] { 1, 1 }, true);
+        var free = sim.CreateItem(new double[] { 200, 0 }, new double[] { 1, 1 }, false);
+        sim.AddSpring(new StandardSpring(anchor, free, 0.1, 50));
+        ForceDirectedSolver s = solver == 0 ? new SteepestDescentSolver(sim, 0.001, 500) : (ForceDirectedSolver)new ConjugateGradientsSolver(sim, 500);
+        for (int i = 0; i < 2000 && !s.ImproveSolution(); i++) { }
+
+        Assert.Equal(new double[] { 0, 0 }, anchor.Location);
+        Assert.True(Math.Abs(free.Location[0] - 50) < 1 && Math.Abs(free.Location[1]) < 1e-6, "solver " + solver + ": " + free.Location[0] + "," + free.Location[1]);
       }
     }
 
