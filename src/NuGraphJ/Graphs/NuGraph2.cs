@@ -346,7 +346,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Component.Mapper {
         double Height { get; }
         double Area { get; }
         /// <summary>
-        /// Derived from Width and Height, for example a 200 by 100 mapping has an Area of 20000.
+        /// Width divided by Height, for example a 200 by 100 mapping has an AspectRatio of 2.
         /// </summary>
         double AspectRatio { get; }
         System.Collections.Generic.List<IMappedComponentInfo> MappedComponents { get; }
