@@ -245,18 +245,24 @@ namespace NuGraphJ.Tests
     {
       var g = U("ab bc de fg");
       g.AddVertex("h");
-      var layout = Boxes(g);
-      layout.SetCenter("b", 30, 0);
-      layout.SetCenter("c", 60, 0);
-      var components = new Dictionary<string, int> { { "a", 0 }, { "b", 0 }, { "c", 0 }, { "d", 1 }, { "e", 1 }, { "f", 2 }, { "g", 2 }, { "h", 3 } };
-      new ComponentLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, layout, components, null, StringComparer.Ordinal) { ComponentSeparation = 10 }.Compute();
+      g.AddVertex("i");
+      var components = new Dictionary<string, int> { { "a", 0 }, { "b", 0 }, { "c", 0 }, { "d", 1 }, { "e", 1 }, { "f", 2 }, { "g", 2 }, { "h", 3 }, { "i", 4 } };
+      foreach (var singletons in new[] { SingletonLayoutEnum.Standard, SingletonLayoutEnum.Border, SingletonLayoutEnum.Baseline })
+        foreach (bool subRows in new[] { false, true })
+        {
+          var layout = Boxes(g);
+          layout.SetCenter("b", 30, 0);
+          layout.SetCenter("c", 60, 0);
+          new ComponentLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, layout, components, null, StringComparer.Ordinal)
+            { ComponentSeparation = 10, SingletonLayout = singletons, SubRowPacking = subRows }.Compute();
 
-      var boxes = components.GroupBy(p => p.Value).Select(grp => Box(layout, grp.Select(p => p.Key))).ToList();
-      for (int i = 0; i < boxes.Count; i++)
-        for (int j = i + 1; j < boxes.Count; j++)
-          Assert.False(Overlap(boxes[i], boxes[j]), i + " overlaps " + j);
-      // Packing moves a component as a whole.
-      Assert.Equal(30, layout.GetCentre("b").X - layout.GetCentre("a").X, 9);
+          var boxes = components.GroupBy(p => p.Value).Select(grp => Box(layout, grp.Select(p => p.Key))).ToList();
+          for (int i = 0; i < boxes.Count; i++)
+            for (int j = i + 1; j < boxes.Count; j++)
+              Assert.False(Overlap(boxes[i], boxes[j]), singletons + " " + subRows + ": " + i + " overlaps " + j);
+          // Packing moves a component as a whole.
+          Assert.Equal(30, layout.GetCentre("b").X - layout.GetCentre("a").X, 9);
+        }
     }
 
     [Fact]
