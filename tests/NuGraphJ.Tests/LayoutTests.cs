@@ -295,6 +295,12 @@ namespace NuGraphJ.Tests
 
       Assert.Equal(8, g.Vertices.Select(v => layout.GetCentre(v)).Distinct().Count());
       Assert.Equal(0, Crossings(layout, g.Edges));
+
+      // K5 is not planar; it is still laid out, on distinct places.
+      var k5 = U("ab ac ad ae bc bd be cd ce de");
+      var k5Layout = Boxes(k5);
+      new PlanarRankLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(k5, k5Layout, StringComparer.Ordinal) { BaseFlip = true }.Compute();
+      Assert.Equal(5, k5.Vertices.Select(v => k5Layout.GetCentre(v)).Distinct().Count());
     }
 
     [Fact]
