@@ -411,16 +411,9 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
                 // Must run before the dictionary removal below, because RemoveOutEdgeIf looks v up
                 // and would throw VertexNotFoundException once the record is gone.
                 this.ClearOutEdges(v);
-                // Edges into v sit in other vertices' lists, found only by walking all edges.
-                List<TEdge> inEdges = new List<TEdge>();
-                foreach (TEdge e in this.Edges)
-                {
-                    if (this.Target(e).Equals(v))
-                    {
-                        inEdges.Add(e);
-                    }
-                }
-                this.RemoveEdges(inEdges);
+                // Edges into v sit in other vertices' lists, found only by walking all edges; with
+                // the out-edges gone, every edge still touching v is one of them.
+                this.RemoveEdgeIf(new IncidentEdgePredicate<TVertex, TEdge>(v));
                 vr.Prev.Next = vr.Next;
                 vr.Next.Prev = vr.Prev;
                 this.mVertexRecords.Remove(v);
