@@ -16,10 +16,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
                 return false;
 
             EqualityComparer<TVertex> comparer = EqualityComparer<TVertex>.Default;
-            List<TEdge> removedEdges = this.mAllEdges.FindAll(e => comparer.Equals(e.Vertex1, v) || comparer.Equals(e.Vertex2, v));
-            this.mAllEdges.RemoveAll(e => comparer.Equals(e.Vertex1, v) || comparer.Equals(e.Vertex2, v));
-            foreach (TEdge e in removedEdges)
-                this.OnEdgeRemoved(e);
+            this.RemoveEdges(this.mAllEdges.FindAll(e => comparer.Equals(e.Vertex1, v) || comparer.Equals(e.Vertex2, v)));
 
             this.OnVertexRemoved(v);
             return true;
