@@ -326,6 +326,15 @@ namespace NuGraph.Tests
       yen.ShortestPathsOnly = true;
       yen.Compute("a", "d");
       Assert.Equal("abd:2", Show(yen.ComputedShortestPaths));
+
+      // c is reached by a-c and by a-b-c. The detour at c of a-b-c-d may still take c-e, although
+      // the listed a-c-e-d uses it, because only routes starting a-b-c hide their edge out of c.
+      g = Directed("a-b", "a-c", "b-c", "c-d", "c-e", "e-d");
+      yen = new YenRankedShortestPathAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g,
+        Weights(new Dictionary<string, double> { { "a-b", 2 }, { "a-c", 3 }, { "b-c", 3 }, { "c-d", 1 }, { "c-e", 1 }, { "e-d", 1 } }));
+      yen.ShortestPathCount = 10;
+      yen.Compute("a", "d");
+      Assert.Equal("acd:4 aced:5 abcd:6 abced:7", Show(yen.ComputedShortestPaths));
     }
 
     [Fact]
