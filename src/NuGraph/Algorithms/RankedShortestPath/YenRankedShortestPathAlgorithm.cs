@@ -168,8 +168,7 @@ namespace i2.Notebook.NuGraph.Algorithms.RankedShortestPath
                     var removedEdges_ = new SimpleSet<TEdge>();
                     foreach (var reported in ComputedShortestPaths)
                     {
-                        if (reported.EdgeCount > rootPath.EdgeCount &&
-                            reported.Edges.Take(rootPath.EdgeCount).SequenceEqual(rootPath.Edges))
+                        if (reported.Edges.Take(rootPath.EdgeCount).SequenceEqual(rootPath.Edges))
                         {
                             removedEdges_.Add(reported.Edges.ElementAt(rootPath.EdgeCount));
                         }
