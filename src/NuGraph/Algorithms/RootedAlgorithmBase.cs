@@ -32,12 +32,6 @@ namespace i2.Notebook.NuGraph.Algorithms
             this.mHasRootVertex = true;
         }
 
-        public void ClearRootVertex()
-        {
-            this.mRootVertex = default(TVertex);
-            this.mHasRootVertex = false;
-        }
-
         /// <summary>
         /// Sets the root vertex, then computes.
         /// </summary>
