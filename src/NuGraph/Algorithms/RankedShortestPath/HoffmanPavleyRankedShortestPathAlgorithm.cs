@@ -141,8 +141,7 @@ namespace i2.Notebook.NuGraph.Algorithms.RankedShortestPath
         private Path<TVertex, TEdge> Copy(Path<TVertex, TEdge> path)
         {
             Path<TVertex, TEdge> copy = new Path<TVertex, TEdge>(path.Source, this.mEdgeWeights);
-            foreach (TEdge e in path.Edges)
-                copy.Add(e);
+            copy.Add(path);
             return copy;
         }
 
