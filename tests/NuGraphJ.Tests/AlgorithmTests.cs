@@ -263,6 +263,20 @@ namespace NuGraphJ.Tests
     }
 
     [Fact]
+    public void YenHidesOnlyTheEdgesOfPathsSharingThePrefix()
+    {
+      // After abd and abed, the spur at b behind the prefix acb must still be able to take b-e,
+      // and acbd, found from both abd and abed, must be listed once.
+      var g = B("ab bd be ed ac cb");
+      var weights = new Dictionary<string, double> { { "ab", 1 }, { "bd", 1 }, { "be", 1 }, { "ed", 1 }, { "ac", 2 }, { "cb", 1 } };
+      var yen = new YenRankedShortestPathAlgorithm<BGraph<string, Edge<string>>, string, Edge<string>>(g, e => weights[Name(e)]);
+      yen.ShortestPathCount = 10;
+      yen.Compute("a", "d");
+      Assert.Equal(new[] { "abd", "abed", "acbd", "acbed" },
+                   yen.ComputedShortestPaths.Select(p => string.Concat(p.Vertices)));
+    }
+
+    [Fact]
     public void HoffmanPavleyRanksLooplessPathsAndStopsAtTheShortest()
     {
       // Two shortest paths of weight 2, then a-b-c-d and a loop c-e-c that must not appear.

@@ -3,12 +3,13 @@
  * total weight. It first runs a Dijkstra search over the whole graph. Each accepted path is then
  * split at every vertex before the goal, and a fresh Dijkstra search looks for a detour from that
  * vertex. That search runs over a filtered view that hides the earlier part of the path and the
- * already-used out-edges. Candidate paths wait in a queue keyed by path weight, so the cheapest
- * one is accepted next. The loop ends when the count is reached, the queue empties or, with
- * ShortestPathsOnly, a costlier path appears.
+ * out-edges taken there by accepted paths sharing that prefix. Candidate paths wait in a queue
+ * keyed by path weight, so the cheapest one is accepted next. The loop ends when the count is
+ * reached, the queue empties or, with ShortestPathsOnly, a costlier path appears.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using i2.Notebook.NuGraphJ.Collections;
 using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms.ShortestPath;
@@ -101,10 +102,6 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath
       var shortestWeight = shortestPath.Weight;
       shortestPaths.Enqueue(shortestPath);
 
-      // This set only grows, so each spur vertex has every out-edge from any accepted path
-      // blocked, and each detour must leave by an edge not used so far.
-      var visitedEdges = new NgHashSet<TEdge>();
-
       while (shortestPaths.Count > 0 && ComputedShortestPathCount < ShortestPathCount)
       {
         ThrowIfCancellationRequested();
@@ -121,7 +118,6 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath
         }
 
         AddComputedShortestPath(shortestPath);
-        visitedEdges.AddItems(shortestPath.Edges);
 
         foreach (var spurNodeVertex in shortestPath.Vertices)
         {
@@ -150,11 +146,11 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath
           }
 
           var removedEdges = new NgHashSet<TEdge>();
-          foreach (var outEdge in VisitedGraph.OutEdges(spurNodeVertex))
+          foreach (var computedPath in ComputedShortestPaths)
           {
-            if (visitedEdges.Contains(outEdge))
+            if (computedPath.EdgeCount > rootPath.EdgeCount && computedPath.Edges.Take(rootPath.EdgeCount).SequenceEqual(rootPath.Edges))
             {
-              removedEdges.Add(outEdge);
+              removedEdges.Add(computedPath.Edges.ElementAt(rootPath.EdgeCount));
             }
           }
 
@@ -164,11 +160,14 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath
           ThrowIfCancellationRequested();
 
           // Only a detour with at least one edge is joined to the root part and queued as a
-          // candidate.
+          // candidate, once, though two accepted paths can yield it.
           if (newShortestSpurPath.EdgeCount > 0)
           {
             rootPath.Add(newShortestSpurPath);
-            shortestPaths.Enqueue(rootPath);
+            if (!shortestPaths.ToList().Exists(path => path.Edges.SequenceEqual(rootPath.Edges)))
+            {
+              shortestPaths.Enqueue(rootPath);
+            }
           }
         }
       }
