@@ -260,6 +260,10 @@ namespace NuGraphJ.Tests
       Assert.Equal(new[] { "abd", "acd", "abcd" },
                    yen.ComputedShortestPaths.Select(p => string.Concat(p.Vertices)));
       Assert.Equal(new[] { 2.0, 3.0, 4.0 }, yen.ComputedShortestPaths.Select(p => p.Weight));
+
+      // d reaches nothing, so there is no path back to a.
+      yen.Compute("d", "a");
+      Assert.Empty(yen.ComputedShortestPaths);
     }
 
     [Fact]

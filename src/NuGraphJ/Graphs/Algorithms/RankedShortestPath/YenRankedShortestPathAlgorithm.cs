@@ -100,7 +100,11 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath
 
       // The weight of the first path is the baseline for the ShortestPathsOnly cut-off.
       var shortestWeight = shortestPath.Weight;
-      shortestPaths.Enqueue(shortestPath);
+      // An empty path means the goal cannot be reached, unless it is the root itself.
+      if (shortestPath.EdgeCount > 0 || rootVertex.Equals(goalVertex))
+      {
+        shortestPaths.Enqueue(shortestPath);
+      }
 
       while (shortestPaths.Count > 0 && ComputedShortestPathCount < ShortestPathCount)
       {
