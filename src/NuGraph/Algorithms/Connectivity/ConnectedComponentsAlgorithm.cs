@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraph.Algorithms.Search;
-using i2.Notebook.NuGraph.Algorithms.Services;
 using i2.Notebook.NuGraph.Concepts;
 
 namespace i2.Notebook.NuGraph.Algorithms.Connectivity
@@ -26,12 +25,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Connectivity
         }
 
         public ConnectedComponentsAlgorithm(TGraph g, IDictionary<TVertex, int> components)
-            : this(null, g, components)
-        {
-        }
-
-        public ConnectedComponentsAlgorithm(IComputationComponent host, TGraph g, IDictionary<TVertex, int> components)
-            : base(host, g)
+            : base(null, g)
         {
             if (components == null)
                 throw new ArgumentNullException("components");

@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraph.Algorithms.Search;
-using i2.Notebook.NuGraph.Algorithms.Services;
 using i2.Notebook.NuGraph.Concepts;
 
 namespace i2.Notebook.NuGraph.Algorithms.Connectivity
@@ -29,12 +28,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Connectivity
         private Stack<TVertex> mStack;
 
         public StronglyConnectedComponentsAlgorithm(TGraph g, IDictionary<TVertex, int> components)
-            : this(null, g, components)
-        {
-        }
-
-        public StronglyConnectedComponentsAlgorithm(IComputationComponent host, TGraph g, IDictionary<TVertex, int> components)
-            : base(host, g)
+            : base(null, g)
         {
             if (components == null)
                 throw new ArgumentNullException("components");

@@ -21,12 +21,7 @@ namespace i2.Notebook.NuGraph.Algorithms.Connectivity
         private int mComponentCount;
 
         public WeaklyConnectedComponentsAlgorithm(TGraph g, IDictionary<TVertex, int> components)
-            : this(null, g, components)
-        {
-        }
-
-        public WeaklyConnectedComponentsAlgorithm(IComputationComponent host, TGraph g, IDictionary<TVertex, int> components)
-            : base(host, g)
+            : base(null, g)
         {
             if (components == null)
                 throw new ArgumentNullException("components");

@@ -21,12 +21,7 @@ namespace i2.Notebook.NuGraph.Algorithms.MinimumSpanningTree
         private readonly Func<TEdge, double> mWeights;
 
         public PrimMinimumSpanningTreeAlgorithm(TGraph visitedGraph, Func<TEdge, double> weights)
-            : this(null, visitedGraph, weights)
-        {
-        }
-
-        public PrimMinimumSpanningTreeAlgorithm(IComputationComponent host, TGraph visitedGraph, Func<TEdge, double> weights)
-            : base(host, visitedGraph)
+            : base(null, visitedGraph)
         {
             if (weights == null)
                 throw new ArgumentNullException("weights");

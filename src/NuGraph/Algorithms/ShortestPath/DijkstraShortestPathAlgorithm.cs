@@ -23,12 +23,7 @@ namespace i2.Notebook.NuGraph.Algorithms.ShortestPath
         private Dictionary<TVertex, double> mDistances;
 
         public DijkstraShortestPathAlgorithm(TGraph visitedGraph, Func<TEdge, double> weights)
-            : this(null, visitedGraph, weights)
-        {
-        }
-
-        public DijkstraShortestPathAlgorithm(IComputationComponent host, TGraph visitedGraph, Func<TEdge, double> weights)
-            : base(host, visitedGraph)
+            : base(null, visitedGraph)
         {
             if (weights == null)
                 throw new ArgumentNullException("weights");

@@ -19,12 +19,7 @@ namespace i2.Notebook.NuGraph.Algorithms.TopologicalSort
         private IList<TVertex> mSortedVertices;
 
         public SourceFirstTopologicalSortAlgorithm(TGraph g)
-            : this(null, g)
-        {
-        }
-
-        public SourceFirstTopologicalSortAlgorithm(IComputationComponent host, TGraph g)
-            : base(host, g)
+            : base(null, g)
         {
         }
 

@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using i2.Notebook.NuGraph.Algorithms.Search;
-using i2.Notebook.NuGraph.Algorithms.Services;
 using i2.Notebook.NuGraph.Concepts;
 using i2.Notebook.NuGraph.Exceptions;
 
@@ -19,12 +18,7 @@ namespace i2.Notebook.NuGraph.Algorithms.TopologicalSort
         private IList<TVertex> mSortedVertices;
 
         public TopologicalSortAlgorithm(TGraph g)
-            : this(null, g)
-        {
-        }
-
-        public TopologicalSortAlgorithm(IComputationComponent host, TGraph g)
-            : base(host, g)
+            : base(null, g)
         {
         }
 
