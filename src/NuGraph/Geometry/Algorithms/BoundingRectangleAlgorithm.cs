@@ -1,6 +1,6 @@
 /*
  * Finds the smallest-area rectangle, in any orientation, around a convex polygon given as hull
- * points in counter-clockwise order, using rotating calipers. InternalCompute picks the hull points
+ * points in counter-clockwise order, using rotating calipers. Compute picks the hull points
  * that are extreme in x and y. It then repeatedly turns the four calipers by the smallest angle
  * that lays one of them flat on a hull edge, measures the box at each step and keeps the smallest.
  * After Compute, results are read as a rotation angle plus two corners expressed in the rotated
@@ -11,7 +11,7 @@ using System.Collections.Generic;
 
 namespace i2.Notebook.NuGraph.Geometry.Algorithms
 {
-    public class BoundingRectangleAlgorithm : GeometryAlgorithmBase
+    public class BoundingRectangleAlgorithm
     {
         /// <summary>
         /// Edges run between consecutive points and wrap from the last point to the first.
@@ -73,7 +73,7 @@ namespace i2.Notebook.NuGraph.Geometry.Algorithms
             get { return mBestBox.MaxPoint; }
         }
 
-        protected override void InternalCompute()
+        public void Compute()
         {
             GetInitialExtrema();
             mCurrentBox.Rotation = new Vector(1, 0);

@@ -7,7 +7,7 @@ namespace i2.Notebook.NuGraph.Geometry.Algorithms
     /// counter-clockwise from the lowest of the leftmost points, without repeating the first point
     /// and without points lying in the middle of a hull side, as BoundingRectangleAlgorithm expects.
     /// </summary>
-    public class ConvexHullAlgorithm : GeometryAlgorithmBase
+    public class ConvexHullAlgorithm
     {
         private List<Point> mPoints;
         private List<Point> mHullPoints;
@@ -23,7 +23,7 @@ namespace i2.Notebook.NuGraph.Geometry.Algorithms
             get { return mHullPoints; }
         }
 
-        protected override void InternalCompute()
+        public void Compute()
         {
             // The caller's list is left in its order.
             List<Point> points = new List<Point>(mPoints);
