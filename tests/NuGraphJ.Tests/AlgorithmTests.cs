@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using i2.Notebook.NuGraphJ.Computations;
-using i2.Notebook.NuGraphJ.Graphs;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms.Connectivity;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath;
@@ -150,7 +149,6 @@ namespace NuGraphJ.Tests
       dfs.Compute("b");
       Assert.Equal(new[] { "start b", "tree ab", "back ab", "finish a", "tree bc", "back bc", "finish c", "finish b",
                            "start d", "finish d" }, events);
-      Assert.Equal(GraphColor.Black, dfs.GetVertexColor("d"));
     }
 
     [Fact]

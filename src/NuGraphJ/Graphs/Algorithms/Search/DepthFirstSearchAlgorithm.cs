@@ -28,8 +28,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Search
     public sealed class DepthFirstSearchAlgorithm<TGraph, TVertex, TEdge> :
         RootedAlgorithmBase<TGraph, TVertex, TEdge>,
         IVertexPredecessorRecorderAlgorithm<TVertex, TEdge>,
-        IVertexTimeStamperAlgorithm<TVertex, TEdge>,
-        IVertexColorizerAlgorithm<TVertex, TEdge>
+        IVertexTimeStamperAlgorithm<TVertex, TEdge>
         where TGraph : IVertexListGraph<TVertex, TEdge>, IAdjacencyListGraph<TVertex, TEdge>
         where TEdge : IEdge<TVertex>
     {
@@ -44,18 +43,6 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Search
         public DepthFirstSearchAlgorithm(TGraph visitedGraph)
             : base(visitedGraph, NgCancellationToken.None)
         {
-        }
-
-        /// <summary>
-        /// The colour of v in the last search: White if it was never discovered, Gray while it is
-        /// open, Black once it is finished.
-        /// </summary>
-        public GraphColor GetVertexColor(TVertex v)
-        {
-            GraphColor color;
-            if (vertexColors == null || !vertexColors.TryGetValue(v, out color))
-                return GraphColor.White;
-            return color;
         }
 
         /// <summary>Called with the first vertex of each search tree.</summary>
