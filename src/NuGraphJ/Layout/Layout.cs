@@ -64,16 +64,6 @@ namespace i2.Notebook.NuGraphJ.Layout
 				mEdgeGeometry[pair.Key] = new EdgeGeometry(pair.Value);
 		}
 
-		/// <summary>
-		/// The vertices in the layout.
-		/// </summary>
-		public IEnumerable<TVertex> Vertices { get { return mVertexGeometry.Keys; } }
-
-		/// <summary>
-		/// The edges in the layout.
-		/// </summary>
-		public IEnumerable<TEdge> Edges { get { return mEdgeGeometry.Keys; } }
-
 		public VertexGeometry Geometry(TVertex v)
 		{
 			return mVertexGeometry[v];
