@@ -30,8 +30,6 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Forces
         QuadTreeNode mRootNode;
         QuadTreeNodeFactory mNodeFactory;
 
-        public double Theta { get { return mTheta; } }
-
         /// <summary>
         /// A non-positive theta selects 0.7.
         /// </summary>
@@ -202,10 +200,6 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Forces
         /// </summary>
         void ForceHelper(ForceItem item, QuadTreeNode node)
         {
-            if (node.count == 0)
-            {
-                return;
-            }
             double dx = node.com[0] - item.Location[0];
             double dy = node.com[1] - item.Location[1];
             double r = dx * dx + dy * dy;
