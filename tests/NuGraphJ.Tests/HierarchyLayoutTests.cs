@@ -293,7 +293,7 @@ namespace NuGraphJ.Tests
       // Triangles abc and def joined by c-d, and the tail f-g-h: groups abc, def, g and h.
       var g = U("ab bc ca cd de ef fd fg gh");
       var layout = L(g);
-      var alg = new GroupedLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, layout, StringComparer.Ordinal);
+      var alg = new GroupedLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, layout, StringComparer.Ordinal, NgCancellationToken.None);
       alg.UseCentralVertex = true;
       alg.CentralVertex = "e";
       alg.Compute();

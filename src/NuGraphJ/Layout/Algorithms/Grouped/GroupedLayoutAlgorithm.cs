@@ -29,11 +29,6 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Grouped
         private bool mUseStructuralOrdering;
         private IComparer<TVertex> mVertexComparer;
 
-        public GroupedLayoutAlgorithm(TGraph visitedGraph, Layout<TVertex, TEdge> layout, IComparer<TVertex> vertexComparer)
-            : this(visitedGraph, layout, vertexComparer, NgCancellationToken.None)
-        {
-        }
-
         /// <exception cref="System.ArgumentNullException">Thrown if the vertex comparer is null.</exception>
         public GroupedLayoutAlgorithm(TGraph visitedGraph, Layout<TVertex, TEdge> layout, IComparer<TVertex> vertexComparer,
             NgCancellationToken cancelToken)
