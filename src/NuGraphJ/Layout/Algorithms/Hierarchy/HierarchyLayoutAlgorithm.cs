@@ -696,7 +696,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Hierarchy
                             // are dropped because FindOrCreateVertexRecord returns null. Parallel
                             // edges of the graph give a single edge here, as the tree graph refuses
                             // parallel edges.
-                            if (!GraphUtilities.GetNeighbours(ctg, vr).Contains(newVR))
+                            if (!ctg.OutEdges(vr, newVR).Exists())
                             {
                                 ctg.AddEdge(new Edge<VertexRecord>(vr, newVR));
                             }
