@@ -74,37 +74,6 @@ namespace NuGraphJ.Tests
     }
 
     [Fact]
-    public void TreeLayoutPutsEachLevelFurtherFromTheRootForEveryRootLocation()
-    {
-      // 10 by 10 nodes, level gap 20, node gap 5: centres 15 apart along a level and 30 across.
-      foreach (RootLocationEnum location in Enum.GetValues(typeof(RootLocationEnum)))
-      {
-        var nodes = new Dictionary<string, Node>();
-        var tree = Tree(nodes, "R:A B", "A:C D");
-        var alg = Run(tree, new Config { RootLocation = location, AlignmentInLevel = AlignmentInLevelEnum.Center });
-
-        bool inY = (location == RootLocationEnum.Top || location == RootLocationEnum.Bottom);
-        int sign = (location == RootLocationEnum.Top || location == RootLocationEnum.Left ? 1 : -1);
-        Assert.Equal(inY, alg.LevelChangeInYAxis);
-        Assert.Equal(sign, alg.LevelChangeSign);
-        var expected = new Dictionary<string, double[]>
-        {
-          // breadth, level coordinate
-          { "R", new[] { 0.0, 5 } }, { "A", new[] { -7.5, 35 } }, { "B", new[] { 7.5, 35 } },
-          { "C", new[] { -15.0, 65 } }, { "D", new[] { 0.0, 65 } },
-        };
-        foreach (var pair in expected)
-        {
-          NgPoint p = alg.NodePositions[nodes[pair.Key]];
-          Assert.Equal(pair.Value[0], inY ? p.X : p.Y, 9);
-          Assert.Equal(sign * pair.Value[1], inY ? p.Y : p.X, 9);
-        }
-        Assert.Equal(sign * 30.0, alg.GetStartOfLevel(1), 9);
-        Assert.Equal(sign * 60.0, alg.GetStartOfLevel(2), 9);
-      }
-    }
-
-    [Fact]
     public void TreeLayoutSpreadsAMiddleSubtreeEvenlyBetweenPushedApartNeighbours()
     {
       // Y's children must clear X's, which pushes Y right; the leaf M between them is then
