@@ -260,6 +260,24 @@ namespace NuGraphJ.Tests
       Assert.Equal(new[] { "abd", "acd", "abcd" },
                    yen.ComputedShortestPaths.Select(p => string.Concat(p.Vertices)));
       Assert.Equal(new[] { 2.0, 3.0, 4.0 }, yen.ComputedShortestPaths.Select(p => p.Weight));
+
+      // d reaches nothing, so there is no path back to a.
+      yen.Compute("d", "a");
+      Assert.Empty(yen.ComputedShortestPaths);
+    }
+
+    [Fact]
+    public void YenHidesOnlyTheEdgesOfPathsSharingThePrefix()
+    {
+      // After abd and abed, the spur at b behind the prefix acb must still be able to take b-e,
+      // and acbd, found from both abd and abed, must be listed once.
+      var g = B("ab bd be ed ac cb");
+      var weights = new Dictionary<string, double> { { "ab", 1 }, { "bd", 1 }, { "be", 1 }, { "ed", 1 }, { "ac", 2 }, { "cb", 1 } };
+      var yen = new YenRankedShortestPathAlgorithm<BGraph<string, Edge<string>>, string, Edge<string>>(g, e => weights[Name(e)]);
+      yen.ShortestPathCount = 10;
+      yen.Compute("a", "d");
+      Assert.Equal(new[] { "abd", "abed", "acbd", "acbed" },
+                   yen.ComputedShortestPaths.Select(p => string.Concat(p.Vertices)));
     }
 
     [Fact]
