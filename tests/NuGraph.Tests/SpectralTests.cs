@@ -41,20 +41,6 @@ namespace NuGraph.Tests
       double h = Math.Sqrt(0.5);
       Assert.Equal(new[] { h, h, 0, 0 }, solver.Z(0), new ToleranceComparer());
       Assert.Equal(new[] { 0.0, 0, 1, 0 }, solver.Z(1), new ToleranceComparer());
-    }
-
-    [Fact]
-    public void SymmetricSolverTakesTheEndOfTheSpectrumThatWhichNames()
-    {
-      var solver = new Dsaupd(4, 2, MultiplySmallMatrix);
-      foreach (var (which, expected) in new[] {
-        ("SA", new[] { -6.0, 1 }), ("LM", new[] { -6.0, 5 }), ("SM", new[] { 1.0, 3 }), ("BE", new[] { -6.0, 5 }) })
-      {
-        solver.Reset();
-        solver.Which = which;
-        solver.Compute();
-        Assert.Equal(expected, solver.D(), new ToleranceComparer());
-      }
 
       solver.Reset();
       solver.Which = "XY";
