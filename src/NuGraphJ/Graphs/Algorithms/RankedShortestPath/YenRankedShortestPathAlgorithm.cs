@@ -152,7 +152,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.RankedShortestPath
           var removedEdges = new NgHashSet<TEdge>();
           foreach (var computedPath in ComputedShortestPaths)
           {
-            if (computedPath.EdgeCount > rootPath.EdgeCount && computedPath.Edges.Take(rootPath.EdgeCount).SequenceEqual(rootPath.Edges))
+            if (computedPath.Edges.Take(rootPath.EdgeCount).SequenceEqual(rootPath.Edges))
             {
               removedEdges.Add(computedPath.Edges.ElementAt(rootPath.EdgeCount));
             }
