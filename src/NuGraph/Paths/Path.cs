@@ -153,14 +153,6 @@ namespace i2.Notebook.NuGraph.Paths
             return Tuple.Create(leftPath, rightPath);
         }
 
-        public override string ToString()
-        {
-            string s = "Path =";
-            foreach (TVertex v in this.Vertices)
-                s += " " + v.ToString();
-            return s + " : " + this.mWeight;
-        }
-
         private double GetEdgeWeight(TEdge edge)
         {
             if (this.mEdgeWeightFunc != null)
