@@ -134,8 +134,8 @@ namespace i2.Notebook.NuGraph.Representations
     /// reversed.</param>
     public override bool AddEdge(TEdge e, bool reversed)
     {
-      // The base call runs first so an edge it throws on is never put in the in-edge lists;
-      // mInEdges[mate] throws if the target vertex was never added.
+      // The base call runs first so an edge it throws on or refuses is never put in the in-edge
+      // lists.
       if (!base.AddEdge(e, reversed))
         return false;
       // Vertex1 counts as the source unless reversed is set, so a reversed edge runs from Vertex2
