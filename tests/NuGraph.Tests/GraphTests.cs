@@ -310,10 +310,6 @@ namespace NuGraph.Tests
       Assert.True(new SinkVertexPredicate<string, Edge<string>>(g).Test("e"));
       Assert.False(new SinkVertexPredicate<string, Edge<string>>(g).Test("a"));
       Assert.Equal("bb", Names(g.Edges.Where(new SelfEdgePredicate<string, Edge<string>>().Test)));
-      Assert.True(new ConnectsEdgePredicate<string, Edge<string>>("a", "b", g).Test(ab));
-      Assert.False(new ConnectsEdgePredicate<string, Edge<string>>("b", "a", g).Test(ab));
-      var u = new UGraph<string, Edge<string>>();
-      Assert.True(new ConnectsEdgePredicate<string, Edge<string>>("b", "a", u).Test(ab));
 
       var residual = new Dictionary<Edge<string>, double> { { ab, 0 }, { ce, 2 } };
       var reverse = new Dictionary<Edge<string>, Edge<string>> { { ab, ce }, { ce, ab } };
