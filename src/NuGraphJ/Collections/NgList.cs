@@ -76,13 +76,7 @@ namespace i2.Notebook.NuGraphJ.Collections
 
         public static List<T> FindAll<T>(IList<T> list, Predicate<T> match)
         {
-            List<T> result = new List<T>();
-            foreach (T item in list)
-            {
-                if (match(item))
-                    result.Add(item);
-            }
-            return result;
+            return new List<T>(NgCollectionUtilities.FindWhere(list, match));
         }
     }
 }
