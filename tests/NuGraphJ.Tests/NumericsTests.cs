@@ -54,6 +54,13 @@ namespace NuGraphJ.Tests
         Assert.Equal(f, b.RandomFloat());
         Assert.InRange(f, 0f, 1f);
       }
+
+      // Park and Miller's check of the minimal standard generator: from seed 1 the 10000th state
+      // is 1043618065, and RandomInt(2^31 - 1) returns the state plus one.
+      var check = new SchrageRandom(1);
+      for (int i = 1; i < 10000; i++)
+        check.RandomFloat();
+      Assert.Equal(1043618066, check.RandomInt(int.MaxValue));
     }
   }
 }
