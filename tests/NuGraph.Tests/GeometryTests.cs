@@ -58,5 +58,54 @@ namespace NuGraph.Tests
       Assert.Equal(4, extent.X, 9);
       Assert.Equal(2, extent.Y, 9);
     }
+
+    [Fact]
+    public void BoundingRectangleMeasuresEveryHullSide()
+    {
+      // A thin triangle whose long side is at 80 degrees: the start direction lies along no side.
+      var triangle = new List<Point> { new Point(0, 0), new Point(1.7365, 9.8481), new Point(1.8530, 4.7504) };
+      Assert.Equal(10, Area(GeometryUtilities.ConvexHull(triangle)), 0.01);
+      // Random hulls against the brute force: a side of the minimum rectangle lies along a hull
+      // edge. The calipers take edges within 0.9999 in cosine (about 0.8 degrees, modulo 90) of
+      // each other as one, so hulls with such a pair are left out.
+      var random = new Random(7);
+      for (int trial = 0; trial < 200; trial++)
+      {
+        var points = new List<Point>();
+        for (int i = 0; i < 3 + trial % 6; i++)
+          points.Add(new Point(random.NextDouble() * 10, random.NextDouble() * 10));
+        List<Point> hull = GeometryUtilities.ConvexHull(points);
+        var angles = new List<double>();
+        double best = double.MaxValue;
+        for (int i = 0; i < hull.Count; i++)
+        {
+          Vector u = hull[(i + 1) % hull.Count] - hull[i];
+          u.Normalize();
+          angles.Add((Math.Atan2(u.Y, u.X) * 180 / Math.PI + 360) % 90);
+          double minX = double.MaxValue, maxX = double.MinValue, minY = double.MaxValue, maxY = double.MinValue;
+          foreach (Point p in hull)
+          {
+            double x = p.X * u.X + p.Y * u.Y, y = -p.X * u.Y + p.Y * u.X;
+            minX = Math.Min(minX, x); maxX = Math.Max(maxX, x); minY = Math.Min(minY, y); maxY = Math.Max(maxY, y);
+          }
+          best = Math.Min(best, (maxX - minX) * (maxY - minY));
+        }
+        angles.Sort();
+        angles.Add(angles[0] + 90);
+        bool nearlyParallel = false;
+        for (int i = 1; i < angles.Count; i++)
+          nearlyParallel |= angles[i] - angles[i - 1] < 1;
+        if (!nearlyParallel)
+          Assert.Equal(best, Area(hull), 1e-6 * best);
+      }
+    }
+
+    private static double Area(List<Point> hull)
+    {
+      var algorithm = new BoundingRectangleAlgorithm(hull);
+      algorithm.Compute();
+      Vector extent = algorithm.MaxPoint - algorithm.MinPoint;
+      return extent.X * extent.Y;
+    }
   }
 }

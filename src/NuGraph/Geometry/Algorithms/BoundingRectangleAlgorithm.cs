@@ -81,9 +81,9 @@ namespace i2.Notebook.NuGraph.Geometry.Algorithms
             double bestSize = ComputeCurrentSize();
             mBestBox = mCurrentBox;
 
-            // Each step lays a caliper on a further hull edge, so hullCount - 1 steps bound the
-            // sweep.
-            for (int i = 1; i < mHullCount; i++)
+            // Each step lays a caliper on a further hull edge, so one step per edge (hullCount
+            // steps, the hull not being closed) bounds the sweep.
+            for (int i = 0; i < mHullCount; i++)
             {
                 RotateSmallestAngle();
                 // Once the cosine reaches 0 the box has turned 90 degrees, and every later
