@@ -91,6 +91,42 @@ namespace NuGraph.Tests
     }
 
     [Fact]
+    public void SgfLeavesAMissingLastPropertyMissingOnTheWayBack()
+    {
+      var g = new BidirectionalGraph<string, Edge<string>>();
+      g.AddVertex("a"); g.AddVertex("b");
+      var ab = new Edge<string>("a", "b"); var ba = new Edge<string>("b", "a");
+      g.AddEdge(ab); g.AddEdge(ba);
+      var p = new PropertyMap<string, int> { { "a", 5 }, { "b", 6 } };
+      var q = new PropertyMap<string, int> { { "b", 7 } };
+      var w = new PropertyMap<Edge<string>, double> { { ab, 2 } };
+      var serializer = new SgfSerializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, v => v, e => g.Source(e) + g.Target(e));
+      serializer.SerializeMissingPropertiesAsDefault = false;
+      serializer.AddPropertyHandler(new PropertyHandler<string>("p", p, 0));
+      serializer.AddPropertyHandler(new PropertyHandler<string>("q", q, 0));
+      serializer.AddPropertyHandler(new PropertyHandler<Edge<string>>("w", w, 1.0));
+      string text = Write(serializer.Serialize);
+      Assert.Contains("\"a\",5,\n", text.Replace("\r", ""));
+
+      var read = new BidirectionalGraph<string, Edge<string>>();
+      var readP = new PropertyMap<string, int>();
+      var readQ = new PropertyMap<string, int>();
+      var readW = new PropertyMap<Edge<string>, double>();
+      var deserializer = new SgfDeserializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(read, id => id, MakeEdge);
+      deserializer.DeserializeMissingPropertiesAsDefault = false;
+      deserializer.AddPropertyHandler(new PropertyHandler<string>("p", readP, 0));
+      deserializer.AddPropertyHandler(new PropertyHandler<string>("q", readQ, 0));
+      deserializer.AddPropertyHandler(new PropertyHandler<Edge<string>>("w", readW, 1.0));
+      deserializer.Deserialize(Reader(text));
+
+      Assert.Equal(new[] { 5, 6 }, read.Vertices.Select(v => readP[v]));
+      Assert.Equal(7, readQ["b"]);
+      Assert.False(readQ.ContainsKey("a"));
+      Assert.Equal(2.0, readW[read.Edges.First()]);
+      Assert.False(readW.ContainsKey(read.Edges.Last()));
+    }
+
+    [Fact]
     public void EdgelistReadsEdgesWithOptionalWeights()
     {
       var g = new UGraph<string, Edge<string>>();

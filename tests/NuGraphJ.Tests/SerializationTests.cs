@@ -79,6 +79,39 @@ namespace NuGraphJ.Tests
     }
 
     [Fact]
+    public void SgfLeavesAMissingLastPropertyMissingOnTheWayBack()
+    {
+      var g = new DGraph<string, Edge<string>>();
+      foreach (var v in new[] { "a", "b" }) g.AddVertex(v);
+      Edge<string> ab = new Edge<string>("a", "b"), ba = new Edge<string>("b", "a");
+      g.AddEdges(new[] { ab, ba });
+      var serializer = new SgfSerializer<DGraph<string, Edge<string>>, string, Edge<string>>(g, v => v, e => e.Vertex1 + e.Vertex2);
+      serializer.SerializeMissingPropertiesAsDefault = false;
+      serializer.AddVertexPropertyHandler(new DictionaryPropertyHandler<string>("p", new Dictionary<string, int> { { "a", 5 }, { "b", 6 } }, 0));
+      serializer.AddVertexPropertyHandler(new DictionaryPropertyHandler<string>("q", new Dictionary<string, int> { { "b", 7 } }, 0));
+      serializer.AddEdgePropertyHandler(new DictionaryPropertyHandler<Edge<string>>("w", new Dictionary<Edge<string>, double> { { ab, 2 } }, 1.0));
+      string text = Write(serializer.Serialize);
+      Assert.Contains("\"a\",5,\n", text.Replace("\r", ""));
+
+      var read = new DGraph<string, Edge<string>>();
+      var p = new Dictionary<string, int>();
+      var q = new Dictionary<string, int>();
+      var w = new Dictionary<Edge<string>, double>();
+      var deserializer = new SgfDeserializer<DGraph<string, Edge<string>>, string, Edge<string>>(read, id => id, NewEdge);
+      deserializer.DeserializeMissingPropertiesAsDefault = false;
+      deserializer.AddVertexPropertyHandler(new DictionaryPropertyHandler<string>("p", p, 0));
+      deserializer.AddVertexPropertyHandler(new DictionaryPropertyHandler<string>("q", q, 0));
+      deserializer.AddEdgePropertyHandler(new DictionaryPropertyHandler<Edge<string>>("w", w, 1.0));
+      deserializer.Deserialize(Reader(text));
+
+      Assert.Equal(new[] { 5, 6 }, read.Vertices.Select(v => p[v]));
+      Assert.Equal(new[] { "b" }, q.Keys);
+      Assert.Equal(7, q["b"]);
+      Assert.Equal(new[] { 2.0 }, w.Values);
+      Assert.Equal("a", w.Keys.Single().Vertex1);
+    }
+
+    [Fact]
     public void EdgelistReadSkipsSelfLoopsAndDefaultsMissingWeights()
     {
       var g = new DGraph<string, Edge<string>>();

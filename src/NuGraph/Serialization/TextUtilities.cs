@@ -7,7 +7,7 @@ namespace i2.Notebook.NuGraph.Serialization
 	{
 		/// <summary>
 		/// Splits on the delimiter outside qualifier pairs; qualifiers stay in the pieces. A
-		/// trailing delimiter yields no empty final piece, and an empty string gives no pieces.
+		/// trailing delimiter yields an empty final piece, and an empty string gives no pieces.
 		/// </summary>
 		public static string[] Split(string expression, string delimiter, string qualifier, bool ignoreCase)
 		{
@@ -17,10 +17,9 @@ namespace i2.Notebook.NuGraph.Serialization
 
 			List<string> strings = new List<string>();
 
-			// The last character is never tested, so a final delimiter or qualifier is kept in the
-			// last piece. Substring assumes single-character delimiter and qualifier; longer ones
-			// can read past the end.
-			for (int index = 0; index < expression.Length - 1; index++)
+			// Substring assumes single-character delimiter and qualifier; longer ones can read past
+			// the end.
+			for (int index = 0; index < expression.Length; index++)
 			{
 				if ((qualifier != null) && (string.Compare(expression.Substring(index, qualifier.Length), qualifier, stringComparison) == 0))
 				{
@@ -34,7 +33,7 @@ namespace i2.Notebook.NuGraph.Serialization
 				}
 			}
 
-			if (startIndex < expression.Length)
+			if (expression.Length > 0)
 			{
 				strings.Add(expression.Substring(startIndex, expression.Length - startIndex));
 			}

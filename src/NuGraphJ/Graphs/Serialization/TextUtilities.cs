@@ -10,7 +10,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization
         /// <summary>
         /// Splits on the delimiter except inside text between qualifier occurrences, which toggle
         /// the quoted state. Both strings are matched at each index as a string of their own
-        /// length.
+        /// length. A trailing delimiter yields an empty last token, and an empty string none.
         /// </summary>
         public static string[] Split(string expression, string delimiter,
             string qualifier, bool ignoreCase)
@@ -19,9 +19,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization
             int beginIndex = 0;
             List<string> strings = new List<string>();
 
-            // The loop stops one character early, so a delimiter in the last position is never
-            // matched. For example, "a," yields the single token "a,".
-            for (int index = 0; index < expression.Length - 1; index++)
+            for (int index = 0; index < expression.Length; index++)
             {
 
                 if ((qualifier != null) && CompareStrings(
@@ -43,7 +41,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization
                 }
             }
 
-            if (beginIndex < expression.Length)
+            if (expression.Length > 0)
             {
                 strings.Add(expression.Substring(beginIndex,
                     expression.Length - beginIndex));
