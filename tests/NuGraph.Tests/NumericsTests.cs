@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using i2.Notebook.NuGraph.Algorithms.Utilities.Arpack;
 using i2.Notebook.NuGraph.Algorithms.Utilities.Maths;
 using i2.Notebook.NuGraph.Algorithms.Utilities.Maths.UnivariateMinimizer;
@@ -69,21 +71,32 @@ namespace NuGraph.Tests
         new MapperVerticalOnly<ComponentMapping>(),
       };
       foreach (var mapper in mappers)
+        AssertNoOverlap(mapper.Mapping(boxes), boxes.Count);
+
+      // A box wider than the fixed width widens the rows and gets a main row of its own.
+      var wide = new List<IComponentInfo> { new Box(30, 10), new Box(120, 20), new Box(40, 15) };
+      var task = Task.Run(() => new MapperFixedWidthTileToSubRows<ComponentMapping>(100, true).Mapping(wide));
+      Assert.True(task.Wait(TimeSpan.FromSeconds(10)), "the mapping never returned");
+      AssertNoOverlap(task.Result, wide.Count);
+      var placedWide = task.Result.MappedComponents.Single(c => c.ComponentInfo.Width == 120);
+      foreach (var other in task.Result.MappedComponents.Where(c => c != placedWide))
+        Assert.True(other.Y + other.ComponentInfo.Height <= placedWide.Y + 1e-9 || placedWide.Y + 20 <= other.Y + 1e-9);
+    }
+
+    private static void AssertNoOverlap(ComponentMapping mapping, int count)
+    {
+      var placed = mapping.MappedComponents;
+      Assert.Equal(count, placed.Count);
+      for (int i = 0; i < placed.Count; i++)
       {
-        ComponentMapping mapping = mapper.Mapping(boxes);
-        var placed = mapping.MappedComponents;
-        Assert.Equal(boxes.Count, placed.Count);
-        for (int i = 0; i < placed.Count; i++)
+        var a = placed[i];
+        Assert.True(a.X >= -1e-9 && a.X + a.ComponentInfo.Width <= mapping.Width + 1e-9);
+        Assert.True(a.Y >= -1e-9 && a.Y + a.ComponentInfo.Height <= mapping.Height + 1e-9);
+        for (int j = i + 1; j < placed.Count; j++)
         {
-          var a = placed[i];
-          Assert.True(a.X >= -1e-9 && a.X + a.ComponentInfo.Width <= mapping.Width + 1e-9);
-          Assert.True(a.Y >= -1e-9 && a.Y + a.ComponentInfo.Height <= mapping.Height + 1e-9);
-          for (int j = i + 1; j < placed.Count; j++)
-          {
-            var b = placed[j];
-            Assert.True(a.X + a.ComponentInfo.Width <= b.X + 1e-9 || b.X + b.ComponentInfo.Width <= a.X + 1e-9 ||
-                        a.Y + a.ComponentInfo.Height <= b.Y + 1e-9 || b.Y + b.ComponentInfo.Height <= a.Y + 1e-9);
-          }
+          var b = placed[j];
+          Assert.True(a.X + a.ComponentInfo.Width <= b.X + 1e-9 || b.X + b.ComponentInfo.Width <= a.X + 1e-9 ||
+                      a.Y + a.ComponentInfo.Height <= b.Y + 1e-9 || b.Y + b.ComponentInfo.Height <= a.Y + 1e-9);
         }
       }
     }

@@ -37,8 +37,8 @@ namespace i2.Notebook.NuGraph.Layout.Algorithms.Component.Mapper
       var allCompInfos = new List<IComponentInfo>();
       foreach (IComponentInfo compInfo in compInfos)
       {
-        // The widened maximum is computed here but rows are built with mMaximumWidth, so a
-        // component wider than the limit still gets its own main row.
+        // A component wider than the limit widens the rows to its own width, so it still fits a
+        // main row.
         maximumWidth = Math.Max(maximumWidth, compInfo.Width);
         allCompInfos.Add(compInfo);
       }
@@ -48,18 +48,18 @@ namespace i2.Notebook.NuGraph.Layout.Algorithms.Component.Mapper
       while (i0 < allCompInfos.Count)
       {
         // DoPackMainRow always places at least one component because a main row has no height
-        // limit, but a component wider than the limit yields zero and this loop would not advance.
-        i0 += DoPackMainRow(i0, allCompInfos, mapping);
+        // limit and is as wide as the widest component.
+        i0 += DoPackMainRow(i0, allCompInfos, mapping, maximumWidth);
       }
 
       return mapping;
     }
 
-    private int DoPackMainRow(int startIndex, List<IComponentInfo> allCompInfos, TMapping mapping)
+    private int DoPackMainRow(int startIndex, List<IComponentInfo> allCompInfos, TMapping mapping, double maximumWidth)
     {
       // Each main row starts at the current mapping height, so rows stack downward in the order
       // the components arrive.
-      RowStruct mainRow = new RowStruct(startIndex, allCompInfos, 0, mapping.Height, mMaximumWidth);
+      RowStruct mainRow = new RowStruct(startIndex, allCompInfos, 0, mapping.Height, maximumWidth);
       mainRow.JustifyHorizontal();
       mainRow.AddToMapping(mapping);
       int n1 = mainRow.CompInfoCount;
