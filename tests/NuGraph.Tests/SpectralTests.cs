@@ -125,6 +125,13 @@ namespace NuGraph.Tests
         ordering.Compute();
         Assert.Equal(5, ArrangementCost(edges, ordering.OrderedVertices));
       }
+      // A vertex with no neighbours keeps its place and the path keeps its order.
+      g.AddVertex("z");
+      var withIsolated = new MinimumLinearOrderingAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, null, null);
+      withIsolated.Compute();
+      string order = string.Concat(withIsolated.OrderedVertices);
+      Assert.Equal(7, order.Length);
+      Assert.Contains(order.Replace("z", ""), new[] { "abcdef", "fedcba" });
     }
 
     private sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<double>

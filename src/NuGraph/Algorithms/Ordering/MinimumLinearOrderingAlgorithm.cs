@@ -657,6 +657,10 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 			/// </summary>
 			internal static double ComputeMedian(int[] nodes, int left, int right, double[] place)
 			{
+				// A vertex with no neighbours (an empty range) keeps its place; slot 0 holds the
+				// vertex itself.
+				if (left > right)
+					return place[nodes[0]];
 				int work;
 				var medPos = left + (right - left) / 2;
 				var even = 0;
@@ -712,6 +716,10 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 			/// </summary>
 			internal static double ComputeMedianWeighted(int[] nodes, double[] weights, int left, int right, double[] place)
 			{
+				// A vertex with no neighbours (an empty range) keeps its place; slot 0 holds the
+				// vertex itself.
+				if (left > right)
+					return place[nodes[0]];
 
 				double desiredW = 0;
 				int workWeighted;

@@ -599,6 +599,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
             /// </summary>
             public static double ComputeMedian(int[] nodes, int left, int right, double[] place)
             {
+                // A vertex with no neighbours (an empty range) keeps its place; slot 0 holds the
+                // vertex itself.
+                if (left > right)
+                    return place[nodes[0]];
                 int middle, v;
                 int pos = left + (right - left) / 2;
                 // C# % keeps the sign of the dividend, so the test compares against zero rather
@@ -657,6 +661,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
             /// </summary>
             public static double ComputeMedianWeighted(int[] nodes, double[] weights, int left, int right, double[] place)
             {
+                // A vertex with no neighbours (an empty range) keeps its place; slot 0 holds the
+                // vertex itself.
+                if (left > right)
+                    return place[nodes[0]];
                 double lineWeight = 0;
                 for (int i = left; i <= right; i++)
                 {
