@@ -67,7 +67,7 @@ namespace NuGraph.Tests
       Assert.Equal(10, Area(GeometryUtilities.ConvexHull(triangle)), 0.01);
       // Random hulls against the brute force: a side of the minimum rectangle lies along a hull
       // edge. The calipers take edges within 0.9999 in cosine (about 0.8 degrees, modulo 90) of
-      // each other as one, so hulls with such a pair are left out.
+      // each other, or of the x axis they start along, as one, so such hulls are left out.
       var random = new Random(7);
       for (int trial = 0; trial < 200; trial++)
       {
@@ -75,7 +75,7 @@ namespace NuGraph.Tests
         for (int i = 0; i < 3 + trial % 6; i++)
           points.Add(new Point(random.NextDouble() * 10, random.NextDouble() * 10));
         List<Point> hull = GeometryUtilities.ConvexHull(points);
-        var angles = new List<double>();
+        var angles = new List<double> { 0 };
         double best = double.MaxValue;
         for (int i = 0; i < hull.Count; i++)
         {

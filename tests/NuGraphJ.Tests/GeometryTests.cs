@@ -60,6 +60,20 @@ namespace NuGraphJ.Tests
     }
 
     [Fact]
+    public void BoundingRectangleOfAHullWithOneLeftmostPointIsMinimal()
+    {
+      // The leftmost column holds one point; the hull still comes back closed, so the calipers
+      // try every edge, and the minimum lies along (5,-8)-(19,2) with twice the triangle's area.
+      List<NgPoint> hull = GeometryUtilities.ConvexHull(new List<NgPoint> { P(5, -8), P(19, 2), P(15, 9) });
+      Assert.Equal(4, hull.Count);
+      Assert.Equal(hull[0], hull[3]);
+      var bra = new BoundingRectangleAlgorithm(hull);
+      bra.Compute();
+      NgVector extent = NgPoint.Subtract(bra.MaxPoint, bra.MinPoint);
+      Assert.Equal(138, extent.X * extent.Y, 0.138);
+    }
+
+    [Fact]
     public void RotateAtTurnsAboutTheGivenCentre()
     {
       NgMatrix m = NgMatrix.Identity;

@@ -181,10 +181,10 @@ namespace i2.Notebook.NuGraphJ.Geometry.Algorithms
                     NgList.RemoveAt(H, j);
                 }
 
-                // Reaching the starting point again means the hull is already closed, so it
-                // returns without adding a duplicate.
+                // Reaching the starting point again closes the hull.
                 if (points[i].X == H[0].X && points[i].Y == H[0].Y)
                 {
+                    H.Add(points[i]);
                     return H;
                 }
                 // Add this point to the hull.
