@@ -178,8 +178,8 @@ namespace NuGraphJ.Tests
     public void BlockBetweennessAgreesWithBetweennessAcrossArticulationPoints()
     {
       // Three triangles in a chain (abc, cde, efg) and a pendant path g-h-i: c, e, g and h are
-      // articulation points.
-      var g = Undirected("abcdefghi", "ab", "bc", "ca", "cd", "de", "ec", "ef", "fg", "ge", "gh", "hi");
+      // articulation points; j has no edges.
+      var g = Undirected("abcdefghij", "ab", "bc", "ca", "cd", "de", "ec", "ef", "fg", "ge", "gh", "hi");
       Func<Edge<string>, double> length = e => e.Vertex1 == "d" || e.Vertex2 == "f" ? 2.0 : 1.0;
       Func<Edge<string>, double> weight = e => e.Vertex1 == "h" ? 3.0 : 1.0;
       foreach (var lengths in new[] { null, length })
@@ -199,6 +199,17 @@ namespace NuGraphJ.Tests
       new BlockBetweennessCentralityAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, unit).Compute();
       Assert.Equal(7.0, unit["h"]);
       Assert.Equal(0.0, unit["a"]);
+      Assert.Equal(0.0, unit["j"]);
+
+      // The controllers run block betweenness on each component, the lone vertex i among them.
+      var h = TwoComponents(false, out _);
+      var i = new Actor("i");
+      h.AddVertex(i);
+      Assert.Equal(0.0, RunCentrality(h, new CentralitySettings { DoBetweennessCentrality = true }, false).BetweennessCentrality[i]);
+      var omnibusSettings = new OmnibusSettings();
+      var omnibus = new OmnibusResults<Actor, Edge<Actor>>(omnibusSettings, h.VertexCount, h.EdgeCount);
+      new OmnibusController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(h, omnibusSettings, null, null, omnibus, NgCancellationToken.None).Compute();
+      Assert.Equal(0.0, omnibus.BetweennessCentrality[i]);
     }
 
     [Fact]

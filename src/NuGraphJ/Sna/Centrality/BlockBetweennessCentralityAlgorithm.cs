@@ -118,7 +118,8 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
                         list[index].AddArtic(artic);
                     }
                 }
-                else {
+                // A vertex with no edges keeps -2 and lies in no block; its centrality stays 0.
+                else if (value >= 0) {
                     list[value].AddVertex(key);
                 }
             }
