@@ -420,6 +420,18 @@ namespace NuGraphJ.Tests
             Assert.Equal(2, "abcdefgh".Select(c => clusters.CohesionCluster[v[c.ToString()]]).Distinct().Count());
             Assert.Equal(clusters.CohesionCluster[v["a"]], clusters.CohesionCluster[v["c"]]);
             Assert.Equal(clusters.CohesionCluster[v["d"]], clusters.CohesionCluster[v["h"]]);
+
+            // Cluster ids follow descending cohesion, not the order of the components: a K2 pq
+            // (cohesion 1) comes first, then a K4 abcd (3) and a K3 xyz (2).
+            var cliques = new HGraph<Actor, Edge<Actor>>(false);
+            var actors = "pqabcdxyz".ToDictionary(c => c, c => new Actor(c.ToString()));
+            foreach (var a in actors.Values) cliques.AddVertex(a);
+            foreach (var e in new[] { "ab", "ac", "ad", "bc", "bd", "cd", "xy", "xz", "yz", "pq" })
+              cliques.AddEdge(new Edge<Actor>(actors[e[0]], actors[e[1]]));
+            var ranked = new ClustersResults<Actor, Edge<Actor>>(clustersSettings, cliques.VertexCount, cliques.EdgeCount);
+            new ClustersController<HGraph<Actor, Edge<Actor>>, Actor, Edge<Actor>>(cliques, clustersSettings, null, ranked, NgCancellationToken.None)
+              { ParallelInvoke = parallel }.Compute();
+            Assert.Equal(new[] { 0, 0, 0, 0, 1, 1, 1, 2, 2 }, "abcdxyzpq".Select(c => ranked.CohesionCluster[actors[c]]));
           }
           else
           {

@@ -175,12 +175,15 @@ namespace i2.Notebook.NuGraphJ.Sna.Controllers.Calculators {
             // cohesion.
             NgArray.SortArray(
                 reorderedClusterId, 0, numClusters, comparer);
-            // note: after this point reorderedClusterId doesn't directly
-            // map to the cluster ids in VertexClusters
+            // The inverse permutation gives each original id its new one, its rank in cohesion.
+            int[] newClusterId = new int[numClusters];
+            for (var k = 0; k < numClusters; k++) {
+                newClusterId[reorderedClusterId[k]] = k;
+            }
             foreach (TVertex v in VisitedGraph.Vertices) {
                 int clusterId = mVertexCluster[v];
                 if (clusterId >= 0) {
-                    mVertexCluster[v] = reorderedClusterId[clusterId];
+                    mVertexCluster[v] = newClusterId[clusterId];
                 }
             }
         }
