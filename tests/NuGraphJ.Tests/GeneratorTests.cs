@@ -97,13 +97,18 @@ namespace NuGraphJ.Tests
     public void RmatDrawsTheRequestedEdgesAndTheirReverses()
     {
       var g = new BGraph<int, Edge<int>>();
-      new RmatGraphGenerator<BGraph<int, Edge<int>>, int, Edge<int>>(g, 16, 30, 0.45, 0.15, 0.15, 0.25,
-        false, false, true, true, NewVertex, NewEdge, new Random(7)).Compute();
-      Assert.Equal(16, g.VertexCount);
-      Assert.Equal(60, g.EdgeCount);
-      Assert.Equal(0, SelfLoops(g));
-      Assert.Equal(60, DistinctPairs(g));
-      Assert.All(g.Edges, e => Assert.Contains(g.OutEdges(e.Vertex2), r => r.Vertex2 == e.Vertex1));
+      var generator = new RmatGraphGenerator<BGraph<int, Edge<int>>, int, Edge<int>>(g, 16, 30, 0.45, 0.15, 0.15, 0.25,
+        false, false, true, true, NewVertex, NewEdge, new Random(7));
+      // A second Compute of the same generator gives as valid a graph as the first.
+      for (int run = 0; run < 2; run++)
+      {
+        generator.Compute();
+        Assert.Equal(16, g.VertexCount);
+        Assert.Equal(60, g.EdgeCount);
+        Assert.Equal(0, SelfLoops(g));
+        Assert.Equal(60, DistinctPairs(g));
+        Assert.All(g.Edges, e => Assert.Contains(g.OutEdges(e.Vertex2), r => r.Vertex2 == e.Vertex1));
+      }
     }
 
     [Fact]

@@ -150,6 +150,9 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
     /// </summary>
     public void Generate()
     {
+      // A later call starts afresh rather than adding to the entries of the one before.
+      this.mRowEntries.Clear();
+      this.mRowPointers.Clear();
       // P is null when permutation is off, and it is then never indexed.
       List<int> P = this.GenerateVertexPermutation();
       Dictionary<IntPair, int> edgeSet = this.GenerateEdgeSet();
