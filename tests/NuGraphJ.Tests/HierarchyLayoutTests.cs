@@ -245,15 +245,26 @@ namespace NuGraphJ.Tests
     [Fact]
     public void CompactPeacockWithAndWithoutBarnesHutSeparatesVerticesStartingOnOnePoint()
     {
+      // Without phase 0 the Barnes-Hut tree is first built over items that all share one point.
       foreach (bool barnesHut in new[] { true, false })
-      {
-        var g = U("ab ac bd be cf df fg gh hi ij jk kl");
-        var layout = L(g);
-        var alg = new CompactPeacockLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, layout);
-        alg.UseBarnesHut = barnesHut;
-        alg.Compute();
-        AssertNoOverlap(layout, g.Vertices);
-      }
+        foreach (bool phase0 in new[] { true, false })
+        {
+          var g = U("ab ac bd be cf df fg gh hi ij jk kl");
+          var layout = L(g);
+          var alg = new CompactPeacockLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, layout);
+          alg.UseBarnesHut = barnesHut;
+          alg.RunPhase0 = phase0;
+          alg.Compute();
+          AssertNoOverlap(layout, g.Vertices);
+        }
+
+      // The controller's compact style on a two-vertex component, both vertices selected and at
+      // one point: it finishes, and selected vertices are held where they were.
+      var pair = U("ab");
+      var pairLayout = L(pair);
+      new PeacockLayoutController<UGraph<string, Edge<string>>, string, Edge<string>>(pair, pairLayout, StringComparer.Ordinal, new List<string> { "a", "b" },
+        new PeacockLayoutSettings { PeacockStyle = PeacockStyleEnum.Compact }, new ComponentLayoutSettings(), NgCancellationToken.None).Compute();
+      Assert.All(pair.Vertices, v => Assert.Equal(new NgPoint(), C(pairLayout, v)));
     }
 
     [Fact]

@@ -668,6 +668,16 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected
                 double deltaX = cell.com[ 0 ] - item.Location[ 0 ];
                 double deltaY = cell.com[ 1 ] - item.Location[ 1 ];
                 double dist = Math.Sqrt( deltaX * deltaX + deltaY * deltaY );
+
+                // As in the pairwise repulsion, a cell on the item's own point gets a small random
+                // offset; without it the direction is undefined and the force not a number.
+                if ( dist == 0.0 )
+                    {
+                    deltaX = mForceSimulator.RandomDisplacement( .01 );
+                    deltaY = mForceSimulator.RandomDisplacement( .01 );
+                    dist = Math.Sqrt( deltaX * deltaX + deltaY * deltaY );
+                    }
+
                 double radius = 0;
 
                 if ( mForceSimulator.ForceMode == XForceMode.Phase1 )

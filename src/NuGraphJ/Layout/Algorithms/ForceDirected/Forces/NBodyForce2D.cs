@@ -60,8 +60,11 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Forces
                 if (y > maxY) maxY = y;
             }
 
-            // Widens the box to a square on the larger range, so the cell size is one number.
+            // Widens the box to a square on the larger range, so the cell size is one number. Items
+            // all at one point would give a square of size 0, whose quarter points are its middle
+            // and never part two items; a unit square is taken instead.
             double r = Math.Max(maxX - minX, maxY - minY);
+            if (r == 0) r = 1;
 
             ClearHelper(mRootNode);
             mRootNode = mNodeFactory.GetTreeNode(minX, minY, minX + r, minY + r);
