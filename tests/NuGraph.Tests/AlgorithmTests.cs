@@ -392,6 +392,15 @@ namespace NuGraph.Tests
       // The two shortest paths (s to t and t to s) both pass a.
       Assert.Equal(100, cn.TerminalBetweenVertex["a"]);
       Assert.Equal(0, cn.TerminalBetweenVertex["b"]);
+
+      // Terminals a, c, e: a-b-c and a-b-y-e are taken, so a-x-c and c-d-e, found both ways
+      // round, are outer context; each vertex is listed once, also after a second run.
+      var h = Directed("a-b", "b-a", "b-c", "c-b", "a-x", "x-a", "x-c", "c-x", "c-d", "d-c", "d-e", "e-d", "b-y", "y-b", "y-e", "e-y");
+      var outer = new ConnectingNetworkAlgorithm<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(h, null, null, new[] { "a", "c", "e" });
+      outer.OuterContext = true;
+      outer.Compute();
+      outer.Compute();
+      Assert.Equal(new[] { "x", "d" }, outer.ContextVertices);
     }
   
     [Fact]

@@ -401,11 +401,11 @@ namespace i2.Notebook.NuGraph.Algorithms.ConnectingNetwork {
 							{
 								if(!pathsChosen.Contains(Path)) {
 									foreach(TEdge edge in Path.Edges) {
-										if(!this.CheckEdge(this.mConnectingNetworkEdges, edge) && !this.CheckEdge(this.mContextEdgesInner, edge))
+										if(!this.CheckEdge(this.mConnectingNetworkEdges, edge) && !this.CheckEdge(this.mContextEdgesInner, edge) && !this.CheckEdge(this.mContextEdgesOuter, edge))
 											this.mContextEdgesOuter.Add(edge);
 									}
 									foreach(TVertex v in Path.Vertices) {
-										if(!this.mConnectingNetworkVertices.Contains(v) && !terminalVertices.Contains(v))
+										if(!this.mConnectingNetworkVertices.Contains(v) && !terminalVertices.Contains(v) && !this.mContextVertices.Contains(v))
 											this.mContextVertices.Add(v);
 									}
 								}
@@ -437,6 +437,9 @@ namespace i2.Notebook.NuGraph.Algorithms.ConnectingNetwork {
 			// Clears the network and score results from any previous run before recomputing.
 			this.mConnectingNetworkEdges.Clear();
 			this.mConnectingNetworkVertices.Clear();
+			this.mContextEdgesInner.Clear();
+			this.mContextEdgesOuter.Clear();
+			this.mContextVertices.Clear();
 			this.mTerminalBetweennessVertex.Clear();
 			this.mTerminalBetweennessEdge.Clear();
             if (cManager.IsCanceling || this.mIsCancelling)
