@@ -121,9 +121,16 @@ namespace i2.Notebook.NuGraph.Algorithms.Connectivity
 
         protected override void InternalCompute()
         {
-            // An empty graph returns at once, without clearing earlier results.
+            // An empty graph clears earlier results and returns at once.
             if (VisitedGraph.VertexCount == 0)
+            {
+                this.mComponentCount = 0;
+                this.mEdgeComponents.Clear();
+                this.mVertexComponents.Clear();
+                this.mConnectedComponentCount = 0;
+                if (this.mConnectedComponents != null) mConnectedComponents.Clear();
                 return;
+            }
 
             TVertex root;
             if (!this.TryGetRootVertex(out root))
