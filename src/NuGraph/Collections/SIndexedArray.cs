@@ -275,7 +275,7 @@ namespace i2.Notebook.NuGraph.Collections
 			{
 				return false;
 			}
-			return item.Value.Equals(value);
+			return EqualityComparer<TValue>.Default.Equals(item.Value, value);
 		}
 
 		public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
@@ -317,9 +317,9 @@ namespace i2.Notebook.NuGraph.Collections
 			{
 				return false;
 			}
-			// Both the key and the value must match, and the value is compared with the stored
-			// value's Equals.
-			if (mDataArray[index].IsSet && mDataArray[index].Key.Equals(key) && mDataArray[index].Value.Equals(value))
+			// Both the key and the value must match, and the value is compared with the default
+			// equality comparer for TValue.
+			if (mDataArray[index].IsSet && mDataArray[index].Key.Equals(key) && EqualityComparer<TValue>.Default.Equals(mDataArray[index].Value, value))
 			{
 				mDataArray[index].Reset();
 				mCount--;
