@@ -421,7 +421,8 @@ namespace i2.Notebook.NuGraph.Collections
 			//Drop nodes into buckets.
 			while(mList.Count > 0)
 			{
-				LinkedListNode<TValue> node = RemoveFirstNode();
+				LinkedListNode<TValue> node = mList.First;
+				mList.RemoveFirst();
 				int bucket = bucketFunction.GetBucket(node.Value) - minBucket;
 				LinkedList<TValue> bucketList = buckets[bucket];
 				if(bucketList == null)
