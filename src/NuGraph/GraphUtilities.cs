@@ -391,10 +391,10 @@ namespace i2.Notebook.NuGraph {
             using (IEnumerator<TEdge> outEnum = g.UEdges(v).GetEnumerator()) {
                 while (outEnum.MoveNext()) {
                     TEdge e = outEnum.Current;
-                    // Only edges whose Vertex1 is v pass this filter. A self-loop on v is
-                    // therefore yielded once, and an undirected edge whose Vertex1 is the other
-                    // endpoint is left out.
-                    if (e.Vertex1.Equals(v))
+                    // Edges with v as either endpoint pass this filter. A self-loop on v is
+                    // yielded as often as UEdges lists it, and an undirected edge whose Vertex1
+                    // is the other endpoint is kept as well.
+                    if (e.Vertex1.Equals(v) || e.Vertex2.Equals(v))
                         yield return e;
                 }
             }
