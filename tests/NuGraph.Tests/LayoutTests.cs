@@ -118,8 +118,8 @@ namespace NuGraph.Tests
       foreach (var placed in mapping.MappedComponents)
       {
         var box = placed.ComponentInfo == chain ? chainBox : columnBox;
-        Assert.Equal(placed.X, box.Left, 9);
-        Assert.Equal(placed.Y, box.Top, 9);
+        Assert.Equal(placed.X + 20, box.Left, 9);
+        Assert.Equal(placed.Y + 20, box.Top, 9);
       }
       // The shapes are kept and the boxes lie at least the offset apart.
       Assert.Equal(new Point(chainBox.Left + 35, chainBox.Top + 5), layout.GetCentre(1));

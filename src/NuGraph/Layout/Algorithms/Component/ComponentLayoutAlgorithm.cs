@@ -373,8 +373,8 @@ namespace i2.Notebook.NuGraph.Layout.Algorithms.Component
                 {
                     // The margin is added back so the padded rectangle's top-left lands on the
                     // mapped position.
-                    double left = component.BoundingBox.Left;
-                    double top  = component.BoundingBox.Top;
+                    double left = component.BoundingBox.Left - component.Margin;
+                    double top  = component.BoundingBox.Top  - component.Margin;
 
                     // Mapped positions are for the top-left of the margin-inclusive box, so the
                     // margin is added back to line the content up with that corner; components are
