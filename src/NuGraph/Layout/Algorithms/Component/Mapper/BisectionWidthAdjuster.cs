@@ -85,7 +85,8 @@ namespace i2.Notebook.NuGraph.Layout.Algorithms.Component.Mapper {
                 // The counter starts at 2, so the loop adds at most mMaxMappings - 2 midpoints;
                 // with mMaxMappings 5 it runs for counts 2, 3 and 4. Equal signs at both ends,
                 // including a zero error, skip the loop and return the better endpoint.
-                while (mMappingCount++ < mMaxMappings) {
+                while (mMappingCount < mMaxMappings) {
+                    mMappingCount++;
                     double xc = (xs + xl) / 2;
                     TMapping msc = mGetMappingFunc(xc);
                     double fc = MapperUtilities.GetAspectRatioError(msc.AspectRatio, DesiredAspectRatio);
