@@ -73,6 +73,10 @@ namespace NuGraph.Tests
       foreach (var mapper in mappers)
         AssertNoOverlap(mapper.Mapping(boxes), boxes.Count);
 
+      // A later box both wider and taller than all placed so far makes the growing rectangle grow.
+      var smallFirst = new List<IComponentInfo> { new Box(1, 1), new Box(3, 3) };
+      AssertNoOverlap(new MapperGrowingRectangle<ComponentMapping>(1.0).Mapping(smallFirst), smallFirst.Count);
+
       // A box wider than the fixed width widens the rows and gets a main row of its own.
       var wide = new List<IComponentInfo> { new Box(30, 10), new Box(120, 20), new Box(40, 15) };
       var task = Task.Run(() => new MapperFixedWidthTileToSubRows<ComponentMapping>(100, true).Mapping(wide));

@@ -52,8 +52,8 @@ namespace i2.Notebook.NuGraph.Layout.Algorithms.Component.Mapper
         }
         else
         {
-          // GrowNode can return null when the component is both wider and taller than the current
-          // root, and the next line then dereferences it.
+          // GrowNode enlarges the root, first making it as tall as the component when the component
+          // is both wider and taller than the current root.
           node = GrowNode(compInfo.Width, compInfo.Height);
         }
         MappedComponentInfo mappedCompInfo = new MappedComponentInfo(node.X, node.Y, compInfo);
@@ -132,6 +132,12 @@ namespace i2.Notebook.NuGraph.Layout.Algorithms.Component.Mapper
       else if (canGrow_RIGHT)
       {
         grownNode = GrowDown(w, h);
+      }
+      else
+      {
+        // make the root as tall as the component, then grow it to the right
+        mRoot = new Node(true, 0, 0, mRoot.W, h, new Node(0, mRoot.H, mRoot.W, h - mRoot.H), mRoot);
+        grownNode = GrowRight(w, h);
       }
 
       return grownNode;

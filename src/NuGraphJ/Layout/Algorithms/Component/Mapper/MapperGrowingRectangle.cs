@@ -109,9 +109,13 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Component.Mapper
                 node = GrowRight(w, h);
             else if (canGoDown)
                 node = GrowDown(w, h);
+            else
+            {
+                // make the root as tall as the component, then grow it to the right
+                mRoot = new Node(true, 0, 0, mRoot.W, h, new Node(0, mRoot.H, mRoot.W, h - mRoot.H), mRoot);
+                node = GrowRight(w, h);
+            }
 
-            // If the component fits neither way the result is null, and the caller then
-            // dereferences it.
             return node;
         }
 
