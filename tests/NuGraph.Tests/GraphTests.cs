@@ -61,6 +61,9 @@ namespace NuGraph.Tests
       foreach (var v in new[] { "a", "b", "c" }) g.AddVertex(v);
       var ab = E("a", "b"); var bc = E("b", "c"); var bb = E("b", "b"); var ca = E("c", "a");
       g.AddEdges(new[] { ab, bc, bb, ca });
+      // Adding a vertex that is already there keeps its in-edges.
+      g.AddVertex("b");
+      Assert.Equal(new[] { ab, bb }, g.InEdges("b"));
       var removed = new List<Edge<string>>();
       g.EdgeRemoved += e => removed.Add(e);
 

@@ -49,9 +49,10 @@ namespace i2.Notebook.NuGraph.Representations
     /// <returns>Always true.</returns>
     public override bool AddVertex(TVertex v)
     {
-      // Assigning through the indexer replaces any in-edge list the vertex already had, so adding
-      // an existing vertex again drops its recorded in-edges.
-      mInEdges[v] = new SKeyedList<TEdge>();
+      // An in-edge list is only created for a vertex that has none, so adding an existing vertex
+      // again keeps its recorded in-edges.
+      if (!mInEdges.ContainsKey(v))
+        mInEdges[v] = new SKeyedList<TEdge>();
       base.AddVertex(v);
       return true;
     }
