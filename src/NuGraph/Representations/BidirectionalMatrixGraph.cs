@@ -489,7 +489,7 @@ namespace i2.Notebook.NuGraph.Representations
 
             // The transposed cell must be empty because the matrix holds one edge per direction;
             // the check comes before any write, so a failure leaves the graph unchanged.
-            if (mEdges[v, u] != null)
+            if (mEdges[v, u] != null && u != v)
                 throw new ParallelEdgeNotAllowedException("e");
 
             // Clears the old cell, places the edge in the transposed cell and flips the flag, so
