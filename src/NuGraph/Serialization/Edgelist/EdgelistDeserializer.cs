@@ -114,23 +114,24 @@ public sealed class EdgelistDeserializer<TGraph, TVertex, TEdge>
 				// EdgelistSerializer will write the above kind of comment the write of this Deserializer.
 				if(line.StartsWith("# Nodes:"))
 				{
-					// Splitting on each single space or tab means the indexes assume one separator
-					// between fields: '# Nodes: 5 Edges: 7' gives counts[2] = 5 and counts[4] = 7.
-					// The edge count is parsed only to check that it is an integer.
-					string[] counts = line.Split(wspaceDelims);
+					// Runs of spaces or tabs count as one separator between fields:
+					// '# Nodes: 5  Edges: 7' gives counts[2] = 5 and counts[4] = 7.
+					// The edge count, when present, is parsed only to check that it is an integer.
+					string[] counts = line.Split(wspaceDelims, StringSplitOptions.RemoveEmptyEntries);
 					vcount = int.Parse(counts[2]);
-					int.Parse(counts[4]);
-					// Replacing the dictionary drops labels already seen, so this header only
-					// presizes it when it comes before the edge lines.
-					vDict = new Dictionary<string, TVertex>(vcount);
+					if(counts.Length > 4)
+						int.Parse(counts[4]);
+					// The dictionary is replaced only while it is still empty, so this header only
+					// presizes it when it comes before the edge lines and keeps labels already seen.
+					if(vDict.Count == 0)
+						vDict = new Dictionary<string, TVertex>(vcount);
 				}
 			}
 			else
 			{
-				// Adjacent delimiters produce empty tokens, so the two labels must be separated by
-				// exactly one space or tab; a line with a single field makes parts[1] throw
-				// IndexOutOfRangeException.
-				string[] parts = line.Split(wspaceDelims);
+				// Runs of spaces or tabs count as one separator; a line with a single field makes
+				// parts[1] throw IndexOutOfRangeException.
+				string[] parts = line.Split(wspaceDelims, StringSplitOptions.RemoveEmptyEntries);
 				{
 					string label = parts[0];
 					// The label handler gets the label with a 'v' prefix, e.g. '12' becomes 'v12',
