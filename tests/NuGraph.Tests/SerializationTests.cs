@@ -58,6 +58,11 @@ namespace NuGraph.Tests
         .Deserialize(Reader(text));
       Assert.Equal("a>b c>b", Describe(read, labels));
       Assert.Equal(new[] { 2.0, 3.0 }, read.Edges.Select(e => readWeights[e]));
+
+      var bare = new BidirectionalGraph<string, Edge<string>>();
+      new PajekDeserializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(bare, id => id, MakeEdge)
+        .Deserialize(Reader("*Network test\n*Vertices 2\n1\n2\n*Arcs\n1 2\n"));
+      Assert.Equal(new[] { "1>2" }, bare.Edges.Select(e => bare.Source(e) + ">" + bare.Target(e)));
     }
 
     [Fact]
@@ -72,6 +77,7 @@ namespace NuGraph.Tests
       var serializer = new SgfSerializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, v => v, e => "e1");
       serializer.AddPropertyHandler(new PropertyHandler<string>("colour", colours, "none"));
       serializer.AddPropertyHandler(new PropertyHandler<Edge<string>>("weight", weights, 1.0));
+      serializer.AddGraphAttribute("size, shape", SgfAttributeType.String, "big, round");
       string text = Write(serializer.Serialize);
 
       var read = new BidirectionalGraph<string, Edge<string>>();
@@ -137,6 +143,10 @@ namespace NuGraph.Tests
       Assert.Equal(new[] { "a", "b", "c" }, g.Vertices);
       Assert.Equal(new[] { 5.0, 1.0 }, g.Edges.Select(e => weights[e]));
       Assert.Equal(1, deserializer.SelfLoopCount);
+
+      var g2 = new UGraph<string, Edge<string>>();
+      new EdgelistDeserializer<UGraph<string, Edge<string>>, string, Edge<string>>(g2, id => id, MakeEdge).Deserialize(Reader("# Nodes: 3\na b\nb  c\n"));
+      Assert.Equal(new[] { "a", "b", "c" }, g2.Vertices);
     }
 
     [Fact]
@@ -159,6 +169,8 @@ namespace NuGraph.Tests
       Assert.Equal("Invalid vertex record", ex.Message);
       Assert.Throws<SgfFileFormatException>(() =>
         new SgfDeserializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, id => id, MakeEdge).Deserialize(Reader("graph\n")));
+      Assert.Throws<SgfFileFormatException>(() =>
+        new SgfDeserializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, id => id, MakeEdge).Deserialize(Reader("")));
       Assert.Throws<FormatException>(() =>
         new SnapDeserializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(g, id => id, MakeEdge).Deserialize(Reader("1\n")));
       Assert.Throws<InvalidDataException>(() =>

@@ -8,6 +8,7 @@
  */
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections.Generic;
 
 using i2.Notebook.NuGraph.Collections;
@@ -135,7 +136,7 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 			section = currentSection;
 			// Uppercasing makes the keyword case-insensitive, so '*Vertices' and '*VERTICES'
 			// match; extra tokens are ignored except on *Vertices.
-			string key = tokens[0].ToUpper();
+			string key = tokens[0].ToUpperInvariant();
 			if(key == "*VERTICES")
 			{
 				section = FileSection.Vertices;
@@ -172,6 +173,10 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 				section = FileSection.Edgeslist;
 				OnStartEdgeslist();
 			}
+			else if(key == "*NETWORK")
+			{
+				section = FileSection.Initial;
+			}
 			else
 			{
 				throw new InvalidDataException();
@@ -184,7 +189,7 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 		{
 			int seqId = int.Parse(tokens[0]);
 			
-			string label = tokens[1];
+			string label = tokens.Count > 1 ? tokens[1] : "";
 
 			// whether DQUOTE was included at beginning and end of label does not matter, 
 			// so make simple balanced test
@@ -207,7 +212,7 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 			double weight = 1.0;
 			if(tokens.Count >= 3)
 			{
-				weight = double.Parse(tokens[2]);
+				weight = double.Parse(tokens[2], CultureInfo.InvariantCulture);
 			}
 			
 			OnAddArc(src, target, weight);
@@ -235,7 +240,7 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 			double weight = 1.0;
 			if(tokens.Count >= 3)
 			{
-				weight = double.Parse(tokens[2]);
+				weight = double.Parse(tokens[2], CultureInfo.InvariantCulture);
 			}
 			
 			OnAddEdge(src, target, weight);

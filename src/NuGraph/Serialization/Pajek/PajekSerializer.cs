@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using i2.Notebook.NuGraph.Concepts;
 using i2.Notebook.NuGraph.Concepts.Collections;
@@ -90,9 +92,9 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
                 if (mEdgeWeightPropertyHandler != null)
                 {
                     // The success flag is ignored; on failure the handler still supplies its
-                    // default as the weight text.
-                    mEdgeWeightPropertyHandler.TryGetValue(edge, out var weight);
-                    edgeData += "   " + weight;
+                    // default. The weight is written with a dot, as the parser reads it.
+                    mEdgeWeightPropertyHandler.TryGetRawValue(edge, out var weight);
+                    edgeData += "   " + Convert.ToString(weight, CultureInfo.InvariantCulture);
                 }
 
                 writer.WriteLine(edgeData);
