@@ -151,9 +151,9 @@ namespace i2.Notebook.NuGraph.Serialization.Sgf
 			foreach (SgfAttribute graphAttribute in mGraphAttributes)
 			{
 				string tag = graphAttribute.Tag;
-				// Name and value are written unquoted, so a comma inside either adds a field and
-				// the reader will reject or misread the line.
-				string attributeString = graphAttribute.Name + SgfSepChar + graphAttribute.Type + SgfSepChar + graphAttribute.Value;
+				// Name and value are quoted, so a comma inside either stays in its field; the reader
+				// strips the quotes.
+				string attributeString = TextUtilities.QuoteString(graphAttribute.Name) + SgfSepChar + graphAttribute.Type + SgfSepChar + TextUtilities.QuoteString(graphAttribute.Value);
 
 				// An empty tag is left off, giving three fields instead of four; the reader
 				// accepts both.
@@ -177,7 +177,7 @@ namespace i2.Notebook.NuGraph.Serialization.Sgf
 			{
 				PropertyHandler<TVertex> handler = vertexPropertyHandler.Handler;
 				string tag = vertexPropertyHandler.Tag;
-				string attributeString = handler.Name + SgfSepChar + GetSgfPropertyType(handler.ValueType);
+				string attributeString = TextUtilities.QuoteString(handler.Name) + SgfSepChar + GetSgfPropertyType(handler.ValueType);
 
 				if (tag != "")
 				{
@@ -196,7 +196,7 @@ namespace i2.Notebook.NuGraph.Serialization.Sgf
 			{
 				PropertyHandler<TEdge> handler = edgePropertyHandler.Handler;
 				string tag = edgePropertyHandler.Tag;
-				string attributeString = handler.Name + SgfSepChar + GetSgfPropertyType(handler.ValueType);
+				string attributeString = TextUtilities.QuoteString(handler.Name) + SgfSepChar + GetSgfPropertyType(handler.ValueType);
 
 				if (tag != "")
 				{

@@ -142,7 +142,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Sgf
             {
                 // Type is written by enum name, for example "Double", and must parse back with
                 // Enum.Parse when the file is read.
-                string attrStr = attr.Name + "," + attr.Type + ",";
+                string attrStr = TextUtilities.QuoteString(attr.Name) + "," + attr.Type + ",";
 
                 string value = attr.Value;
                 if (attr.Type == SgfAttributeType.String)
@@ -170,7 +170,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Sgf
                 PropertyHandler<TVertex> handler = taggedHandler.Handler;
                 string tag = taggedHandler.Tag;
 
-                string valueStr = handler.Name + "," + GetSgfPropertyType(handler.ValueType);
+                string valueStr = TextUtilities.QuoteString(handler.Name) + "," + GetSgfPropertyType(handler.ValueType);
                 if (tag != "")
                 {
                     valueStr += "," + tag;
@@ -188,7 +188,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Sgf
                 PropertyHandler<TEdge> handler = taggedHandler.Handler;
                 string tag = taggedHandler.Tag;
 
-                string valueStr = handler.Name + "," + GetSgfPropertyType(handler.ValueType);
+                string valueStr = TextUtilities.QuoteString(handler.Name) + "," + GetSgfPropertyType(handler.ValueType);
                 if (tag != "")
                 {
                     valueStr += "," + tag;
