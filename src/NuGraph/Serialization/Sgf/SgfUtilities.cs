@@ -15,9 +15,8 @@ namespace i2.Notebook.NuGraph.Serialization.Sgf
 			// Read in SgfGraph header
 			string currentLine = reader.ReadLine();
 
-			// A null first line, as in an empty file, throws NullReferenceException here rather
-			// than the format exception.
-			if (!currentLine.StartsWith("*sgf"))
+			// A null first line, as in an empty file, throws the format exception as well.
+			if (currentLine == null || !currentLine.StartsWith("*sgf"))
 			{
 				throw new SgfFileFormatException("Invalid SGF file header");
 			}

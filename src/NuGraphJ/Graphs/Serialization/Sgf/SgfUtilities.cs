@@ -13,13 +13,13 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Sgf
 
         /// <summary>
         /// Returns the line after the edge-attribute block, which should be the "*vertex-records"
-        /// header. Throws on empty input, because ReadLine returns null.
+        /// header. Empty input, where ReadLine returns null, throws the format exception too.
         /// </summary>
         public static string ReadAttributeInfo(StreamReader reader, out SgfHeader header)
         {
             string currentLine = reader.ReadLine();
 
-            if (!currentLine.StartsWith("*sgf"))
+            if (currentLine == null || !currentLine.StartsWith("*sgf"))
             {
                 throw new SgfFileFormatException("Invalid SGF file header");
             }
