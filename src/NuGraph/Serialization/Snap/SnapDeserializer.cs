@@ -93,9 +93,9 @@ namespace i2.Notebook.NuGraph.Serialization.Snap
 
 						vertexCount = Int32.Parse(tokens[2]);
 						Int32.Parse(tokens[4]);
-						// Replaces the lookup map, so vertices from lines read before this header
-						// are no longer found and repeated identities create new vertices.
-						vertices = new Dictionary<string, TVertex>();
+						// Rebuilds the lookup map, keeping vertices from lines read before this header
+						// so repeated identities still resolve to the same vertices.
+						vertices = new Dictionary<string, TVertex>(vertices);
 					}
 				}
 				else 
