@@ -24,7 +24,7 @@ namespace i2.Notebook.NuGraph.Serialization.Snap
 					string[] tokens = line.Split(delimiters);
 
 					// Information 
-					if (tokens[0] == "#")
+					if (tokens[0] == "#" || line.Trim().Length == 0)
 					{
 						string directive = (tokens.Length > 1 ? tokens[1] : "");
 
