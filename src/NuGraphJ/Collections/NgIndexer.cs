@@ -15,10 +15,10 @@ namespace i2.Notebook.NuGraphJ.Collections {
 			mItemIndex = new Dictionary<TItem, int>();
 			mItemArray = new List<TItem>();
 			foreach (TItem item in items) {
-				mItemArray.Add(item);
-				// Count is read before the entry is added, so for a, b, c the stored positions are
+				// The list's Count is read before the item is added, so for a, b, c the stored positions are
 				// 0, 1, 2, matching each item's place in the list.
-				mItemIndex[item] = mItemIndex.Count;
+				mItemIndex[item] = mItemArray.Count;
+				mItemArray.Add(item);
 			}
 		}
 		
