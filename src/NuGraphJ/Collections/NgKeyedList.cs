@@ -518,10 +518,21 @@ namespace i2.Notebook.NuGraphJ.Collections
                mList.RemoveFirst();
             }
          }
-         // The comparer is wrapped so that it works on nodes. Any exception it throws counts as
-         // "equal" and does not stop the sort.
+         // The comparer is wrapped so that it works on nodes. Any exception it throws ends the
+         // sort and reaches the caller as the inner exception of an InvalidOperationException.
          NodeComparer nodeComparer = new NodeComparer(comparer);
-         NgList.Sort(nodes, nodeComparer);
+         List<NgLinkedListNode<TValue>> unsorted = new List<NgLinkedListNode<TValue>>(nodes);
+         try
+         {
+            NgList.Sort(nodes, nodeComparer);
+         }
+         catch
+         {
+            // Relinks the nodes in their earlier order before passing the exception on.
+            foreach (NgLinkedListNode<TValue> savedNode in unsorted)
+               mList.AddLast(savedNode);
+            throw;
+         }
 
          // Rebuild the List...
          foreach (NgLinkedListNode<TValue> node in nodes)
@@ -1194,8 +1205,7 @@ namespace i2.Notebook.NuGraphJ.Collections
 
          public int Compare(NgLinkedListNode<TValue> x, NgLinkedListNode<TValue> y)
          {
-            // A throwing comparer, or nodes with null values, give 0 ("equal") instead of ending
-            // the sort.
+            // An exception from the comparer is passed on and ends the sort.
             int returnValue = 0;
 
             try
@@ -1205,7 +1215,7 @@ namespace i2.Notebook.NuGraphJ.Collections
             catch (Exception exc)
             {
                String err = exc.Message;
-               returnValue = 0;
+               throw;
             }
 
             return returnValue;
