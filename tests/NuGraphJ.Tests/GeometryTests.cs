@@ -71,6 +71,13 @@ namespace NuGraphJ.Tests
       bra.Compute();
       NgVector extent = NgPoint.Subtract(bra.MaxPoint, bra.MinPoint);
       Assert.Equal(138, extent.X * extent.Y, 0.138);
+
+      // An open hull of an obtuse triangle: the minimum lies along its longest side (0,0)-(2,10),
+      // the last edge the sweep meets, with twice the triangle's area.
+      bra = new BoundingRectangleAlgorithm(new List<NgPoint> { P(0, 0), P(2, 10), P(-1, 5) });
+      bra.Compute();
+      extent = NgPoint.Subtract(bra.MaxPoint, bra.MinPoint);
+      Assert.Equal(20, extent.X * extent.Y, 1e-9);
     }
 
     [Fact]

@@ -123,9 +123,9 @@ namespace i2.Notebook.NuGraphJ.Geometry.Algorithms {
             double bestSize = ComputeCurrentSize();
             _bestBox = _currentBox;               // initialize best one
 
-            // Each step lays a caliper on a further hull edge, so hullCount - 1 steps bound the
+            // Each step lays a caliper on a further hull edge, so hullCount steps bound the
             // sweep.
-            for (int i = 1; i < _hullCount; i++) {
+            for (int i = 0; i < _hullCount; i++) {
                 RotateSmallestAngle();
                 // Once the cosine reaches 0 the box has turned 90 degrees, and every later
                 // orientation repeats one already tried with its sides swapped.
