@@ -165,8 +165,8 @@ namespace i2.Notebook.NuGraphJ.Geometry
             double a = (((p1.X - q1.X) * dy2) + ((q1.Y - p1.Y) * dx2)) / denom;
 
             // Division by a zero denom gives infinity only when the numerator is nonzero; for
-            // collinear lines 0/0 gives NaN, which passes this test.
-            if (double.IsInfinity(a))
+            // collinear lines 0/0 gives NaN, so both cases are tested.
+            if (double.IsInfinity(a) || double.IsNaN(a))
             {
                 // lines are parallel
                 linesIntersect = false;
