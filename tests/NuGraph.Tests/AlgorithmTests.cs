@@ -413,9 +413,9 @@ namespace NuGraph.Tests
       Assert.Equal(2, reversals.Count);
       Assert.Same(Find(g, "b", "a"), reversals[Find(g, "a", "b")]);
       Assert.Same(Find(g, "a", "b"), reversals[Find(g, "b", "a")]);
-      // c->a is taken off each sorted list unmatched, so it is listed once for each; the loop
-      // d->d matches itself and is left out.
-      Assert.Equal(new[] { Find(g, "c", "a"), Find(g, "c", "a") }, unpaired);
+      // c->a is taken off each sorted list unmatched but listed once; the loop d->d matches
+      // itself and is left out.
+      Assert.Equal(new[] { Find(g, "c", "a") }, unpaired);
     }
   }
 }

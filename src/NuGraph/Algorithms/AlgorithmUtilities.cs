@@ -128,8 +128,9 @@ namespace i2.Notebook.NuGraph.Algorithms
             edges2.Reverse();
 
             // Collects edges that were removed from either list because they were unmatched at
-            // their turn.
+            // their turn; an edge unmatched in both lists is collected once.
             List<TEdge> selfEdges = new List<TEdge>();
+            HashSet<TEdge> unmatchedEdges = new HashSet<TEdge>();
 
             // Acts as a merge of two ascending sequences and stops as soon as either list is
             // empty.
@@ -166,23 +167,27 @@ namespace i2.Notebook.NuGraph.Algorithms
                         else if (vertexIndex(g.Source(edge2)) < vertexIndex(g.Target(edge1)))
                         {
                             edges2.RemoveAt(edges2.Count - 1);
-                            selfEdges.Add(edge2);
+                            if (unmatchedEdges.Add(edge2))
+                                selfEdges.Add(edge2);
                         }
                         else
                         {
                             edges1.RemoveAt(edges1.Count - 1);
-                            selfEdges.Add(edge1);
+                            if (unmatchedEdges.Add(edge1))
+                                selfEdges.Add(edge1);
                         }
                     }
                     else if (vertexIndex(g.Target(edge2)) < vertexIndex(g.Source(edge1)))
                     {
                         edges2.RemoveAt(edges2.Count - 1);
-                        selfEdges.Add(edge2);
+                        if (unmatchedEdges.Add(edge2))
+                            selfEdges.Add(edge2);
                     }
                     else
                     {
                         edges1.RemoveAt(edges1.Count - 1);
-                        selfEdges.Add(edge1);
+                        if (unmatchedEdges.Add(edge1))
+                            selfEdges.Add(edge1);
                     }
                 }
             }

@@ -181,6 +181,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms
             // If a current element matches, record the correspondence and remove both,
             // otherwise update whichever one is 'behind'.
             var nonReversedEdges = new List<TEdge>();
+            var unmatchedEdges = new HashSet<TEdge>();
             // Each step removes one edge from at least one list, so the loop ends. It stops as
             // soon as either list runs out, and edges still left in the other list are not
             // examined.
@@ -238,7 +239,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms
                             // With targetEdge p->x and sourceEdge x->q where p is before q, a
                             // partner x->p would have sorted ahead of x->q in sourceEdges. Because
                             // no such edge remains there, targetEdge is unmatched.
-                            nonReversedEdges.Add(targetEdge);
+                            if (unmatchedEdges.Add(targetEdge))
+                                nonReversedEdges.Add(targetEdge);
                         }
                         else
                         {
@@ -248,7 +250,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms
                             // Here q is before p, so a partner q->x would have sorted ahead of
                             // p->x in targetEdges. Because no such edge remains there, sourceEdge
                             // is unmatched.
-                            nonReversedEdges.Add(sourceEdge);
+                            if (unmatchedEdges.Add(sourceEdge))
+                                nonReversedEdges.Add(sourceEdge);
                         }
                     }
                     else if (vertexIndex(g.Target(targetEdge)) < vertexIndex(g.Source(sourceEdge)))
@@ -259,7 +262,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms
                         targetEdges.RemoveAt(targetEdges.Count - 1);
                         // A source edge starting at this edge's target would have a source index
                         // no larger than the current sourceEdge's, and none remains.
-                        nonReversedEdges.Add(targetEdge);
+                        if (unmatchedEdges.Add(targetEdge))
+                            nonReversedEdges.Add(targetEdge);
                     }
                     else
                     {
@@ -268,7 +272,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms
                         sourceEdges.RemoveAt(sourceEdges.Count - 1);
                         // By the same ordering argument, no remaining target edge ends at this
                         // edge's source.
-                        nonReversedEdges.Add(sourceEdge);
+                        if (unmatchedEdges.Add(sourceEdge))
+                            nonReversedEdges.Add(sourceEdge);
                     }
                 }
             }
