@@ -219,10 +219,16 @@ public sealed partial class BiconnectedComponentsAlgorithm<TGraph, TVertex, TEdg
 
     protected override void InternalCompute()
     {
-        // An empty graph returns before any reset, so the counts and dictionaries keep what an
-        // earlier run left in them.
+        // An empty graph only resets the counts and dictionaries, then returns.
         if (VisitedGraph.VertexCount == 0)
         {
+          mComponentCount = 0;
+          mEdgeComponents.Clear();
+          mVertexComponents.Clear();
+          mConnectedComponentCount = 0;
+          if (mConnectedComponents != null) {
+              mConnectedComponents.Clear();
+          }
           return;
         }
         TVertex root;
