@@ -119,6 +119,11 @@ namespace NuGraphJ.Tests
         new ErdosRenyiGraphGenerator<UGraph<int, Edge<int>>, int, Edge<int>>(g, 5, 3, true, false, NewVertex, NewEdge, new Random(1)));
       Assert.Throws<InvalidGraphTypeException>(() =>
         new ErdosRenyiGraphGenerator<UGraph<int, Edge<int>>, int, Edge<int>>(g, 5, 3, false, true, NewVertex, NewEdge, new Random(1)));
+
+      // One vertex without loops has no pair to draw an edge on.
+      var task = Task.Run(() => Assert.Throws<InvalidOperationException>(() =>
+        new ErdosRenyiGraphGenerator<UGraph<int, Edge<int>>, int, Edge<int>>(g, 1, 1, false, false, NewVertex, NewEdge, new Random(1)).Compute()));
+      Assert.True(task.Wait(TimeSpan.FromSeconds(10)), "the generator never returned");
     }
   }
 }

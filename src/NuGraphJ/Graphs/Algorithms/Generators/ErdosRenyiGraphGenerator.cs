@@ -92,6 +92,17 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
       int numEdgesToAdd = this.EdgeCount;
       int numAddedEdges = 0;
 
+      // Without parallel edges, or with one vertex and no self-loops, the target cannot exceed
+      // the number of distinct pairs.
+      if (!this.AllowParallelEdges || (n == 1 && !this.AllowSelfLoops))
+      {
+        long maxEdges = this.DirectedGraph ? m * m : m * (m + 1) / 2;
+        if (!this.AllowSelfLoops)
+          maxEdges -= m;
+        if (numEdgesToAdd > maxEdges)
+          throw new InvalidOperationException("The requested number of edges exceeds the number of distinct vertex pairs.");
+      }
+
       // The capacity equals the edge target because every accepted edge is recorded exactly once;
       // the set is null when parallel edges are allowed.
       Dictionary<long, TEdge> edgeSet = this.AllowParallelEdges ? null : new Dictionary<long, TEdge>(numEdgesToAdd);
