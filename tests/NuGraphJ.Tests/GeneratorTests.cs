@@ -109,6 +109,14 @@ namespace NuGraphJ.Tests
         Assert.Equal(60, DistinctPairs(g));
         Assert.All(g.Edges, e => Assert.Contains(g.OutEdges(e.Vertex2), r => r.Vertex2 == e.Vertex1));
       }
+
+      // With loops allowed, a drawn loop is its own reverse and is stored once.
+      var loops = new BGraph<int, Edge<int>>(true, false);
+      new RmatGraphGenerator<BGraph<int, Edge<int>>, int, Edge<int>>(loops, 16, 30, 0.45, 0.15, 0.15, 0.25,
+        true, false, true, true, NewVertex, NewEdge, new Random(7)).Compute();
+      Assert.InRange(SelfLoops(loops), 1, 30);
+      Assert.Equal(60 - SelfLoops(loops), loops.EdgeCount);
+      Assert.Equal(loops.EdgeCount, DistinctPairs(loops));
     }
 
     [Fact]

@@ -173,7 +173,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
           e.Reverse();
 
         // Decrementing i retries the same slot, so exactly mEdgeCount draws are accepted; a
-        // bidirectional copy is added on top of that count.
+        // bidirectional copy of each edge other than a loop is added on top of that count.
         if (!this.AllowSelfLoops && e.Item1 == e.Item2)
           i--;
         else if (!this.AllowParallelEdges && edgeSet.ContainsKey(e))
@@ -181,7 +181,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
         else
         {
           this.AddEdge(e, edgeSet);
-          if (this.BidirectionalEdges)
+          if (this.BidirectionalEdges && e.Item1 != e.Item2)
           {
             e.Reverse();
             this.AddEdge(e, edgeSet);
@@ -223,7 +223,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
 
         for (int i = 0; i < this.mVertexCount; i++)
         {
-          int j = this.mRandom.Next(0, this.mVertexCount - 1);
+          int j = this.mRandom.Next(i, this.mVertexCount);
           int t = P[i];
           P[i] = P[j];
           P[j] = t;
@@ -335,7 +335,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
     private void GenerateEdgeWeights()
     {
       double range = this.MaxWeight - this.MinWeight;
-      for (int i = 0; i < this.mEdgeCount; i++)
+      for (int i = 0; i < this.mRowEntries.Count; i++)
       {
         IntPair e = this.mRowEntries[i];
         // Weights fall in [MinWeight, MaxWeight); with the defaults 1 and 10, range is 9 and the
