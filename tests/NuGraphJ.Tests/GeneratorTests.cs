@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
 using i2.Notebook.NuGraphJ.Graphs.Exceptions;
@@ -91,6 +92,13 @@ namespace NuGraphJ.Tests
 
       Assert.Throws<ArgumentOutOfRangeException>(() =>
         new WattsBetaSmallWorldGraphGenerator<UGraph<int, Edge<int>>, int, Edge<int>>(g, 20, 2, 1.0, false, NewVertex, NewEdge, new Random(5)));
+
+      // With five vertices and semi-degree two every other vertex is a ring neighbour, so no link
+      // can be rewired and the ring stays as it is.
+      var ring = new UGraph<int, Edge<int>>(false, true);
+      var task = Task.Run(() => new WattsBetaSmallWorldGraphGenerator<UGraph<int, Edge<int>>, int, Edge<int>>(ring, 5, 2, 0.5, false, NewVertex, NewEdge, new Random(5)).Compute());
+      Assert.True(task.Wait(TimeSpan.FromSeconds(10)), "the generator never returned");
+      Assert.Equal(10, ring.EdgeCount);
     }
 
     [Fact]

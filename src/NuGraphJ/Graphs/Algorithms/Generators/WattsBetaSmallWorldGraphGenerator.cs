@@ -94,7 +94,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
 
           // Randomly rewire based on beta.
           double randomProbability = this.Random.NextDouble();
-          if (randomProbability < this.Beta)
+          if (randomProbability < this.Beta && HasRewireTarget(i, d, n, m, edgeSet))
           {
             int possibleRandomN;
             long e;
@@ -142,6 +142,16 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Generators
       }
       long edgeIndex = v * N + w;
       return edgeIndex;
+    }
+
+    private bool HasRewireTarget(int v, int d, int n, long m, Dictionary<long, long> edgeSet)
+    {
+      for (int w = 0; w < n; w++)
+      {
+        if (!IsLatticeEdge(v, w, d, n) && (edgeSet == null || !edgeSet.ContainsKey(EncodeEdgeIndex(v, w, m))))
+          return true;
+      }
+      return false;
     }
 
     private bool IsLatticeEdge(int v, int w, int d, int n)
