@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using i2.Notebook.NuGraphJ;
 using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
@@ -283,6 +284,14 @@ namespace NuGraphJ.Tests
       new RankLayoutAlgorithm<DGraph<string, Edge<string>>, string, Edge<string>>(g, left, null) { LayoutOrientation = i2.Notebook.NuGraphJ.Layout.Enums.LayoutOrientationEnum.LeftToRight }.Compute();
       foreach (var e in g.Edges)
         Assert.True(left.GetCentre(g.Source(e)).X < left.GetCentre(g.Target(e)).X, e.ToString());
+
+      // Two components: no arc joins them, and the ranking still ends.
+      var apart = Fill(new DGraph<string, Edge<string>>(), "ab cd");
+      var apartLayout = Boxes(apart);
+      var task = Task.Run(() => new RankLayoutAlgorithm<DGraph<string, Edge<string>>, string, Edge<string>>(apart, apartLayout, StringComparer.Ordinal).Compute());
+      Assert.True(task.Wait(TimeSpan.FromSeconds(10)), "the layout never returned");
+      foreach (var e in apart.Edges)
+        Assert.True(apartLayout.GetCentre(apart.Source(e)).Y < apartLayout.GetCentre(apart.Target(e)).Y, e.ToString());
     }
 
     [Fact]

@@ -374,6 +374,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Utilities.NetworkSimplex
 			end = ((NsGraphData)g.attrs.value).Finger;
 			if(end==null){
 				end=g.nodes;
+				if(end==null) return null;
 			}
 			n=end;
 			do {			
@@ -630,6 +631,9 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Utilities.NetworkSimplex
 						}
 					}
 				}
+				// No crossing edge: the remaining nodes cannot be joined to this tree.
+				if(best==null)
+					break;
 				// Shift every marked node by the slack of the best crossing edge so that edge
 				// becomes tight and joins the tree on the next pass; the sign depends on which end
 				// is marked.
