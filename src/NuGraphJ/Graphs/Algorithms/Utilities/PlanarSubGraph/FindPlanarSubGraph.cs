@@ -480,11 +480,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Utilities.PlanarSubGraph
                     {
                         vv = deg[j];
                         if (vv < 0) continue;
-                        // Unlike the neighbour scan, minval starts at n+1 here, so the else-if can
-                        // miss a smaller value that is found first as a new maximum; the threshold
-                        // is then computed from the bounds as they stand.
+                        // As in the neighbour scan, minval starts at n+1 here, so both bounds are
+                        // tested for every value before the threshold is computed.
                         if (vv > maxval) { maxval = vv; }
-                        else if (vv < minval) { minval = vv; }
+                        if (vv < minval) { minval = vv; }
                     }
                     avglen = (int)(alpha * (maxval - minval) + (double)minval);
                     rcltop = 0;
@@ -686,8 +685,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Utilities.PlanarSubGraph
             // The counts before and after are taken around this swap; the caller decides whether
             // to undo it.
             SwapNodes(invpi, n, pi, v1, v2);
-            // The after-count has no deduplication guard, so pairs seen from both lists count
-            // twice; the before and after totals are therefore not counted the same way.
+            // The after-count skips the same pairs as the before-count, so the before and after
+            // totals are counted the same way.
             for (k = 1; k <= m; k++)
             {
                 for (l = ptrnod[v1]; l < ptrnod[v1 + 1]; l++)
@@ -707,6 +706,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Utilities.PlanarSubGraph
                         count2++;
                     }
                 }
+                if (arc1[k] == v1 || arc2[k] == v1) continue;
                 for (l = ptrnod[v2]; l < ptrnod[v2 + 1]; l++)
                 {
                     ll = numarc[l];
