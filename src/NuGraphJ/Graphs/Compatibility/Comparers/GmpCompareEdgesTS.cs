@@ -79,6 +79,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility.Comparers
          {
             String err = exc.Message;
             lngReturn = 0;
+            throw;
          }
 
          return lngReturn;
