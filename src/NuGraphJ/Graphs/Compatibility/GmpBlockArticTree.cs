@@ -267,6 +267,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
           objArticOld.BeyondCount = lngBeyondCountOld;
           return obj2;
         }
+        if (objArticStart == null)
+        {
+          break;
+        }
         GmpBlock objNextBlock = null;
         int lngNextBeyondCount = 0;
         foreach (GmpBlock objBlock in objArticStart.Blocks)
