@@ -699,11 +699,11 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
             RemoveFaces();
 
             // delete incoming edges of node
-            foreach (GmpEdge e in Node.InEdges)
+            foreach (GmpEdge e in new List<GmpEdge>(Node.InEdges))
                 DeleteEdge(e);
 
             // delete outgoing edges of node
-            foreach (GmpEdge e in Node.OutEdges)
+            foreach (GmpEdge e in new List<GmpEdge>(Node.OutEdges))
                 DeleteEdge(e);
 
             // remove node data from nodemap
@@ -1116,7 +1116,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
         }
                 
         /// <summary>
-        /// The reversal partner is unpaired only on this edge's side here. The hook runs first,
+        /// The reversal partner is unpaired on both sides here. The hook runs first,
         /// while the edge is still fully attached.
         /// </summary>
         public void DeleteEdge(GmpEdge Edge)
@@ -1128,7 +1128,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
             RemoveFaces();
 
             // sever reversal relationship
-            Edge.Reversal = null;
+            ClearReversal(Edge);
 
             // remove edge from nodes
             Edge.Source.RemoveEdge(Edge);
@@ -1155,12 +1155,13 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
         }
         
         /// <summary>
-        /// Passes the live edge list to DeleteEdges, which both edits it and clears it afterwards.
+        /// Deletes the first edge of the live edge list until the list is empty.
         /// </summary>
         public void DeleteAllEdges()
         {
             // delete each edge
-            DeleteEdges(mobjEdgeList);
+            while (mobjEdgeList.Count > 0)
+                DeleteEdge(mobjEdgeList.First);
         }
 
         public void ReverseEdges(GmpEdgeList EdgeList)
@@ -1408,7 +1409,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
             RemoveFaces();
 
             // sever reversal
-            Edge.Reversal = null;
+            ClearReversal(Edge);
 
             // remove edge from target node and source node            
             Edge.Source.RemoveEdge(Edge);
@@ -1562,12 +1563,12 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
         // Split Face at Edge1 and Edge2, maintaining traversal order.                
         public GmpEdge SplitFace(GmpEdge Edge1, GmpEdge Edge2)
         {
-            // lock facedata
-            mblnFaceLock = mblnFaceData;
-
             // Check if edges x1 and x2 are members of the same face cycle.
             if (!(SameFaceCycle(Edge1, Edge2)))
                 throw new GmpException("Invalid split edges");
+
+            // lock facedata
+            mblnFaceLock = mblnFaceData;
 
             // Create new edge y1 between source node of edge2, after edge1, and on face of edge1
             GmpEdge Edge3 = CreateEdge2(Edge1, Edge2.Source, GmpListPos.After);
