@@ -428,13 +428,18 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 		internal void MakeDirected()
 		{
 			// Moves edges whose target is this node from the out-list to the in-list.
+			List<GmpEdge> objMoved = new List<GmpEdge>();
 			foreach (GmpEdge objCurrEdge in mobjOutEdgeList)
 			{
 			    if (objCurrEdge.Target == this)
 			    {
-			        mobjOutEdgeList.Remove(objCurrEdge);
-			        mobjInEdgeList.AddLast(objCurrEdge);
+			        objMoved.Add(objCurrEdge);
 			    }
+			}
+			foreach (GmpEdge objCurrEdge in objMoved)
+			{
+			    mobjOutEdgeList.Remove(objCurrEdge);
+			    mobjInEdgeList.AddLast(objCurrEdge);
 			}
 		}
 		
