@@ -30,6 +30,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 
 			GmpEdgeList Tour = new GmpEdgeList();
 			GmpNodeMap<GmpEdgeList> Links = new GmpNodeMap<GmpEdgeList>();
+			int nonLoopEnds = 0;
 			// link nodes to preserve adjacency lists
 			foreach (GmpNode node in Graph.AllNodes)
 			{
@@ -41,6 +42,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 				}
 				// undirected adjacency list
 				Links[node] = new GmpEdgeList(node.UEdges);
+				nonLoopEnds += Links[node].Count;
 			}
 
             GmpNode currNode = startNode;
@@ -87,7 +89,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 				startLast = currList.First;
 			}
 			// Unreached edges mean the edge set is not connected.
-			if (Tour.Count < Graph.EdgeCount)
+			if (Tour.Count < nonLoopEnds / 2)
 			{
 				throw new GmpException("Graph is not connected");
 			}
