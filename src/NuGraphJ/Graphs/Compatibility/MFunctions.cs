@@ -349,16 +349,19 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 			// create list of all non-trivial edges in G
 
 
+			bool LoopFree = true;
 			foreach (GmpEdge Edge in Graph.AllEdges)
             {
 				if (!Edge.IsSelfLoop)
 					PEdges.AddLast(Edge);
+				else
+					LoopFree = false;
             }
 			// Fewer than two non-loop edges cannot contain a parallel pair.
 			if (PEdges.Count < 2)
             {
 				PEdges.Clear();	// No parallel edge
-				return true;
+				return LoopFree;
             }
 
 			// Now sort edges to source-target lists (comparison shold be a comparison based on source- and target seq ids)
@@ -402,7 +405,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 
 			// now: P empty --> no parallel edges
 
-			return (PEdges.Count == 0);
+			return LoopFree && (PEdges.Count == 0);
 		}
 
 
@@ -425,8 +428,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 			// collect edges to be removed
 
 			parallelEds1.Clear();
-			// The result reflects only parallel edges; self-loops are left in the graph and do not
-			// make it return false.
+			// Self-loops are left in the graph, but they make the result false.
 			bool lblnSimple = IsSimple(Graph, parallelEds1);
 
 			// now delete edges
@@ -512,9 +514,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 				LoopNodes.Clear();
 
 			bool LoopFree = true;
-			// Edges are deleted during this enumeration, so AllEdges must tolerate removal of the
-			// current edge.
-			foreach (GmpEdge E in Graph.AllEdges)
+			// Edges are deleted in this loop, so it walks a copy of AllEdges.
+			foreach (GmpEdge E in new GmpEdgeList(Graph.AllEdges))
             {
                 if (E.IsSelfLoop)
                 {
