@@ -121,8 +121,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 				GmpNode vTarget = e.Target ;
 
 				// Deleting each edge in turn and putting it back only when the graph becomes
-				// planar leaves a minimal non-planar subgraph. The degrees start at 0 and count
-				// incidences beyond the first.
+				// planar leaves a minimal non-planar subgraph. The degrees count every
+				// incidence.
 				gG1.DeleteEdge( e ) ;
 
 				// Make graph planar again if we deleted a necessary edge
@@ -150,7 +150,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 				else
 				{
 					Nodes.AddLast( v ) ;
-					Degree[v] = 0 ;
+					Degree[v] = 1 ;
 				}
 
 				v = eSave.Target ;
@@ -161,7 +161,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Compatibility
 				else
 				{
 					Nodes.AddLast( v ) ;
-					Degree[v] = 0 ;
+					Degree[v] = 1 ;
 				}
 			}
 
