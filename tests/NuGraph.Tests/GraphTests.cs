@@ -110,6 +110,7 @@ namespace NuGraph.Tests
       g.AddVertex("a"); g.AddVertex("b");
       var e = E("a", "b");
       g.AddEdge(e, true);
+      Assert.False(g.AddEdge(e));
       Assert.Equal("b", g.Source(e));
       Assert.Equal("a", g.Target(e));
       Assert.Equal(new[] { e }, g.OutEdges("b", "a"));

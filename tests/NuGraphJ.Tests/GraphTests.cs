@@ -30,6 +30,7 @@ namespace NuGraphJ.Tests
       Assert.False(g.AddEdge(ab));
 
       g.ReverseEdge(ab);
+      Assert.False(g.AddEdge(ab));
       Assert.Equal("b", g.Source(ab));
       Assert.Equal(new[] { bc, ab }, g.OutEdges("b"));
       Assert.Empty(g.OutEdges("a"));
@@ -73,6 +74,7 @@ namespace NuGraphJ.Tests
       Assert.Equal(2, g.InDegree("b"));
 
       g.ReverseEdge(ab);
+      Assert.False(g.AddEdge(ab));
       Assert.Equal(new[] { ab }, g.OutEdges("b"));
       Assert.Equal(new[] { ab }, g.InEdges("a"));
       Assert.Equal(new[] { cb }, g.InEdges("b"));

@@ -326,6 +326,9 @@ namespace i2.Notebook.NuGraph.Representations
         throw new VertexNotFoundException("Source vertex not in graph");
       if (!mOutEdges.ContainsKey(t))
         throw new VertexNotFoundException("Target vertex not in graph");
+      // An edge already stored in the other direction is in the other source's list.
+      if (reversed != mReversedEdges.ContainsKey(e) && ContainsEdge(e))
+        return false;
       bool parallelEdge = false;
       foreach (TEdge x in outEdges)
       {

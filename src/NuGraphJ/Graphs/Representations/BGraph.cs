@@ -1033,6 +1033,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
 			// forbidden; self-loop, which throws if forbidden. Nothing has been changed when any
 			// of them fires.
 			bool found = CheckEdge(e, vrs, vrt, out parallel);
+			// An edge already stored in the other direction sits in the opposite lists, so it is
+			// looked up under its current source.
+			if(!found && !SkipEdgeChecks && reversed != mReversedEdges.ContainsKey(e))
+				found = ContainsEdge(e);
 			if(found)
 				return false;
 

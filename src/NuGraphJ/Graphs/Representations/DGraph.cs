@@ -685,6 +685,12 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
             }
             bool parallelEdge;
             bool edgeExists = this.CheckEdge(e, vrs, vrt, out parallelEdge);
+            // An edge already stored in the other direction sits in the other source's out-list,
+            // so it is looked up under its current source.
+            if (!edgeExists && !this.SkipEdgeChecks && reversed != this.mReversedEdges.ContainsKey(e))
+            {
+                edgeExists = this.ContainsEdge(e);
+            }
             if (edgeExists)
             {
                 return false;
