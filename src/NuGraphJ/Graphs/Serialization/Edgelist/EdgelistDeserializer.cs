@@ -83,20 +83,25 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Edgelist
                     // Nodes: 5 Edges: 7" the split gives tokens[2] = "5" and tokens[4] = "7".
                     if (line.StartsWith("# Nodes:"))
                     {
-                        string[] tokens = line.Split(SEPARATOR);
+                        string[] tokens = line.Split(SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
                         nodeCount = int.Parse(tokens[2]);
-                        int edgeCount2 = int.Parse(tokens[4]);
-                        // This replaces the dictionary, so a header that comes after edge lines
-                        // forgets the vertices already seen, and repeated tokens then create
-                        // duplicate vertices.
-                        vertices = new Dictionary<string, TVertex>(nodeCount);
+                        if (tokens.Length > 4)
+                        {
+                            int edgeCount2 = int.Parse(tokens[4]);
+                        }
+                        // The dictionary is replaced only while it is still empty, so a header
+                        // that comes after edge lines keeps the vertices already seen.
+                        if (vertices.Count == 0)
+                        {
+                            vertices = new Dictionary<string, TVertex>(nodeCount);
+                        }
                     }
                 }
                 else    // current line is not a comment, parse it on-the-fly
                 {
-                    // Consecutive separators yield empty tokens, so "1  2" with two spaces puts an
-                    // empty string in tokens[1].
-                    string[] tokens = line.Split(SEPARATOR);
+                    // Consecutive separators are treated as one, so "1  2" with two spaces gives
+                    // "2" in tokens[1].
+                    string[] tokens = line.Split(SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
                     System.Diagnostics.Debug.Assert(tokens.Length >= 2);
 
                     // Process first vertex label
