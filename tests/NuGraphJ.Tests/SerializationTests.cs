@@ -50,6 +50,11 @@ namespace NuGraphJ.Tests
       Assert.Equal(new[] { "a z", "b", "c" }, new[] { "1", "2", "3" }.Select(id => labels[id]));
       Assert.Equal(new[] { "1->2", "2->3" }, read.Edges.Select(e => e.ToString()));
       Assert.Equal(new[] { 2.5, 1.0 }, read.Edges.Select(e => readWeights[e]));
+
+      var bare = new DGraph<string, Edge<string>>();
+      new PajekDeserializer<DGraph<string, Edge<string>>, string, Edge<string>>(bare, id => id, NewEdge)
+        .Deserialize(Reader("*Network test\n*Vertices 2\n1\n2\n*Arcs\n1 2\n"));
+      Assert.Equal(new[] { "1->2" }, bare.Edges.Select(e => e.ToString()));
     }
 
     [Fact]
@@ -124,6 +129,11 @@ namespace NuGraphJ.Tests
       Assert.Equal(1, reader.SelfLoopCount);
       Assert.Equal(new[] { "1->2", "2->3" }, g.Edges.Select(e => e.ToString()));
       Assert.Equal(new[] { 1.0, 0.5 }, g.Edges.Select(e => weights[e]));
+
+      var g2 = new DGraph<string, Edge<string>>();
+      new EdgelistDeserializer<DGraph<string, Edge<string>>, string, Edge<string>>(g2, id => id, NewEdge, null, null)
+        .Deserialize(Reader("# Nodes: 3  Edges: 2\n1  2\n2, 3\n"));
+      Assert.Equal(new[] { "1->2", "2->3" }, g2.Edges.Select(e => e.ToString()));
     }
 
     [Fact]
@@ -135,6 +145,7 @@ namespace NuGraphJ.Tests
 
       var sgf = new SgfDeserializer<DGraph<string, Edge<string>>, string, Edge<string>>(g, id => id, NewEdge);
       Assert.Throws<SgfFileFormatException>(() => sgf.Deserialize(Reader("*graph\n")));
+      Assert.Throws<SgfFileFormatException>(() => sgf.Deserialize(Reader("")));
       const string head = "*sgf\n*graph-attributes\n*vertex-attributes\n*edge-attributes\n";
       Assert.Throws<SgfFileFormatException>(() => sgf.Deserialize(Reader(head + "*vertex-records\n\"a\",1\n")));
       Assert.Throws<SgfFileFormatException>(() => sgf.Deserialize(Reader(head + "*vertex-records\n\"p\"\n*edges\n")));

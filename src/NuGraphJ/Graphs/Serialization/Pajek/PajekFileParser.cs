@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
@@ -129,7 +130,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
             PajekFileSection fileSection = currentSection;
             // Section names are matched without regard to case, so "*arcs" and "*Arcs" are the
             // same. An unknown name throws PajekFileFormatException.
-            string sectionHeader = tokens[0].ToUpper();
+            string sectionHeader = tokens[0].ToUpperInvariant();
 
             if (sectionHeader == "*VERTICES")
             {
@@ -166,6 +167,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
                 fileSection = PajekFileSection.EDGESLIST;
                 OnStartEdgeslist();
             }
+            else if (sectionHeader == "*NETWORK")
+            {
+                fileSection = PajekFileSection.INITIAL;
+            }
             else
             {
                 throw new PajekFileFormatException();
@@ -178,9 +183,9 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
         {
             int seqId = int.Parse(tokens[0]);
 
-            // A vertex record needs a label token. Surrounding quotes are removed: "\"a b\"" gives
-            // "a b", and an unquoted "ab" stays "ab".
-            string labelToken = tokens[1];
+            // The label token is optional and a missing one gives "". Surrounding quotes are
+            // removed: "\"a b\"" gives "a b", and an unquoted "ab" stays "ab".
+            string labelToken = tokens.Count > 1 ? tokens[1] : "";
             int start = labelToken.StartsWith("\"") ? 1 : 0;
             int end = labelToken.EndsWith("\"") ? labelToken.Length-2 : labelToken.Length-1;
             string label = labelToken.Substring(start, end - start + 1);
@@ -195,7 +200,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
             double weight = 1.0;
             if (tokens.Count >= 3)
             {
-                weight = double.Parse(tokens[2]);
+                weight = double.Parse(tokens[2], CultureInfo.InvariantCulture);
             }
 
             OnAddArc(source, target, weight);
@@ -224,7 +229,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
             double weight = 1.0;
             if (tokens.Count >= 3)
             {
-                weight = double.Parse(tokens[2]);
+                weight = double.Parse(tokens[2], CultureInfo.InvariantCulture);
             }
 
             OnAddEdge(source, target, weight);

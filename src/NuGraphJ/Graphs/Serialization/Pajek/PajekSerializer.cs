@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
@@ -78,11 +80,11 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
                 string lineText = srcSeqId + "   " + targetSeqId;
                 if (mEdgeWeightPropertyHandler != null)
                 {
-                    string weightString;
-                    // The result of the lookup is ignored. A weight that is not found leaves
-                    // weightString null, and the line ends in spaces only.
-                    mEdgeWeightPropertyHandler.TryGetValue(e, out weightString);
-                    lineText += "   " + weightString;
+                    object weight;
+                    // The result of the lookup is ignored; a weight that is not found gives the
+                    // handler's default. It is written with a dot, as the parser reads it.
+                    mEdgeWeightPropertyHandler.TryGetRawValue(e, out weight);
+                    lineText += "   " + Convert.ToString(weight, CultureInfo.InvariantCulture);
                 }
                 writer.WriteLine(lineText);
             }
