@@ -379,7 +379,7 @@ namespace i2.Notebook.NuGraph.Serialization
 
 
         /// <summary>
-        /// The boxed value must be exactly the handler's type, except for Int, which expects a
+        /// The boxed value must be exactly the handler's type, except for Int, which also accepts a
         /// boxed double.
         /// </summary>
         public void SetRawValue(TItem item, object value)
@@ -392,7 +392,7 @@ namespace i2.Notebook.NuGraph.Serialization
                     break;
 
                 case PropertyType.Int:
-                    double iValue = (double)value;
+                    double iValue = value is int ? (int)value : (double)value;
                     // Rounds to nearest with banker's rounding, e.g. 2.5 becomes 2 and 3.5 becomes
                     // 4; values outside int range throw OverflowException.
                     int iiValue = Convert.ToInt32(Math.Round(iValue, 0));

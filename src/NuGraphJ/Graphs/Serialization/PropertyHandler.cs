@@ -439,10 +439,10 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization
                     mDoubleSetAction(item, d);
                     break;
                 case PropertyType.Int:
-                    // The int kind expects a boxed double and rounds it with Math.Round's default
+                    // The int kind accepts a boxed int or a boxed double and rounds it with Math.Round's default
                     // to-even rule, so 2.5 becomes 2 and 3.5 becomes 4; Convert.ToInt32 then
                     // throws OverflowException outside the int range.
-                    double d2 = (double)value;
+                    double d2 = value is int ? (int)value : (double)value;
                     int i = Convert.ToInt32(Math.Round(d2, 0));
                     mIntSetAction(item, i);
                     break;
