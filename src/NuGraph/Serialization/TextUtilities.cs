@@ -46,12 +46,12 @@ namespace i2.Notebook.NuGraph.Serialization
 
 		/// <summary>
 		/// Removes one leading and one trailing double quote if present. Example: "abc" gives abc,
-		/// and abc stays abc. A lone quote throws.
+		/// and abc stays abc. A lone quote gives the empty string.
 		/// </summary>
 		public static string UnquoteString(string label)
 		{
 			int leftIndex = label.StartsWith("\"") ? 1 : 0;
-			int rightIndex = label.EndsWith("\"") ? label.Length - 2 : label.Length - 1;
+			int rightIndex = (label.Length > leftIndex && label.EndsWith("\"")) ? label.Length - 2 : label.Length - 1;
 			string retLabel = label.Substring(leftIndex, rightIndex - leftIndex + 1);
 
 			return retLabel;

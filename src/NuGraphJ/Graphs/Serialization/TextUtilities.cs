@@ -70,7 +70,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization
         public static string UnquoteString(string label)
         {
             int startPos = (label.StartsWith("\"")) ? 1 : 0;
-            int endPos = (label.EndsWith("\"")) ? label.Length - 2 : label.Length - 1;
+            int endPos = (label.Length > startPos && label.EndsWith("\"")) ? label.Length - 2 : label.Length - 1;
             string strFix = label.Substring(startPos, endPos - startPos + 1);
 
             return strFix;
