@@ -237,6 +237,10 @@ namespace NuGraphJ.Tests
       // The comparer's order runs clockwise from the top, starting at angle 0.
       var sorted = g.Vertices.OrderBy(v => (Math.Atan2(layout.GetCentre(v).X, layout.GetCentre(v).Y) + 2 * Math.PI) % (2 * Math.PI)).ToList();
       Assert.Equal(new[] { "a", "b", "c", "d", "e" }, sorted.Select(v => v));
+      // A central vertex is ignored while UseCentralVertex is off.
+      alg.CentralVertex = "a";
+      alg.Compute();
+      Assert.Equal(radii[0], Dist(layout.GetCentre("a"), new NgPoint(0, 0)), 9);
 
       Assert.Throws<ArgumentNullException>(() => new CircularLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, layout, null));
     }

@@ -212,9 +212,9 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Circular
             xOffset = yOffset = 0.0;
             foreach (TVertex v in sortedVertices)
             {
-                // This test does not check UseCentralVertex. A vertex equal to CentralVertex is
-                // pinned at the origin whether or not the flag is set.
-                if (v.Equals(this.mCentralVertex))
+                // A vertex equal to CentralVertex is pinned at the origin only when
+                // UseCentralVertex is set.
+                if (this.mUseCentralVertex && v.Equals(this.mCentralVertex))
                 {
                     // Fix 'central vertex' at the origin
                     SetVertexXY(v, xOffset, yOffset);
