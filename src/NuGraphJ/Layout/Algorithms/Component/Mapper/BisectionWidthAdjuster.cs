@@ -78,7 +78,8 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.Component.Mapper {
 				// Two mappings are already spent on the ends, so this allows at most mMaxMappings
 				// - 2 midpoint mappings; with 5, midpoints are built while the count is 2, 3 and
 				// 4.
-				while (mMappingCount++ < mMaxMappings) {
+				while (mMappingCount < mMaxMappings) {
+					mMappingCount++;
 					double midWidth = (width1 + width2) / 2.0;
 					TMapping midMapping = mGetMappingFunc(midWidth);
 					double midError = MapperUtilities.GetAspectRatioError(midMapping.AspectRatio, DesiredAspectRatio);
