@@ -350,6 +350,10 @@ namespace NuGraphJ.Tests
         bool adjacent(Tuple<string, string> p) => g.Edges.Any(e => e.Vertex1 == p.Item1 && e.Vertex2 == p.Item2);
         Assert.True(pairs.Where(adjacent).Average(d) < pairs.Where(p => !adjacent(p)).Average(d), "mode " + mode);
       }
+      // A graph with no vertices lays out without error.
+      var empty = new UGraph<string, Edge<string>>();
+      foreach (int mode in new[] { 0, 1 })
+        new ClassicPeacockLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(empty, Boxes(empty)) { ClassicMode = mode == 0 }.Compute();
     }
 
     [Fact]

@@ -1126,7 +1126,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected
             }
 
             // Create the tree of clumps
-            mobjTopClump = BuildClumpTree(0, n - 1, 0, 0);
+            mobjTopClump = (n > 0) ? BuildClumpTree(0, n - 1, 0, 0) : null;
          }
 
          #endregion
@@ -1178,7 +1178,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected
             mlngRepulsionCount--;
             if (mlngRepulsionCount == 0)
             {
-               mobjTopClump.ComputeRepulsiveForces(dblAlpha, this);
+               if (mobjTopClump != null)
+               {
+                  mobjTopClump.ComputeRepulsiveForces(dblAlpha, this);
+               }
                mlngRepulsionCount = mlngRepulsionFrequency;
             }
             else
@@ -2266,10 +2269,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected
                   }
                }
             }
-            else
+            else if (n.value != null)
             {
-               // Reached only for childless cells, which always hold a value after Init, so the
-               // accumulated cell force lands on exactly one item.
+               // Childless cells hold a value after Init, except the root of a graph with no
+               // vertices, so the accumulated cell force lands on exactly one item.
                n.value.Force[0] += n.force[0];
                n.value.Force[1] += n.force[1];
             }
