@@ -211,6 +211,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Solvers
             for (nd = 0; nd < 2; nd++)
             {
                 // The step length equals the temperature, because temp is a unit vector.
+                item.PreviousLocation[nd] = item.Location[nd];
                 item.Location[nd] += item.Temperature * temp[nd];
                 item.Impulse[nd] = temp[nd];
             }
