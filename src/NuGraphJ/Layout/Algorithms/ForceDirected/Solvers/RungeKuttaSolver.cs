@@ -192,9 +192,9 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Solvers
                     tempLocations[2][nd] = mTimeStep * tempVector[nd];
                     tempVelocities[2][nd] = dtForce * item.Force[nd];
 
-                    // The third stage also uses the half step; only the fourth stage reads the
-                    // full-step velocity.
-                    item.Location[nd] = item.PreviousLocation[nd] + 0.5 * tempLocations[2][nd];
+                    // The third stage moves by the full k3 step, so the fourth stage forces are
+                    // evaluated at the start plus k3.
+                    item.Location[nd] = item.PreviousLocation[nd] + tempLocations[2][nd];
                 }
             }
 
@@ -242,7 +242,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Solvers
             }
 
             // Evaluate the convergence criterion and set the state.
-            Converged = (mIterationCount++ > mMaxIterations);
+            Converged = (++mIterationCount >= mMaxIterations);
             return Converged;
         }
 
