@@ -17,6 +17,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
         private GmpEdgeMap<int> mobjEdgeDelta;
         private bool mblnIsAcyclic;
         private GmpEdgeList mobjFeedBackEdges;
+        private bool mblnAcyclicComputed;
 
         public GdpOptNodeRanking()
         {
@@ -89,7 +90,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
         public bool IsAcyclic
         {
             get { return mblnIsAcyclic; }
-            set { mblnIsAcyclic = value; }
+            set { mblnIsAcyclic = value; mblnAcyclicComputed = false; }
         }
 
         public GmpNodeMap<int> DoRankAssignment(GmpGraph Graph)
@@ -104,7 +105,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
         private GmpEdgeList DoMakeAcyclic()
         {
             GmpEdgeList objFeedbackEdges = null;
-            if (mblnIsAcyclic)
+            if (mblnIsAcyclic && !mblnAcyclicComputed)
             {
                 objFeedbackEdges = new GmpEdgeList();
             }
@@ -113,6 +114,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
                 GdpGreedyCycleRemoval objCycleRemoval = new GdpGreedyCycleRemoval();
                 objFeedbackEdges = objCycleRemoval.DoCycleRemoval(mobjGraph);
                 mblnIsAcyclic = (objFeedbackEdges.Count == 0);
+                mblnAcyclicComputed = true;
             }
             return objFeedbackEdges;
         }
@@ -222,51 +224,58 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
                 int arcTotalOutWeight;
 
                 arcTotalOutWeight = 0;
-                if (objNode.OutDegree == 0)
+                int arcTotalInWeight = 0;
+                // Feedback edges were reversed for the solver, so they count in the
+                // opposite direction here.
+                nodeInRank = objNse.MaxRank + 1;
+                nodeOutRank = -1;
+                foreach (GmpEdge objEdge in objNode.OutEdges)
+                {
+                    GmpNode objOutNode = objEdge.Target;
+                    int arcId = lngEdgeIdArray[objEdge];
+                    int arcWeight = objNse.GetArcWeight(arcId);
+                    int delta = GetEdgeDelta(objEdge);
+                    int outRank = objNodeRanks[objOutNode];
+                    if (mobjFeedBackEdges.Contains(objEdge))
+                    {
+                        arcTotalInWeight += arcWeight;
+                        nodeOutRank = Math.Max(nodeOutRank, outRank + delta);
+                    }
+                    else
+                    {
+                        arcTotalOutWeight += arcWeight;
+                        nodeInRank = Math.Min(nodeInRank, outRank - delta);
+                    }
+                }
+                foreach (GmpEdge objEdge in objNode.InEdges)
+                {
+                    GmpNode objInNode = objEdge.Source;
+                    int arcId = lngEdgeIdArray[objEdge];
+                    int arcWeight = objNse.GetArcWeight(arcId);
+                    int delta = GetEdgeDelta(objEdge);
+                    int inRank = objNodeRanks[objInNode];
+                    if (mobjFeedBackEdges.Contains(objEdge))
+                    {
+                        arcTotalOutWeight += arcWeight;
+                        nodeInRank = Math.Min(nodeInRank, inRank - delta);
+                    }
+                    else
+                    {
+                        arcTotalInWeight += arcWeight;
+                        nodeOutRank = Math.Max(nodeOutRank, inRank + delta);
+                    }
+                }
+                // The highest rank the node could take is its nearest successor's rank less the
+                // edge gap; with no successor it stays at its current rank.
+                if (nodeInRank > objNse.MaxRank)
                 {
                     nodeInRank = objNodeRanks[objNode];
                 }
-                else
-                {
-                    nodeInRank = objNse.MaxRank + 1;
-                    foreach (GmpEdge objEdge in objNode.OutEdges)
-                    {
-                        GmpNode objOutNode = objEdge.Target;
-                        int arcId = lngEdgeIdArray[objEdge];
-                        int arcWeight = objNse.GetArcWeight(arcId);
-                        arcTotalOutWeight += arcWeight;
-                        int outRank = objNodeRanks[objOutNode];
-                        if (outRank < nodeInRank)
-                        {
-                            nodeInRank = outRank;
-                        }
-                    }
-                    // The highest rank the node could take is one below its nearest successor.
-                    nodeInRank--;
-                }
-
-                int arcTotalInWeight = 0;
-                if (objNode.InDegree == 0)
+                // The lowest rank the node could take is its furthest predecessor's rank plus the
+                // edge gap; with no predecessor it stays at its current rank.
+                if (nodeOutRank < 0)
                 {
                     nodeOutRank = objNodeRanks[objNode];
-                }
-                else
-                {
-                    nodeOutRank = -1;
-                    foreach (GmpEdge objEdge in objNode.InEdges)
-                    {
-                        GmpNode objInNode = objEdge.Source;
-                        int arcId = lngEdgeIdArray[objEdge];
-                        int arcWeight = objNse.GetArcWeight(arcId);
-                        arcTotalInWeight += arcWeight;
-                        int inRank = objNodeRanks[objInNode];
-                        if (inRank > nodeOutRank)
-                        {
-                            nodeOutRank = inRank;
-                        }
-                    }
-                    // The lowest rank the node could take is one above its furthest predecessor.
-                    nodeOutRank++;
                 }
 
                 // where in weight == out weight
