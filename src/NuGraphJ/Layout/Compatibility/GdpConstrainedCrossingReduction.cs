@@ -208,8 +208,9 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
                     int d2 = nodeRecord2.Degree;
                     // Degree-weighted mean. Example: b1=3 with d1=1 and b2=1 with d2=3 gives
                     // (3+3)/4 = 1.5. A zero-degree locked record keeps its interpolated
-                    // barycentre, and if both degrees are 0 the result is NaN.
-                    nodeRecord1.Barycentre = (d1 * b1 + d2 * b2) / (d1 + d2);
+                    // barycentre, and if both degrees are 0 the plain mean is used.
+                    nodeRecord1.Barycentre = (d1 + d2 == 0)
+                        ? (b1 + b2) / 2 : (d1 * b1 + d2 * b2) / (d1 + d2);
                     nodeRecord1.Degree = d1 + d2;
                     nodeRecord2.Barycentre = double.PositiveInfinity;
                     nodeRecord2.Degree = 0;
