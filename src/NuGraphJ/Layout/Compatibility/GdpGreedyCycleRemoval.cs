@@ -431,6 +431,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 			foreach(GmpEdge edge in inList)
 			{
 				GmpNode affected = edge.Source;
+				if (affected == objNode)
+				{
+					continue;
+				}
 				// A neighbour is taken out of its bucket before its degree changes, then
 				// reinserted by its new degree. It may move to sinks or sources. Every neighbour
 				// of the node is still active, because deactivated nodes were already removed from
@@ -445,6 +449,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 			foreach(GmpEdge edge in outList)
 			{
 				GmpNode affected = edge.Target;
+				if (affected == objNode)
+				{
+					continue;
+				}
 				RemoveNodeFromBucket(affected);
 				mobjInEdges[affected].Remove(edge);
 				InsertNodeInBucket(affected);
