@@ -344,11 +344,17 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 			mlngNodeRankArray = new GmpNodeArray<int>(mobjGraphCopy.CopyGraph, 0, lngSize);
 			mblnNodeLockArray = new GmpNodeArray<bool>(mobjGraphCopy.CopyGraph, false, lngSize);
 
+			foreach(GmpNode node in mobjGraph.AllNodes)
+			{
+				int nodeRank = objNodeRanks[node];
+				mlngMaxRank = nodeRank > mlngMaxRank? nodeRank : mlngMaxRank;
+			}
+
 			GmpNodeList[] layersList = new GmpNodeList[mlngMaxRank+1];
 
 			// Slot 0 is left null, so a node ranked 0 or above MaxRank would throw at AddLast.
-			// Ranks are expected to run from 1 to MaxRank. Also, MaxRank is taken only from edge
-			// endpoints, so an isolated node ranked above every edge endpoint would not fit.
+			// Ranks are expected to run from 1 to MaxRank. MaxRank also covers the rank of every
+			// node, so isolated nodes fit as well.
 			for(int i = 1; i < mlngMaxRank + 1; i++)
 			{
 				layersList[i]= new GmpNodeList();
