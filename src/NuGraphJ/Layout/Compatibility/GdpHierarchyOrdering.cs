@@ -64,6 +64,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
             }
 
             NgStack<GmpNode> stack = new NgStack<GmpNode>();
+            System.Collections.Generic.Queue<GmpNode> queue = new System.Collections.Generic.Queue<GmpNode>();
             foreach (GmpNode v in g.AllNodes)
             {
                 // The value -1 marks a node as not yet placed. Every node of the copy is seeded
@@ -74,20 +75,20 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
                 {
                     if (v.InEdges.Count == 0)
                     {
-                        stack.Push(v);
+                        PushNode(stack, queue, v);
                     }
                 }
                 else if (v.OutEdges.Count == 0)
                 {
-                    stack.Push(v);
+                    PushNode(stack, queue, v);
                 }
             }
 
-            while (stack.Count > 0)
+            while (stack.Count > 0 || queue.Count > 0)
             {
                 // A node can be pushed more than once before it is popped. The check below places
                 // it only on its first pop, so later pops are ignored.
-                GmpNode v = stack.Pop();
+                GmpNode v = mblnDfsOrder ? stack.Pop() : queue.Dequeue();
 
                 if (OldPos[v] == -1)
                 {
@@ -104,7 +105,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 
                             if (OldPos[target] == -1)
                             {
-                                stack.Push(target);
+                                PushNode(stack, queue, target);
                             }
                         }
                     }
@@ -116,7 +117,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 
                             if (OldPos[source] == -1)
                             {
-                                stack.Push(source);
+                                PushNode(stack, queue, source);
                             }
                         }
                     }
@@ -135,5 +136,18 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
             }
         }
         #endregion
+
+        /// <summary>Adds a node to the stack (depth-first) or the queue (breadth-first).</summary>
+        private void PushNode(NgStack<GmpNode> stack, System.Collections.Generic.Queue<GmpNode> queue, GmpNode v)
+        {
+            if (mblnDfsOrder)
+            {
+                stack.Push(v);
+            }
+            else
+            {
+                queue.Enqueue(v);
+            }
+        }
     }
 }
