@@ -314,6 +314,14 @@ namespace NuGraphJ.Tests
       var k5Layout = Boxes(k5);
       new PlanarRankLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(k5, k5Layout, StringComparer.Ordinal) { BaseFlip = true }.Compute();
       Assert.Equal(5, k5.Vertices.Select(v => k5Layout.GetCentre(v)).Distinct().Count());
+
+      // Two vertices without an edge are still placed apart.
+      var pair = new UGraph<string, Edge<string>>();
+      pair.AddVertex("a");
+      pair.AddVertex("b");
+      var pairLayout = Boxes(pair);
+      new PlanarRankLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(pair, pairLayout, StringComparer.Ordinal).Compute();
+      Assert.NotEqual(pairLayout.GetCentre("a"), pairLayout.GetCentre("b"));
     }
 
     [Fact]

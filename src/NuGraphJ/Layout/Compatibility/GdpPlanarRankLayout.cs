@@ -245,18 +245,19 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
                 }
                 else if (mobjTheGraph.NodeCount == 2)
                 {
-                    // With two nodes, placement follows the first edge, so the graph must have at
-                    // least one edge here; the source goes at the origin and the target is offset
+                    // With two nodes, placement follows the first edge if there is one, else the
+                    // node order; the source goes at the origin and the target is offset
                     // along the layer axis.
                     GmpEdge objEdge = mobjTheGraph.AllEdges.First;
-                    GmpNode n1 = objEdge.Source;
+                    List<GmpNode> objNodes = new List<GmpNode>(mobjTheGraph.AllNodes);
+                    GmpNode n1 = (objEdge != null) ? objEdge.Source : objNodes[0];
                     mobjTheLayout.SetCenter(n1, 0, 0);
                     // Non-short-circuit OR of two comparisons; both sides are plain enum tests, so
                     // the result equals ||.
                     Boolean blnVert = 
                         (menmOrientation == GdpHierarchyOrientation.TopToBottom) |
                         (menmOrientation == GdpHierarchyOrientation.BottomToTop);
-                    GmpNode n2 = objEdge.Target;
+                    GmpNode n2 = (objEdge != null) ? objEdge.Target : objNodes[1];
                     Double dblX = 0;
                     Double dblY = 0;
                     if (blnVert)
