@@ -185,7 +185,7 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 		{
 			bool blnSmallLayout = false;
 
-			if (mobjTheGraph.NodeCount <= 2)
+			if (mobjTheGraph.NodeCount < 2 || (mobjTheGraph.NodeCount == 2 && mobjTheGraph.AllEdges.First != null))
 			{
 				blnSmallLayout = true;
 
@@ -201,9 +201,8 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 				}
 				else if (mobjTheGraph.NodeCount == 2)
 				{
-					// With two nodes this takes the first edge, so the graph is expected to have
-					// one; without it First is null. The edge direction decides which node goes at
-					// the origin.
+					// With two nodes this takes the first edge, which the check above ensures
+					// exists. The edge direction decides which node goes at the origin.
 					GmpEdge edge = mobjTheGraph.AllEdges.First;
 					GmpNode nodeFrom = edge.Source;
 					mobjTheLayout.SetCenter(nodeFrom, 0, 0);
