@@ -296,6 +296,24 @@ namespace NuGraphJ.Tests
       Assert.True(task.Wait(TimeSpan.FromSeconds(10)), "the layout never returned");
       foreach (var e in apart.Edges)
         Assert.True(apartLayout.GetCentre(apart.Source(e)).Y < apartLayout.GetCentre(apart.Target(e)).Y, e.ToString());
+
+      // Parallel edges give b more neighbours above than the widest layer has vertices.
+      var multi = Fill(new DGraph<string, Edge<string>>(), "ab ab cb cb ae ce de af cf df");
+      var multiLayout = Boxes(multi);
+      new RankLayoutAlgorithm<DGraph<string, Edge<string>>, string, Edge<string>>(multi, multiLayout, StringComparer.Ordinal).Compute();
+      foreach (var e in multi.Edges)
+        Assert.True(multiLayout.GetCentre(multi.Source(e)).Y < multiLayout.GetCentre(multi.Target(e)).Y, e.ToString());
+
+      // Vertices without edges share one layer, side by side.
+      foreach (string vertices in new[] { "ab", "abc" })
+      {
+        var lone = new DGraph<string, Edge<string>>();
+        foreach (char c in vertices) lone.AddVertex(c.ToString());
+        var loneLayout = Boxes(lone);
+        new RankLayoutAlgorithm<DGraph<string, Edge<string>>, string, Edge<string>>(lone, loneLayout, StringComparer.Ordinal).Compute();
+        Assert.Equal(vertices.Length, lone.Vertices.Select(v => loneLayout.GetCentre(v).X).Distinct().Count());
+        Assert.Single(lone.Vertices.Select(v => loneLayout.GetCentre(v).Y).Distinct());
+      }
     }
 
     [Fact]

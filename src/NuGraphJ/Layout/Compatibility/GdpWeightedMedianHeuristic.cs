@@ -32,8 +32,8 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 			{
 				mobjNodeWeightArray[i+1] = new NodeRecord();
 			}
-			// Holds the neighbour positions of one node. It is reused for every node and is sized
-			// as if a node had no more neighbours than the largest layer has nodes.
+			// Holds the neighbour positions of one node. It is reused for every node, starts sized
+			// from the largest layer and grows when a node has more neighbours than that.
 			mlngAdjPosArray = new int[mobjHierarchy.MaxLayerNodes + 1];
 
 			mobjNodePositions = new GmpNodeMap<int>();
@@ -73,6 +73,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 
 					// 3 - For each node record storing the positions into an integer array.
 					lngPos++;
+					if (lngPos >= mlngAdjPosArray.Length)
+					{
+						Array.Resize(ref mlngAdjPosArray, mlngAdjPosArray.Length * 2);
+					}
 					mlngAdjPosArray[lngPos] = lngAdjPos;
 				}
 
@@ -151,10 +155,10 @@ namespace i2.Notebook.NuGraphJ.Layout.Compatibility
 						// 2.8.
 						int lngLeftDistance = lngPos[lngLower] - lngPos[1];
 						int lngRightDistance = lngPos[lngN] - lngPos[lngUpper];
-						// If every position is equal, dblSum is 0 and the division gives NaN.
+						// If both distances are zero, dblSum is 0 and the two middle values are weighted equally.
 						double dblSum = lngLeftDistance + lngRightDistance;
-						double dblLeftWeight = lngRightDistance / dblSum;
-						double dblRightWeight = lngLeftDistance / dblSum;
+						double dblLeftWeight = dblSum == 0 ? 0.5 : lngRightDistance / dblSum;
+						double dblRightWeight = dblSum == 0 ? 0.5 : lngLeftDistance / dblSum;
 						dblMedian = (dblLeftWeight * lngPos[lngLower]) + (dblRightWeight * lngPos[lngUpper]);
 					}
 				}
