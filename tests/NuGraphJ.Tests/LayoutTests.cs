@@ -410,8 +410,13 @@ namespace NuGraphJ.Tests
       var frames = new List<Tuple<NgPoint, NgPoint>>();
       var alg = new AnimatedLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, from, to);
       var renderer = new Renderer(g, frames);
+      // Disposing the handle of an earlier attachment leaves this algorithm observed.
+      IDisposable earlier = renderer.Attach(new AnimatedLayoutAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(g, Boxes(g), to));
       using (renderer.Attach(alg))
+      {
+        earlier.Dispose();
         alg.Compute();
+      }
 
       Assert.True(frames.Count >= 3);
       var middle = frames[frames.Count / 2];

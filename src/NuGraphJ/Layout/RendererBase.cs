@@ -16,17 +16,15 @@ namespace i2.Notebook.NuGraphJ.Layout
   {
 		private TGraph _visitedGraph;
     private IAnimatedLayoutAlgorithm<TGraph, TVertex, TEdge> _algorithm;
-    private Action _disposableAction;
     private LayoutAction<TVertex, TEdge> _renderAction;
 
     public RendererBase(TGraph visitedGraph)
 		{
       _visitedGraph = visitedGraph;
       _algorithm = null;
-      // The delegates are created once and stored, so the same instance is used for both adding
+      // The delegate is created once and stored, so the same instance is used for both adding
       // and removing the observer.
       _renderAction = TheRenderAction;
-      _disposableAction = TheDisposableAction;
     }
     
     public TGraph VisitedGraph
@@ -35,20 +33,15 @@ namespace i2.Notebook.NuGraphJ.Layout
     }
 
 		/// <summary>
-		/// Only one algorithm is tracked. Attaching a second replaces the field, so disposing the
-		/// first handle then removes the observer from the second algorithm.
+		/// Only one algorithm is tracked in the field, but each returned handle removes the observer
+		/// from the algorithm it was attached to.
 		/// </summary>
 		public IDisposable Attach(IAnimatedLayoutAlgorithm<TGraph, TVertex, TEdge> algorithm)
 		{
       _algorithm = algorithm;
 			_algorithm.AddIterationEndedObserver(_renderAction);
-			return new NgDisposableAction(_disposableAction);
+			return new NgDisposableAction(() => algorithm.RemoveIterationEndedObserver(_renderAction));
 		}
-
-    private void TheDisposableAction()
-    {
-			_algorithm.RemoveIterationEndedObserver(_renderAction);
-    }
 
 		private void TheRenderAction(Layout<TVertex, TEdge> layout)
 		{
