@@ -61,6 +61,10 @@ namespace NuGraphJ.Tests
       for (int i = 1; i < 10000; i++)
         check.RandomFloat();
       Assert.Equal(1043618066, check.RandomInt(int.MaxValue));
+
+      // From seed 739806647 the next state is 2^31 - 2, the largest one.
+      Assert.Equal(10, new SchrageRandom(739806647).RandomInt(10));
+      Assert.True(new SchrageRandom(739806647).RandomFloat() < 1f);
     }
   }
 }

@@ -88,15 +88,19 @@ namespace i2.Notebook.NuGraphJ.Numerics.Maths {
 
             // The factor is about 1/(2^31-1), so the result lies in (0, 1).
             float r = ix*4.656613e-10f;
+            if (r >= 1.0f)
+                r = 0.99999994f;
 
             return r;
         }
 
         public int RandomInt(int n) {
             RandomFloat();
-            // Maps ix into 1..n by dividing by the bucket width p/n; values of ix near p can give
-            // n+1, and n of zero or less throws or gives values outside 1..n.
+            // Maps ix into 1..n by dividing by the bucket width p/n; values of ix near p that would give
+            // n+1 are held at n, and n of zero or less throws or gives values outside 1..n.
             int r = ix / (p / n) + 1;
+            if (r > n)
+                r = n;
 
             return r;
         }
