@@ -842,7 +842,7 @@ namespace i2.Notebook.NuGraphJ.Numerics.Netlib.Arpack
             for (int j = 0; j < nconv; ++j)
             {
                 int first = j * _ldz;
-                int end = first + _ldz;
+                int end = first + _n;
 
                 // The first element with the largest absolute value decides the sign; ties keep
                 // the earlier index.
