@@ -229,6 +229,19 @@ namespace NuGraphJ.Tests
       var empty = new Dictionary<string, double>();
       new EigenvectorCentralityAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(Undirected("ab"), empty).Compute();
       Assert.Equal(new[] { 0.0, 0.0 }, empty.Values);
+
+      // A loop at a beside the edge a-b gives A = [[1, 1], [1, 0]]: eigenvalue phi, vector (phi, 1) / |.|.
+      var loop = new UGraph<string, Edge<string>>(true, false);
+      loop.AddVertex("a");
+      loop.AddVertex("b");
+      loop.AddEdge(new Edge<string>("a", "b"));
+      loop.AddEdge(new Edge<string>("a", "a"));
+      var loopScores = new Dictionary<string, double>();
+      var loopAlg = new EigenvectorCentralityAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(loop, loopScores);
+      loopAlg.Compute();
+      double phi = (1 + Math.Sqrt(5)) / 2;
+      Assert.Equal(phi, loopAlg.Lambda, 6);
+      Assert.Equal(phi / Math.Sqrt(1 + phi * phi), loopScores["a"], 6);
     }
 
     [Fact]

@@ -138,6 +138,10 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
                         y[i] += weight * x[j];
                         y[j] += weight * x[i];
                     }
+                    else if (mVisitedGraph.Opposite(edge, p).Equals(p))
+                    {
+                        y[i] += GetEdgeWeight(edge) * x[i];
+                    }
                 }
             }
         }
@@ -160,7 +164,7 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
                 foreach (TEdge edge in this.mVisitedGraph.UEdges(p))
                 {
                     // This is the same single-count rule as OpA. A self-loop has Vertex1 equal to
-                    // p, so it is skipped here, although GetGershgorinShift counts it.
+                    // p, so it is added to the diagonal, as GetGershgorinShift counts it.
                     if (!edge.Vertex1.Equals(p))
                     {
                         TVertex q = this.mVisitedGraph.Opposite(edge, p);
@@ -168,6 +172,10 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
                         double weight = GetEdgeWeight(edge);
                         y[i] += weight * x[j];
                         y[j] += weight * x[i];
+                    }
+                    else if (this.mVisitedGraph.Opposite(edge, p).Equals(p))
+                    {
+                        y[i] += GetEdgeWeight(edge) * x[i];
                     }
                 }
             }
