@@ -230,9 +230,9 @@ namespace i2.Notebook.NuGraphJ.Sna.Centrality
         }
         // The forward weight total must match the reverse one within a relative 1e-4. For a run
         // with no reverse edge, wo = 0 and delta is 1, so the graph is not symmetric. A self-loop
-        // compares its weight with zero in the same way.
+        // lies on the diagonal and never breaks symmetry, so its run is skipped.
         double delta = Math.Abs(we - wo) / Math.Abs(we + wo);
-        if (delta > 1e-4)
+        if (delta > 1e-4 && !e.Vertex1.Equals(e.Vertex2))
         {
           symmetric = false;
           break;
