@@ -291,6 +291,14 @@ namespace NuGraphJ.Tests
       heavyAlg.Compute();
       Assert.Equal(3.0, heavy["a"]);
       Assert.Null(heavyAlg.VertexCluster);
+
+      // Weighted a-b 3, b-c 1, c-d 1, c-e 2, a-d 5, d-e 2: every cut of the whole graph weighs at
+      // least 4, and only a-d holds a and d together at 5.
+      var w = new Dictionary<string, double> { { "ab", 3 }, { "bc", 1 }, { "cd", 1 }, { "ce", 2 }, { "ad", 5 }, { "de", 2 } };
+      var weighted = new Dictionary<string, double>();
+      new CohesionClusterAlgorithm<UGraph<string, Edge<string>>, string, Edge<string>>(Undirected("abcde", "ab", "bc", "cd", "ce", "ad", "de"),
+        weighted, new Dictionary<Edge<string>, double>(), null, e => w[e.Vertex1 + e.Vertex2]).Compute();
+      Assert.Equal(new[] { 5.0, 4, 4, 5, 4 }, "abcde".Select(c => weighted[c.ToString()]));
     }
 
     [Fact]

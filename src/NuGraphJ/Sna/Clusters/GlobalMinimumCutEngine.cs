@@ -152,7 +152,7 @@ namespace i2.Notebook.NuGraphJ.Sna.Clusters
                 v.elist = null;
                 v.eCaps = 0;
                 this.InitSH(v);
-                v.tag = 0;
+                v.tag = -1;
             }
 
             // The nodes are linked into a circular GR list. When there is only one node, it points
@@ -286,13 +286,13 @@ namespace i2.Notebook.NuGraphJ.Sna.Clusters
                 q = v1.elist;
                 // A node with only one edge whose weight is the smallest in the graph gives a cut
                 // that cannot be beaten, so the search stops early.
-                if (q.next == q && q.cap == minPhaseValue)
+                if (q == null || (q.next == q && q.cap == minPhaseValue))
                 {
                     m_shore[0] = v1.id;
                     m_nShore = 1;
                     this.SetShoreFlags();
                     nShore = this.m_nShore;
-                    return minPhaseValue;
+                    return q == null ? 0 : minPhaseValue;
                 }
             }
             v = this.m_nodes[0];
