@@ -320,6 +320,12 @@ namespace NuGraphJ.Tests
         Assert.Equal(100.0, alg.TerminalBetweenEdge.Single(kv => kv.Key.Vertex1 == "a" && kv.Key.Vertex2 == "b").Value);
         Assert.Equal(2, alg.PathsRequired);
       }
+
+      // Terminals in separate components have no path between them: the network is empty.
+      var apart = new ConnectingNetworkAlgorithm<BGraph<string, Edge<string>>, string, Edge<string>>(Directed("abcd", "ab", "ba", "cd", "dc"), null, new[] { "a", "d" });
+      apart.Compute();
+      Assert.Empty(apart.ConnectingNetworkEdges);
+      Assert.Equal(0, apart.PathsRequired);
     }
   
 

@@ -677,8 +677,13 @@ Path<TVertex
 >, double
 >> ListOfPaths
 ) {
-		// AssignProperties expects at least one ranked path; indexing item 0 throws on an empty
-		// list.
+		// An empty ranked list yields an empty network.
+		if(ListOfPaths
+.Count == 0) {
+			mPathsRequired
+ = 0;
+			return;
+		}
 		double orgTerminaBetween
  = ListOfPaths
 [0].Item2;
@@ -852,6 +857,8 @@ var vtEdge
 ))) {
 										if(!(CheckEdge(mContextEdgesInner
 , vtEdge
+)) && !(CheckEdge(mContextEdgesOuter
+, vtEdge
 ))) {
 											mContextEdgesOuter
 .Add(vtEdge
@@ -867,6 +874,8 @@ var vertex
 .Contains(vertex
 ))) {
 										if(!(termVertices
+.Contains(vertex
+)) && !(mContextVertices
 .Contains(vertex
 ))) {
 											mContextVertices
@@ -888,9 +897,14 @@ var vertex
 	/// calculates connecting network for given graph.
 	/// </summary>
 	protected override void InternalCompute() {
-		// Results are cleared before each run; the context lists, PathRanking and mPathsRequired
-		// are not reset here.
+		// Results are cleared before each run; PathRanking and mPathsRequired are not reset here.
 		mConnectingNetworkEdges
+.Clear();
+		mContextEdgesInner
+.Clear();
+		mContextEdgesOuter
+.Clear();
+		mContextVertices
 .Clear();
 		mConnectingNetworkVertices
 .Clear();
