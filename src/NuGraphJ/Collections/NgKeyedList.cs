@@ -521,15 +521,15 @@ namespace i2.Notebook.NuGraphJ.Collections
          // The comparer is wrapped so that it works on nodes. Any exception it throws ends the
          // sort and reaches the caller as the inner exception of an InvalidOperationException.
          NodeComparer nodeComparer = new NodeComparer(comparer);
-         List<NgLinkedListNode<TValue>> unsorted = new List<NgLinkedListNode<TValue>>(nodes);
          try
          {
             NgList.Sort(nodes, nodeComparer);
          }
          catch
          {
-            // Relinks the nodes in their earlier order before passing the exception on.
-            foreach (NgLinkedListNode<TValue> savedNode in unsorted)
+            // NgList.Sort writes the list only after sorting succeeds, so the nodes are still in
+            // their earlier order; they are relinked before the exception is passed on.
+            foreach (NgLinkedListNode<TValue> savedNode in nodes)
                mList.AddLast(savedNode);
             throw;
          }
