@@ -63,6 +63,17 @@ namespace NuGraph.Tests
       new PajekDeserializer<BidirectionalGraph<string, Edge<string>>, string, Edge<string>>(bare, id => id, MakeEdge)
         .Deserialize(Reader("*Network test\n*Vertices 2\n1\n2\n*Arcs\n1 2\n"));
       Assert.Equal(new[] { "1>2" }, bare.Edges.Select(e => bare.Source(e) + ">" + bare.Target(e)));
+
+      // The section still open at the end of the file is ended too.
+      Assert.Equal(new[] { "vertices", "arcs" }, new SectionEnds("*Vertices 2\n1\n2\n*Arcs\n1 2\n").Ends);
+    }
+
+    private sealed class SectionEnds : PajekFileParser
+    {
+      public readonly List<string> Ends = new List<string>();
+      public SectionEnds(string text) : base(Reader(text)) { Parse(); }
+      protected override void OnEndVertices() { Ends.Add("vertices"); }
+      protected override void OnEndArcs() { Ends.Add("arcs"); }
     }
 
     [Fact]

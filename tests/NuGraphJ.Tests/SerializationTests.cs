@@ -55,6 +55,17 @@ namespace NuGraphJ.Tests
       new PajekDeserializer<DGraph<string, Edge<string>>, string, Edge<string>>(bare, id => id, NewEdge)
         .Deserialize(Reader("*Network test\n*Vertices 2\n1\n2\n*Arcs\n1 2\n"));
       Assert.Equal(new[] { "1->2" }, bare.Edges.Select(e => e.ToString()));
+
+      // The section still open at the end of the file is ended too.
+      Assert.Equal(new[] { "vertices", "arcs" }, new SectionEnds("*Vertices 2\n1\n2\n*Arcs\n1 2\n").Ends);
+    }
+
+    private sealed class SectionEnds : PajekFileParser
+    {
+      public readonly List<string> Ends = new List<string>();
+      public SectionEnds(string text) : base(Reader(text)) { Parse(); }
+      protected override void OnEndVertices() { Ends.Add("vertices"); }
+      protected override void OnEndArcs() { Ends.Add("arcs"); }
     }
 
     [Fact]

@@ -3,8 +3,8 @@
  * subclasses override. Parse trims each line, skips blanks and tokenizes the rest with
  * PajekUtilities. A line starting with '*' switches the section; any other line goes to the
  * current section's record parser. Each section gets an OnStart call when its header is read and
- * an OnEnd call when the next header is read. Records are parsed into integer ids, optional double
- * weights or id lists before the matching OnAdd callback runs.
+ * an OnEnd call when the next header or the end of the stream is read. Records are parsed into
+ * integer ids, optional double weights or id lists before the matching OnAdd callback runs.
  */
 using System;
 using System.IO;
@@ -102,6 +102,27 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 					}
 				}
 			}
+			// The end of the stream ends the section still open.
+			switch(section)
+			{
+				case FileSection.Vertices:
+					OnEndVertices();
+					break;
+				case FileSection.Arcs:
+					OnEndArcs();
+					break;
+				case FileSection.Arcslist:
+					OnEndArcslist();
+					break;
+				case FileSection.Edges:
+					OnEndEdges();
+					break;
+				case FileSection.Edgeslist:
+					OnEndEdgeslist();
+					break;
+				default:
+					break;
+			}
 		}
 		
 		
@@ -109,7 +130,7 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 		private FileSection ParseSectionHeader(FileSection currentSection, List<string> tokens)
 		{
 			// The section being left gets its OnEnd call first, even when the new header is
-			// unknown and throws; the section still open at end of stream gets no OnEnd call.
+			// unknown and throws; Parse ends the section still open at end of stream.
 			FileSection section = currentSection;
 			
 			switch(currentSection)

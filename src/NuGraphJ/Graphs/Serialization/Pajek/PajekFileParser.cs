@@ -53,8 +53,8 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
         }
 
         /// <summary>
-        /// Lines before the first section header are ignored. The last section never gets its end
-        /// callback, because nothing fires at end of file.
+        /// Lines before the first section header are ignored. The last section gets its end
+        /// callback at end of file.
         /// </summary>
         protected void Parse()
         {
@@ -99,6 +99,30 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
                             break;
                     }
                 }
+            }
+
+            // The end of file ends the section still open.
+            switch (pajekFileSection)
+            {
+                case PajekFileSection.VERTICES:
+                    OnEndVertices();
+                    break;
+
+                case PajekFileSection.ARCS:
+                    OnEndArcs();
+                    break;
+
+                case PajekFileSection.ARCSLIST:
+                    OnEndArcslist();
+                    break;
+
+                case PajekFileSection.EDGES:
+                    OnEndEdges();
+                    break;
+
+                case PajekFileSection.EDGESLIST:
+                    OnEndEdgeslist();
+                    break;
             }
         }
 
