@@ -26,6 +26,14 @@ namespace NuGraphJ.Tests
         Assert.Equal(2.0, m.x_minimum, 4);
         Assert.Equal(1.0, m.f_minimum, 6);
       }
+
+      // Each counted iteration takes one step, so a search that cannot converge runs them all.
+      int calls = 0;
+      var quad = new QuadGoldenMinimizer(x => { calls++; return (x - 2) * (x - 2) + 1; }, 1, 0, 5, 1e-12, 1e-12, 6);
+      calls = 0;
+      Assert.False(quad.FindMinimum());
+      Assert.Equal(6, quad.iteration_count);
+      Assert.Equal(6, calls);
     }
 
     [Fact]

@@ -279,9 +279,6 @@ namespace i2.Notebook.NuGraphJ.Numerics.Maths.UnivariateMinimizer {
             m_stored_step = stored_step;
             m_prev_stored_step = prev_stored_step;
             m_step_size = step;
-            // This adds to the increment already made in FindMinimum, so each call advances
-            // iteration_count by two.
-            ++iteration_count;
 
             /* This particular Gower-style minimizer is guaranteed to converge.
              * The implementation is therefore tailored to this condition.

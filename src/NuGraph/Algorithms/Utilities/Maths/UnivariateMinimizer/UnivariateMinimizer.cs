@@ -1002,9 +1002,6 @@ namespace i2.Notebook.NuGraph.Algorithms.Utilities.Maths.UnivariateMinimizer
 			m_prev_stored_step = prev_stored_step;
 
 			m_step_size = step_size;
-			// Iterate also increments iteration_count, on top of the increment in FindMinimum, so
-			// each loop pass counts two and only about half of max_iterations steps run.
-			iteration_count += 1;
 
 			return continueLoop;
 
