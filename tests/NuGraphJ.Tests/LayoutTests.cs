@@ -397,6 +397,15 @@ namespace NuGraphJ.Tests
         Assert.Equal(new double[] { 0, 0 }, anchor.Location);
         Assert.True(Math.Abs(free.Location[0] - 50) < 1 && Math.Abs(free.Location[1]) < 1e-6, "solver " + solver + ": " + free.Location[0] + "," + free.Location[1]);
       }
+
+      // Under a steady pull, Runge-Kutta keeps the stored speed within its limit of 1.
+      var pull = new ForceSimulator(2, 50);
+      var fixedEnd = pull.CreateItem(new double[] { 0, 0 }, new double[] { 1, 1 }, true);
+      var moving = pull.CreateItem(new double[] { 100000, 0 }, new double[] { 1, 1 }, false);
+      pull.AddSpring(new StandardSpring(fixedEnd, moving, 0.1, 50));
+      var rk = new RungeKuttaSolver(pull);
+      for (int i = 0; i < 5; i++) rk.ImproveSolution();
+      Assert.True(Math.Abs(moving.Velocity[0]) <= 1 + 1e-9, "speed " + moving.Velocity[0]);
     }
 
     [Fact]

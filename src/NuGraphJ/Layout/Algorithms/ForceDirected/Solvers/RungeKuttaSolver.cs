@@ -229,15 +229,14 @@ namespace i2.Notebook.NuGraphJ.Layout.Algorithms.ForceDirected.Solvers
                     // Weighted Runge-Kutta combination (k1 + 2k2 + 2k3 + k4) / 6, taken from the
                     // start of the step.
                     item.Location[nd] = prevLoc[nd] + (tempLocations[0][nd] + tempLocations[3][nd]) / 6.0 + (tempLocations[1][nd] + tempLocations[2][nd]) / 3.0;
-                    tempVector[nd] = (tempVelocities[0][nd] + tempVelocities[3][nd]) / 6.0 + (tempVelocities[1][nd] + tempVelocities[2][nd]) / 3.0;
+                    tempVector[nd] = item.Velocity[nd] + (tempVelocities[0][nd] + tempVelocities[3][nd]) / 6.0 + (tempVelocities[1][nd] + tempVelocities[2][nd]) / 3.0;
                 }
 
-                // The velocity increment itself is clipped, so the velocity can still grow by up
-                // to mSpeedLimit on each call.
+                // The new velocity is clipped, so no item is stored faster than mSpeedLimit.
                 this.ApplySpeedLimit(tempVector);
                 for (var nd = 0; nd < nDim; ++nd)
                 {
-                    item.Velocity[nd] += tempVector[nd];
+                    item.Velocity[nd] = tempVector[nd];
                 }
             }
 
