@@ -558,8 +558,8 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 
 				while (true)
 				{
-					while (i < j && place[nodes[i]] <= splitPlaceValue) i++;
-					while (j > i && place[nodes[j]] >= splitPlaceValue) j--;
+					while (i < j && place[nodes[i]] < splitPlaceValue) i++;
+					while (j > i && place[nodes[j]] > splitPlaceValue) j--;
 					if (i < j)
 					{
 						var tmp1 = nodes[i];
@@ -619,8 +619,8 @@ namespace i2.Notebook.NuGraph.Algorithms.Ordering
 
 				while (true)
 				{
-					while (i < j && place[nodes[i]] <= splitPlaceValue) i++;
-					while (j > i && place[nodes[j]] >= splitPlaceValue) j--;
+					while (i < j && place[nodes[i]] < splitPlaceValue) i++;
+					while (j > i && place[nodes[j]] > splitPlaceValue) j--;
 					if (i < j)
 					{
 						var tmp1 = nodes[i];

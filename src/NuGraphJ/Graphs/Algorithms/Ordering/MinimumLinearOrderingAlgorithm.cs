@@ -482,12 +482,12 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
                     // now we want to find pivot's final middle pos
                     // left=first+1, right=last
                     // now we move from left + and right - to sort out smaller and larger fs
-                    // we stop at the places where nodes[left]>=pivot and nodes[right]>=pivot
-                    while (left < right && place[nodes[left]] <= pivot)
+                    // we stop at the places where nodes[left]>=pivot and nodes[right]<=pivot
+                    while (left < right && place[nodes[left]] < pivot)
                     {
                         left++;
                     }
-                    while (left < right && place[nodes[right]] >= pivot)
+                    while (left < right && place[nodes[right]] > pivot)
                     {
                         right--;
                     }
@@ -545,12 +545,12 @@ namespace i2.Notebook.NuGraphJ.Graphs.Algorithms.Ordering
                     // now we want to find pivot's final middle pos
                     // left=first+1, right=last
                     // now we move from left + and right - to sort out smaller and larger fs
-                    // we stop at the places where nodes[left]>=pivot and nodes[right]>=pivot
-                    while (left < right && place[nodes[left]] <= pivot)
+                    // we stop at the places where nodes[left]>=pivot and nodes[right]<=pivot
+                    while (left < right && place[nodes[left]] < pivot)
                     {
                         left++;
                     }
-                    while (left < right && place[nodes[right]] >= pivot)
+                    while (left < right && place[nodes[right]] > pivot)
                     {
                         right--;
                     }
