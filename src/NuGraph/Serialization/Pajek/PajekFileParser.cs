@@ -103,7 +103,13 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 				}
 			}
 			// The end of the stream ends the section still open.
-			switch(section)
+			EndSection(section);
+		}
+
+		// Fires the end callback of the given section, if it is one.
+		private void EndSection(FileSection currentSection)
+		{
+			switch(currentSection)
 			{
 				case FileSection.Vertices:
 					OnEndVertices();
@@ -133,26 +139,7 @@ namespace i2.Notebook.NuGraph.Serialization.Pajek
 			// unknown and throws; Parse ends the section still open at end of stream.
 			FileSection section = currentSection;
 			
-			switch(currentSection)
-			{
-				case FileSection.Vertices:
-					OnEndVertices();
-					break;
-				case FileSection.Arcs:
-					OnEndArcs();
-					break;
-				case FileSection.Arcslist:
-					OnEndArcslist();
-					break;
-				case FileSection.Edges:
-					OnEndEdges();
-					break;
-				case FileSection.Edgeslist:
-					OnEndEdgeslist();
-					break;
-				default:
-					break;
-			}
+			EndSection(currentSection);
 			
 			section = currentSection;
 			// Uppercasing makes the keyword case-insensitive, so '*Vertices' and '*VERTICES'

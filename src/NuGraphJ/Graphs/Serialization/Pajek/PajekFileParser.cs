@@ -102,7 +102,15 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
             }
 
             // The end of file ends the section still open.
-            switch (pajekFileSection)
+            EndSection(pajekFileSection);
+        }
+
+        /// <summary>
+        /// Fires the end callback of the given section, if it is one.
+        /// </summary>
+        private void EndSection(PajekFileSection currentSection)
+        {
+            switch (currentSection)
             {
                 case PajekFileSection.VERTICES:
                     OnEndVertices();
@@ -128,28 +136,7 @@ namespace i2.Notebook.NuGraphJ.Graphs.Serialization.Pajek
 
         private PajekFileSection ParseSectionHeader(PajekFileSection currentSection, List<string> tokens)
         {
-            switch (currentSection)
-            {
-                case PajekFileSection.VERTICES:
-                    OnEndVertices();
-                    break;
-
-                case PajekFileSection.ARCS:
-                    OnEndArcs();
-                    break;
-
-                case PajekFileSection.ARCSLIST:
-                    OnEndArcslist();
-                    break;
-
-                case PajekFileSection.EDGES:
-                    OnEndEdges();
-                    break;
-
-                case PajekFileSection.EDGESLIST:
-                    OnEndEdgeslist();
-                    break;
-            }
+            EndSection(currentSection);
 
             PajekFileSection fileSection = currentSection;
             // Section names are matched without regard to case, so "*arcs" and "*Arcs" are the
